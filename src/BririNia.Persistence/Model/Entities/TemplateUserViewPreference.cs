@@ -1,0 +1,10 @@
+namespace BririNia.Persistence.Model.Entities
+{
+    public enum GridViewTemplateVisibility
+    {
+        Private,
+        Shared,
+        Public,
+        ResearchGroup
+    }
+}

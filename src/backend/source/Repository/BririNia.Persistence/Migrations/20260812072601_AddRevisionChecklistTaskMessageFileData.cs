@@ -1,0 +1,11 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace BririNia.Persistence.Migrations
+{
+    /// <inheritdoc />
+    public partial class AddRevisionChecklistTaskMessageFileData : Migration
+    {
+    }
+}
