@@ -1,0 +1,9 @@
+namespace BririNia.Domain.Model;
+
+public class ApplicationWorkflowException : Exception
+{
+    public ApplicationWorkflowException(string message)
+        : base(message)
+    {
+    }
+}

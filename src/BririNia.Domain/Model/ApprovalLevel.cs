@@ -1,0 +1,7 @@
+namespace BririNia.Domain.Model;
+
+public class ApprovalLevel
+{
+    public int Id { get; set; }
+    public string? Level { get; set; }
+}

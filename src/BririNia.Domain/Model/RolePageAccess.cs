@@ -1,0 +1,7 @@
+namespace BririNia.Domain.Model;
+
+public class RolePageAccess
+{
+    public int RoleId { get; set; }
+    public string PageId { get; set; }
+}

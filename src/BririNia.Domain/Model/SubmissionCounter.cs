@@ -1,0 +1,6 @@
+namespace BririNia.Domain.Model;
+
+public class SubmissionCounter
+{
+    public int Id { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace BririNia.Domain.Utility;
+
+public enum AccessRequestKind
+{
+    Grant,
+    Revoke,
+    NameChange
+}

@@ -1,0 +1,10 @@
+namespace BririNia.Domain.Utility;
+
+public enum ApplicationAssessmentState
+{
+    Waiting,
+    InProgress,
+    RevisionRequested,
+    Completed,
+    Cancelled
+}

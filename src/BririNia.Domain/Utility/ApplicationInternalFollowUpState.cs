@@ -1,0 +1,11 @@
+namespace BririNia.Domain.Utility;
+
+public enum ApplicationInternalFollowUpState
+{
+    NotStarted,
+    Requested,
+    Sent,
+    Escalated,
+    PreparedForReview,
+    RevisionRequested
+}

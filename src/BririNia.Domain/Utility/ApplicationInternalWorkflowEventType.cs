@@ -1,0 +1,6 @@
+namespace BririNia.Domain.Utility;
+
+public enum ApplicationInternalWorkflowEventType
+{
+    Handoff
+}

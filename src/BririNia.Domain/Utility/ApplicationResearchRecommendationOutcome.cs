@@ -1,0 +1,7 @@
+namespace BririNia.Domain.Utility;
+
+public enum ApplicationResearchRecommendationOutcome
+{
+    Approve,
+    Reject
+}

@@ -1,0 +1,13 @@
+namespace BririNia.Domain.Utility;
+
+public enum ApplicationStatus
+{
+    Pending,
+    Approved,
+    Accepted,
+    Rejected,
+    RequireRevision,
+    Complete,
+    Completed,
+    Returned
+}

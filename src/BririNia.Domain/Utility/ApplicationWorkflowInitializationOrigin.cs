@@ -1,0 +1,7 @@
+namespace BririNia.Domain.Utility;
+
+public enum ApplicationWorkflowInitializationOrigin
+{
+    New,
+    LegacyMigration
+}

@@ -1,0 +1,11 @@
+namespace BririNia.Domain.Utility;
+
+public enum ApplicationWorkflowTaskState
+{
+    Active,
+    Open,
+    Ready,
+    InProgress,
+    Snoozed,
+    Completed
+}

@@ -1,0 +1,8 @@
+namespace BririNia.Domain.Utility;
+
+public enum ApprovalSnapshotCategory
+{
+    Type,
+    ProductGroup,
+    CprGroup
+}

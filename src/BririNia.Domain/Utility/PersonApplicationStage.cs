@@ -1,0 +1,5 @@
+namespace BririNia.Domain.Utility;
+
+public enum PersonApplicationStage
+{
+}
