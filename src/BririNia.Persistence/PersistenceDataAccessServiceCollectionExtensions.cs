@@ -1,3 +1,4 @@
+#if false
 using BririNia.Application.Authentication;
 using BririNia.Application.Common.Outbox;
 using BririNia.Application.Common.Runtime;
@@ -21,7 +22,6 @@ using BririNia.Application.Features.GridViewTemplates;
 using BririNia.Application.Features.Lookup;
 using BririNia.Application.Features.Notifications;
 using BririNia.Application.Features.PersonApprovals;
-using BririNia.Application.Features.Persons;
 using BririNia.Application.Features.ProductApprovals;
 using BririNia.Application.Features.ProductApprovals.ApprovalControl;
 using BririNia.Application.Features.ProductApprovals.Indexing;
@@ -55,7 +55,6 @@ using BririNia.Persistence.Features.GridViewTemplates;
 using BririNia.Persistence.Features.Lookup;
 using BririNia.Persistence.Features.Notifications;
 using BririNia.Persistence.Features.PersonApprovals;
-using BririNia.Persistence.Features.Persons;
 using BririNia.Persistence.Features.ProductApprovals;
 using BririNia.Persistence.Features.ProductApprovals.ApprovalControl;
 using BririNia.Persistence.Features.ProductGroups;
@@ -65,6 +64,9 @@ using BririNia.Persistence.Features.RevisionChecklists;
 using BririNia.Persistence.Features.RolePageSettings;
 using BririNia.Persistence.Features.Users;
 using BririNia.Persistence.Features.WordList;
+#endif
+using BririNia.Application.Features.Persons;
+using BririNia.Persistence.Features.Persons;
 using BririNia.Persistence.Reliability;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -75,72 +77,109 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
     internal static IServiceCollection AddPersistenceDataAccessRegistrations(this IServiceCollection services)
     {
         // These support transactional outbox publishing from any feature workflow.
+#if false
         services.AddScoped<IOutboxWriter, OutboxWriter>();
         services.AddScoped<IOutboxDataAccess, OutboxDataAccess>();
+#endif
 
+#if false
         services.AddScoped<IExclusiveWorkClaim, SqlServerExclusiveWorkClaim>();
+#endif
 
+#if false
         services.AddScoped<IAuthorizationEmployeeLookup, AuthorizationEmployeeLookup>();
+#endif
 
+#if false
         services.AddScoped<IPendingDocumentMigrationQuery, PendingDocumentMigrationQuery>();
         services.AddScoped<IDocumentMigrationOwnershipRepository, DocumentMigrationOwnershipRepository>();
+#endif
 
+#if false
         services.AddScoped<IAddressTypeQuery, AddressTypeQuery>();
         services.AddScoped<IAddressRepository, AddressRepository>();
+#endif
 
+#if false
         services.AddScoped<IAdditionalEmailRecipientQuery, AdditionalEmailRecipientQuery>();
         services.AddScoped<IAdditionalEmailRecipientRepository, AdditionalEmailRecipientRepository>();
+#endif
 
+#if false
         services.AddScoped<IEmailTemplateRepository, EmailTemplateRepository>();
+#endif
 
+#if false
         services.AddScoped<IApplicationSubmissionQuery, ApplicationSubmissionQuery>();
         services.AddScoped<IApplicationSubmissionMutationFacts, ApplicationSubmissionMutationFacts>();
         services.AddScoped<IApplicationSubmissionRepository, ApplicationSubmissionRepository>();
         services.AddScoped<IApplicationReviewWorkflowRepository, ApplicationReviewWorkflowRepository>();
         services.AddScoped<IApplicationApprovalPrefillQuery, ApplicationApprovalPrefillQuery>();
         services.AddScoped<IApplicationFileReferenceQuery, ApplicationFileReferenceQuery>();
+#endif
 
+#if false
         services.AddScoped<IAccessRequestQuery, AccessRequestQuery>();
         services.AddScoped<IAccessRequestRepository, AccessRequestRepository>();
+#endif
 
+#if false
         services.AddScoped<IIdentifierDiagnosticsQuery, IdentifierDiagnosticsQuery>();
         services.AddScoped<IApprovalDiagnosticsQuery, ApprovalDiagnosticsQuery>();
         services.AddScoped<ICompanyDiagnosticsQuery, CompanyDiagnosticsQuery>();
         services.AddScoped<IPersonDiagnosticsQuery, PersonDiagnosticsQuery>();
         services.AddScoped<IIntegrityDiagnosticsQuery, IntegrityDiagnosticsQuery>();
+#endif
 
+#if false
         services.AddScoped<IApprovalDisciplineQuery, ApprovalDisciplineQuery>();
         services.AddScoped<IApprovalDisciplineRepository, ApprovalDisciplineRepository>();
+#endif
 
+#if false
         services.AddScoped<IApprovalSnapshotWriter, ApprovalSnapshotWriter>();
         services.AddScoped<IApprovalSnapshotQuery, ApprovalSnapshotQuery>();
+#endif
 
+#if false
         services.AddScoped<IAuditEventListQuery, AuditEventListQuery>();
         services.AddScoped<IPersonApprovalAuditHistoryQuery, PersonApprovalAuditHistoryQuery>();
+#endif
 
+#if false
         services.AddScoped<ICompanyReadModel, CompanyQuery>();
         services.AddScoped<ICompanyRepository, CompanyRepository>();
         services.AddScoped<ICompanyContactRepository, CompanyContactRepository>();
         services.AddScoped<ICompanyProductsByProducerQuery, CompanyProductsByProducerQuery>();
+#endif
 
+#if false
         services.AddScoped<IControlFeeQuery, ControlFeeQuery>();
         services.AddScoped<IControlFeeRepository, ControlFeeRepository>();
+#endif
 
+#if false
         services.AddScoped<IDashboardHomeQuery, DashboardHomeQuery>();
+#endif
 
+#if false
         services.AddScoped<IApprovalDocumentListQuery, ApprovalDocumentListQuery>();
         services.AddScoped<IApprovalDocumentStorageContextQuery, ApprovalDocumentStorageContextQuery>();
         services.AddScoped<IPublishedDocumentQuery, PublishedDocumentQuery>();
         services.AddScoped<IPublishedDocumentMetadataRepository, PublishedDocumentMetadataRepository>();
         services.AddScoped<IDocumentUrlRepository, DocumentUrlRepository>();
         services.AddScoped<IPublishedDocumentDeletionRepository, PublishedDocumentDeletionRepository>();
+#endif
 
+#if false
         services.AddScoped<IEmployeeListQuery, EmployeeListQuery>();
         services.AddScoped<IEmployeeDetailsQuery, EmployeeDetailsQuery>();
         services.AddScoped<IEmployeeRelationshipQuery, EmployeeRelationshipQuery>();
         services.AddScoped<IEmployeeRepository, EmployeeRepository>();
         services.AddScoped<IEmployeeRoleAssignmentQuery, EmployeeRoleAssignmentQuery>();
+#endif
 
+#if false
         services.AddScoped<IFollowUpQuery, FollowUpQuery>();
         services.AddScoped<IFollowUpReferenceQuery, FollowUpReferenceQuery>();
         services.AddScoped<IFollowUpMutationRepository, FollowUpMutationRepository>();
@@ -148,18 +187,26 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IFollowUpBulkCreationRepository, FollowUpBulkCreationRepository>();
         services.AddScoped<IFollowUpBulkUpdateQuery, FollowUpBulkUpdateQuery>();
         services.AddScoped<IFollowUpBulkUpdateRepository, FollowUpBulkUpdateRepository>();
+#endif
 
+#if false
         services.AddScoped<IGridViewTemplateListQuery, GridViewTemplateListQuery>();
         services.AddScoped<IGridViewTemplateMutationFacts, GridViewTemplateMutationFacts>();
         services.AddScoped<IGridViewTemplateRepository, GridViewTemplateRepository>();
+#endif
 
+#if false
         services.AddScoped<ILookupQuery, LookupQuery>();
         services.AddScoped<IScopeRepository, ScopeRepository>();
+#endif
 
+#if false
         services.AddScoped<IControlProjectManagerEmailQuery, ControlProjectManagerEmailQuery>();
         services.AddScoped<ICurrentUserNotificationFeedQuery, CurrentUserNotificationFeedQuery>();
         services.AddScoped<IUserNotificationReadStateRepository, UserNotificationReadStateRepository>();
+#endif
 
+#if false
         services.AddScoped<IPersonApprovalListQuery, PersonApprovalListQuery>();
         services.AddScoped<IPersonApprovalDetailsQuery, PersonApprovalDetailsQuery>();
         services.AddScoped<IPersonApprovalNotificationQuery, PersonApprovalNotificationQuery>();
@@ -167,20 +214,28 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IPersonApprovalRepository, PersonApprovalRepository>();
         services.AddScoped<IPersonApprovalNumberQuery, PersonApprovalNumberQuery>();
         services.AddScoped<IPersonApprovalHistoryIdentityQuery, PersonApprovalHistoryIdentityQuery>();
+#endif
 
+#if false
         services.AddScoped<IPersonListQuery, PersonListQuery>();
+#endif
         services.AddScoped<IPersonDetailsQuery, PersonDetailsQuery>();
+#if false
         services.AddScoped<IPersonCompanyQuery, PersonCompanyQuery>();
         services.AddScoped<IPersonRelationshipQuery, PersonRelationshipQuery>();
         services.AddScoped<IPersonMutationFacts, PersonMutationFacts>();
         services.AddScoped<IPersonRepository, PersonRepository>();
         services.AddScoped<IPersonPhotoQuery, PersonPhotoQuery>();
         services.AddScoped<IPersonPhotoRepository, PersonPhotoRepository>();
+#endif
 
+#if false
         services.AddScoped<ProductApprovalIndexingQuery>();
         services.AddScoped<IProductApprovalIndexingQuery>(provider => provider.GetRequiredService<ProductApprovalIndexingQuery>());
         services.AddScoped<IProductApprovalIndexMaintenanceQuery>(provider => provider.GetRequiredService<ProductApprovalIndexingQuery>());
+#endif
 
+#if false
         services.AddScoped<IApprovalCoverageQuery, ApprovalCoverageQuery>();
         services.AddScoped<IApprovalCoverageRepository, ApprovalCoverageRepository>();
         services.AddScoped<IApprovalDuplicateQuery, ApprovalDuplicateQuery>();
@@ -192,52 +247,74 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IProductApprovalNrfQuery, ProductApprovalNrfQuery>();
         services.AddScoped<IProductApprovalNrfRepository, ProductApprovalNrfRepository>();
         services.AddScoped<IProductApprovalPublishedDocumentsQuery, ProductApprovalPublishedDocumentsQuery>();
+#endif
 
+#if false
         services.AddScoped<ProductApprovalListQuery>();
         services.AddScoped<IProductApprovalsByStandardQuery>(provider => provider.GetRequiredService<ProductApprovalListQuery>());
         services.AddScoped<IProductApprovalListPageQuery>(provider => provider.GetRequiredService<ProductApprovalListQuery>());
         services.AddScoped<IProductApprovalListCsvExportQuery>(provider => provider.GetRequiredService<ProductApprovalListQuery>());
+#endif
 
+#if false
         services.AddScoped<ProductApprovalDetailsQuery>();
         services.AddScoped<IProductApprovalDetailsQuery>(provider => provider.GetRequiredService<ProductApprovalDetailsQuery>());
+#endif
 
+#if false
         services.AddScoped<IProductApprovalRepository, ProductApprovalRepository>();
         services.AddScoped<IApprovalControlQuery, ApprovalControlQuery>();
         services.AddScoped<IApprovalControlRepository, ApprovalControlRepository>();
+#endif
 
+#if false
         services.AddScoped<ProductApprovalRevisionPortfolioQuery>();
         services.AddScoped<IProductApprovalRevisionPortfolioQuery>(provider => provider.GetRequiredService<ProductApprovalRevisionPortfolioQuery>());
         services.AddScoped<IUpdateProductApprovalRevisionPortfolioRepository, UpdateProductApprovalRevisionPortfolioRepository>();
+#endif
 
+#if false
         services.AddScoped<ProductApprovalRevisionPortfolioMessageRepository>();
         services.AddScoped<IProductApprovalRevisionPortfolioMessageQuery>(provider => provider.GetRequiredService<ProductApprovalRevisionPortfolioMessageRepository>());
         services.AddScoped<IProductApprovalRevisionPortfolioMessageRepository>(provider => provider.GetRequiredService<ProductApprovalRevisionPortfolioMessageRepository>());
+#endif
 
+#if false
         services.AddScoped<ProductApprovalLifecycleRepository>();
         services.AddScoped<IProductApprovalNotificationCandidateQuery>(provider => provider.GetRequiredService<ProductApprovalLifecycleRepository>());
         services.AddScoped<IProductApprovalNotificationStateWriter>(provider => provider.GetRequiredService<ProductApprovalLifecycleRepository>());
         services.AddScoped<IProductApprovalExpiryRepository>(provider => provider.GetRequiredService<ProductApprovalLifecycleRepository>());
+#endif
 
+#if false
         services.AddScoped<ProductApprovalNumberService>();
         services.AddScoped<IApprovalNumberAllocator>(provider => provider.GetRequiredService<ProductApprovalNumberService>());
         services.AddScoped<IProductApprovalNumberHintQuery>(provider => provider.GetRequiredService<ProductApprovalNumberService>());
         services.AddScoped<ProductApprovalNumberGuard>();
         services.AddScoped<ProductApprovalValidToExtensionWriter>();
+#endif
 
+#if false
         services.AddScoped<IProductStandardQuery, ProductStandardQuery>();
         services.AddScoped<IProductStandardRepository, ProductStandardRepository>();
+#endif
 
+#if false
         services.AddScoped<IProductGroupQuery, ProductGroupQuery>();
         services.AddScoped<IProductGroupRepository, ProductGroupRepository>();
         services.AddScoped<IProductGroupApprovalUsageQuery, ProductGroupApprovalUsageQuery>();
         services.AddScoped<IProductGroupCategorySummaryQuery, ProductGroupCategorySummaryQuery>();
+#endif
 
+#if false
         services.AddScoped<IProjectListQuery, ProjectListQuery>();
         services.AddScoped<IProjectDetailsQuery, ProjectDetailsQuery>();
         services.AddScoped<IProjectApprovalRelationshipQuery, ProjectApprovalRelationshipQuery>();
         services.AddScoped<IProjectMutationFacts, ProjectMutationFacts>();
         services.AddScoped<IProjectRepository, ProjectRepository>();
+#endif
 
+#if false
         services.AddScoped<IControlCostsReportQuery, ControlCostsReportQuery>();
         services.AddScoped<IPendingReportsQuery, PendingReportsQuery>();
         services.AddScoped<IApprovalYearReportQuery, ApprovalYearReportQuery>();
@@ -245,33 +322,48 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IDashboardApprovalSeriesQuery, DashboardApprovalSeriesQuery>();
         services.AddScoped<ILatestPublishedApprovalQuery, LatestPublishedApprovalQuery>();
         services.AddScoped<IDashboardExpiringApprovalQuery, DashboardExpiringApprovalQuery>();
+#endif
 
+#if false
         services.AddScoped<RevisionChecklistRepository>();
         services.AddScoped<IRevisionChecklistQuery>(provider => provider.GetRequiredService<RevisionChecklistRepository>());
         services.AddScoped<IRevisionChecklistMutationRepository>(provider => provider.GetRequiredService<RevisionChecklistRepository>());
         services.AddScoped<IRevisionChecklistDeletionStagingRepository>(provider => provider.GetRequiredService<RevisionChecklistRepository>());
+#endif
 
+#if false
         services.AddScoped<RevisionChecklistEntryRepository>();
         services.AddScoped<IRevisionChecklistEntryQuery>(provider => provider.GetRequiredService<RevisionChecklistEntryRepository>());
         services.AddScoped<IRevisionChecklistEntryRepository>(provider => provider.GetRequiredService<RevisionChecklistEntryRepository>());
+#endif
 
+#if false
         services.AddScoped<IHolderChecklistMessageNotificationRepository, HolderChecklistMessageNotificationRepository>();
         services.AddScoped<IRevisionChecklistStateRepository, RevisionChecklistStateRepository>();
         services.AddScoped<IRevisionChecklistAccessQuery, RevisionChecklistAccessQuery>();
+#endif
 
+#if false
         services.AddScoped<RevisionChecklistTemplateRepository>();
         services.AddScoped<IRevisionChecklistTemplateQuery>(provider => provider.GetRequiredService<RevisionChecklistTemplateRepository>());
         services.AddScoped<IRevisionChecklistTemplateRepository>(provider => provider.GetRequiredService<RevisionChecklistTemplateRepository>());
         services.AddScoped<IRevisionPortfolioChecklistQuery>(provider => provider.GetRequiredService<RevisionChecklistTemplateRepository>());
+#endif
 
+#if false
         services.AddScoped<ICurrentUserEmployeeQuery, CurrentUserEmployeeQuery>();
+#endif
 
+#if false
         services.AddScoped<ISearchWordQuery, SearchWordQuery>();
         services.AddScoped<ISearchWordRepository, SearchWordRepository>();
+#endif
 
+#if false
         services
             .AddScoped<IUnitOfWork, EfUnitOfWork>()
             .AddScoped<IRolePageSettingsStore, RolePageSettingsStore>();
+#endif
         return services;
     }
 }

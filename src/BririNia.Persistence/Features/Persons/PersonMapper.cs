@@ -54,6 +54,8 @@ public static class PersonMapper
                 .ToList(),
             FirstName = person.FirstName,
             LastName = person.LastName,
+            Titles = person.Title,
+            Organisations = orderedCompanyLinks.Select(cfc => new PersonOrganisationDto(cfc.Id, cfc.Company?.Name)).ToList(),
             Phone = person.Phone,
             Mobile = person.Mobile,
             Email = person.Email,

@@ -1,0 +1,19 @@
+using BririNia.Persistence;
+using BririNia.Persistence.Model;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace BririNia.UnitTest.TestSupport;
+
+public static class TestServiceProviderFactory
+{
+    // The services of AddPersistenceDataAccess() over the given CertContext, resolved from a scope as the host does.
+    public static IServiceProvider Create(CertContext dbContext) => Build(dbContext).CreateScope().ServiceProvider;
+
+    public static ServiceProvider Build(CertContext dbContext, IServiceCollection? services = null)
+    {
+        services ??= new ServiceCollection();
+        services.AddScoped(_ => dbContext);
+        services.AddPersistenceDataAccess();
+        return services.BuildServiceProvider(new ServiceProviderOptions { ValidateOnBuild = true, ValidateScopes = true });
+    }
+}
