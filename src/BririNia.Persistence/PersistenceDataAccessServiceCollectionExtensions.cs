@@ -14,7 +14,6 @@ using BririNia.Application.Features.AuditEvents;
 using BririNia.Application.Features.Companies;
 using BririNia.Application.Features.ControlFees;
 using BririNia.Application.Features.Dashboard;
-using BririNia.Application.Features.Documents;
 using BririNia.Application.Features.EmailTemplateEditor;
 using BririNia.Application.Features.Employees;
 using BririNia.Application.Features.FollowUps;
@@ -22,7 +21,6 @@ using BririNia.Application.Features.GridViewTemplates;
 using BririNia.Application.Features.Lookup;
 using BririNia.Application.Features.Notifications;
 using BririNia.Application.Features.PersonApprovals;
-using BririNia.Application.Features.ProductApprovals;
 using BririNia.Application.Features.ProductApprovals.ApprovalControl;
 using BririNia.Application.Features.ProductApprovals.Indexing;
 using BririNia.Application.Features.ProductGroups;
@@ -55,7 +53,6 @@ using BririNia.Persistence.Features.GridViewTemplates;
 using BririNia.Persistence.Features.Lookup;
 using BririNia.Persistence.Features.Notifications;
 using BririNia.Persistence.Features.PersonApprovals;
-using BririNia.Persistence.Features.ProductApprovals;
 using BririNia.Persistence.Features.ProductApprovals.ApprovalControl;
 using BririNia.Persistence.Features.ProductGroups;
 using BririNia.Persistence.Features.Projects;
@@ -65,8 +62,11 @@ using BririNia.Persistence.Features.RolePageSettings;
 using BririNia.Persistence.Features.Users;
 using BririNia.Persistence.Features.WordList;
 #endif
+using BririNia.Application.Features.Documents;
 using BririNia.Application.Features.Persons;
+using BririNia.Application.Features.ProductApprovals;
 using BririNia.Persistence.Features.Persons;
+using BririNia.Persistence.Features.ProductApprovals;
 using BririNia.Persistence.Reliability;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -235,7 +235,6 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IProductApprovalIndexMaintenanceQuery>(provider => provider.GetRequiredService<ProductApprovalIndexingQuery>());
 #endif
 
-#if false
         services.AddScoped<IApprovalCoverageQuery, ApprovalCoverageQuery>();
         services.AddScoped<IApprovalCoverageRepository, ApprovalCoverageRepository>();
         services.AddScoped<IApprovalDuplicateQuery, ApprovalDuplicateQuery>();
@@ -247,11 +246,10 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IProductApprovalNrfQuery, ProductApprovalNrfQuery>();
         services.AddScoped<IProductApprovalNrfRepository, ProductApprovalNrfRepository>();
         services.AddScoped<IProductApprovalPublishedDocumentsQuery, ProductApprovalPublishedDocumentsQuery>();
-#endif
 
+        services.AddScoped<IProductApprovalsByStandardQuery, ProductApprovalsByStandardQuery>();
 #if false
         services.AddScoped<ProductApprovalListQuery>();
-        services.AddScoped<IProductApprovalsByStandardQuery>(provider => provider.GetRequiredService<ProductApprovalListQuery>());
         services.AddScoped<IProductApprovalListPageQuery>(provider => provider.GetRequiredService<ProductApprovalListQuery>());
         services.AddScoped<IProductApprovalListCsvExportQuery>(provider => provider.GetRequiredService<ProductApprovalListQuery>());
 #endif
@@ -294,10 +292,8 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<ProductApprovalValidToExtensionWriter>();
 #endif
 
-#if false
         services.AddScoped<IProductStandardQuery, ProductStandardQuery>();
         services.AddScoped<IProductStandardRepository, ProductStandardRepository>();
-#endif
 
 #if false
         services.AddScoped<IProductGroupQuery, ProductGroupQuery>();

@@ -1,5 +1,3 @@
-using BririNia.Domain.Model.Base;
-
 namespace BririNia.Persistence.Features.ProductApprovals;
 
 /// <summary>

@@ -83,15 +83,15 @@ internal static class ProductApprovalIdentifierRepositories {
                 Existing = !isNew,
             });
 
-    internal static ProductApprovalIdentifierRepository<Gtin, ProductApprovalGtin, ProductApprovalGtinDto> Gtins(
+    internal static ProductApprovalIdentifierRepositoryCore<Gtin, ProductApprovalGtin, ProductApprovalGtinDto> Gtins(
         CertContext dbContext) =>
         new(dbContext, GtinMapping);
 
-    internal static ProductApprovalIdentifierRepository<Nobb, ProductApprovalNobb, ProductApprovalNobbDto> Nobbs(
+    internal static ProductApprovalIdentifierRepositoryCore<Nobb, ProductApprovalNobb, ProductApprovalNobbDto> Nobbs(
         CertContext dbContext) =>
         new(dbContext, NobbMapping);
 
-    internal static ProductApprovalIdentifierRepository<Nrf, ProductApprovalNrf, ProductApprovalNrfDto> Nrfs(
+    internal static ProductApprovalIdentifierRepositoryCore<Nrf, ProductApprovalNrf, ProductApprovalNrfDto> Nrfs(
         CertContext dbContext) =>
         new(dbContext, NrfMapping);
 }

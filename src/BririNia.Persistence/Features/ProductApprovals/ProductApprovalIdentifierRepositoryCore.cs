@@ -1,3 +1,4 @@
+using BririNia.Application.Common.Contracts;
 using BririNia.Persistence.Model;
 using BririNia.Persistence.Reliability;
 using Microsoft.EntityFrameworkCore;
@@ -8,6 +9,9 @@ internal sealed partial class ProductApprovalIdentifierRepositoryCore<TEntity, T
     where TEntity : class
     where TLink : class
 {
+    private const string ProductApprovalIdProperty = "ProductApprovalId";
+    private const string NumberProperty = "Number";
+
     private readonly CertContext _dbContext;
     private readonly ProductApprovalIdentifierMapping<TEntity, TLink, TDto> _mapping;
 
@@ -65,6 +69,77 @@ internal sealed partial class ProductApprovalIdentifierRepositoryCore<TEntity, T
                 }
             }
         }, cancellationToken);
+    }
+
+    public async Task<bool> RemoveAsync(int productApprovalId, int identifierId, CancellationToken cancellationToken)
+    {
+        var link = await LinksOf(productApprovalId)
+            .Where(candidate => EF.Property<int>(candidate, _mapping.IdentifierIdProperty) == identifierId)
+            .SingleOrDefaultAsync(cancellationToken);
+        if (link is null)
+        {
+            return false;
+        }
+
+        _dbContext.Remove(link);
+        await _dbContext.SaveChangesAsync(cancellationToken);
+        return true;
+    }
+
+    public async Task<BulkDeleteResult> RemoveMultipleAsync(int productApprovalId, int[] identifierIds, CancellationToken cancellationToken)
+    {
+        var requestedIds = (identifierIds ?? Array.Empty<int>()).Distinct().ToList();
+        var links = await LinksOf(productApprovalId)
+            .Where(candidate => requestedIds.Contains(EF.Property<int>(candidate, _mapping.IdentifierIdProperty)))
+            .ToListAsync(cancellationToken);
+
+        _dbContext.RemoveRange(links);
+        await _dbContext.SaveChangesAsync(cancellationToken);
+
+        var removedIds = links.Select(_mapping.GetLinkIdentifierId).ToList();
+        return new BulkDeleteResult(removedIds.Count, requestedIds.Except(removedIds).ToList());
+    }
+
+    private async Task<List<TDto>> AddOnceAsync(
+        int productApprovalId,
+        List<string> numbers,
+        List<object> stagedEntities,
+        CancellationToken cancellationToken)
+    {
+        var linkedNumbers = (await LinksOf(productApprovalId)
+                .Include(_mapping.IdentifierNavigationProperty)
+                .ToListAsync(cancellationToken))
+            .Select(link => _mapping.GetNumber(_mapping.GetLinkIdentifier(link)))
+            .ToHashSet();
+        var existingIdentifiers = (await _dbContext.Set<TEntity>()
+                .Where(identifier => numbers.Contains(EF.Property<string>(identifier, NumberProperty)))
+                .ToListAsync(cancellationToken))
+            .ToDictionary(_mapping.GetNumber);
+
+        var added = new List<(TEntity Identifier, bool IsNew)>();
+        foreach (var number in numbers.Where(number => !linkedNumbers.Contains(number)))
+        {
+            var isNew = !existingIdentifiers.TryGetValue(number, out var identifier);
+            if (identifier is null)
+            {
+                identifier = _mapping.CreateIdentifier(number);
+                stagedEntities.Add(identifier);
+            }
+
+            var link = _mapping.CreateLink(productApprovalId, identifier);
+            _dbContext.Add(link);
+            stagedEntities.Add(link);
+            added.Add((identifier, isNew));
+        }
+
+        await _dbContext.SaveChangesAsync(cancellationToken);
+        return added.Select(item => _mapping.CreateDto(productApprovalId, item.Identifier, item.IsNew)).ToList();
+    }
+
+    private IQueryable<TLink> LinksOf(int productApprovalId)
+    {
+        return _dbContext.Set<TLink>()
+            .Where(link => EF.Property<int>(link, ProductApprovalIdProperty) == productApprovalId);
     }
 
     private static List<string> NormalizeNumbers(string[] numbers)

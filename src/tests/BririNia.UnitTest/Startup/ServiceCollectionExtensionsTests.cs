@@ -52,7 +52,7 @@ public class ServiceCollectionExtensionsTests
                     ["ConnectionStrings:Certification"] = "Server=(local);Database=Certification;Connect Timeout=1"
                 })
                 .Build();
-            var services = new ServiceCollection()
+            var services = new ServiceCollection().AddLogging()
                 .AddBririNiaPersistence(configuration, new HostingEnvironment { EnvironmentName = "Production" });
 
             using var provider = services.BuildServiceProvider(new ServiceProviderOptions { ValidateOnBuild = true, ValidateScopes = true });

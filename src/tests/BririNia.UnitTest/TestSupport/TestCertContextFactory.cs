@@ -19,13 +19,14 @@ public static class TestCertContextFactory
     }
 
     // A CertContext on SQLite in memory, for jobs that need a relational engine; the connection stays open with the context.
-    public static CertContext CreateSqlite()
+    public static CertContext CreateSqlite(params IInterceptor[] interceptors)
     {
         var connection = new SqliteConnection("DataSource=:memory:");
         connection.Open();
 
         var options = new DbContextOptionsBuilder<CertContext>()
             .UseSqlite(connection)
+            .AddInterceptors(interceptors)
             .Options;
 
         var dbContext = new CertContext(options);

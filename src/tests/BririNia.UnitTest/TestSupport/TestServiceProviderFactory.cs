@@ -14,6 +14,15 @@ public static class TestServiceProviderFactory
         services ??= new ServiceCollection();
         services.AddScoped(_ => dbContext);
         services.AddPersistenceDataAccess();
-        return services.BuildServiceProvider(new ServiceProviderOptions { ValidateOnBuild = true, ValidateScopes = true });
+
+        // The host brings logging; it stays out of `services`, which keeps only the registrations under test.
+        IServiceCollection hosted = new ServiceCollection();
+        foreach (var descriptor in services)
+        {
+            hosted.Add(descriptor);
+        }
+
+        hosted.AddLogging();
+        return hosted.BuildServiceProvider(new ServiceProviderOptions { ValidateOnBuild = true, ValidateScopes = true });
     }
 }
