@@ -8,7 +8,6 @@ using BririNia.Application.Features.Admin;
 using BririNia.Application.Features.Applications;
 using BririNia.Application.Features.AccessRequests;
 using BririNia.Application.Features.AdminDiagnostics;
-using BririNia.Application.Features.ApprovalDisciplines;
 using BririNia.Application.Features.ApprovalSnapshots;
 using BririNia.Application.Features.AuditEvents;
 using BririNia.Application.Features.Companies;
@@ -23,7 +22,6 @@ using BririNia.Application.Features.Notifications;
 using BririNia.Application.Features.PersonApprovals;
 using BririNia.Application.Features.ProductApprovals.ApprovalControl;
 using BririNia.Application.Features.ProductApprovals.Indexing;
-using BririNia.Application.Features.ProductGroups;
 using BririNia.Application.Features.Projects;
 using BririNia.Application.Features.Reports;
 using BririNia.Application.Features.RevisionChecklists;
@@ -39,7 +37,6 @@ using BririNia.Persistence.Features.AccessRequests;
 using BririNia.Persistence.Features.AdminDiagnostics;
 using BririNia.Persistence.Features.Admin;
 using BririNia.Persistence.Features.Applications;
-using BririNia.Persistence.Features.ApprovalDisciplines;
 using BririNia.Persistence.Features.ApprovalSnapshots;
 using BririNia.Persistence.Features.AuditEvents;
 using BririNia.Persistence.Features.Companies;
@@ -54,7 +51,6 @@ using BririNia.Persistence.Features.Lookup;
 using BririNia.Persistence.Features.Notifications;
 using BririNia.Persistence.Features.PersonApprovals;
 using BririNia.Persistence.Features.ProductApprovals.ApprovalControl;
-using BririNia.Persistence.Features.ProductGroups;
 using BririNia.Persistence.Features.Projects;
 using BririNia.Persistence.Features.Reports;
 using BririNia.Persistence.Features.RevisionChecklists;
@@ -62,11 +58,15 @@ using BririNia.Persistence.Features.RolePageSettings;
 using BririNia.Persistence.Features.Users;
 using BririNia.Persistence.Features.WordList;
 #endif
+using BririNia.Application.Features.ApprovalDisciplines;
 using BririNia.Application.Features.Documents;
 using BririNia.Application.Features.Persons;
 using BririNia.Application.Features.ProductApprovals;
+using BririNia.Application.Features.ProductGroups;
+using BririNia.Persistence.Features.ApprovalDisciplines;
 using BririNia.Persistence.Features.Persons;
 using BririNia.Persistence.Features.ProductApprovals;
+using BririNia.Persistence.Features.ProductGroups;
 using BririNia.Persistence.Reliability;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -131,10 +131,8 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IIntegrityDiagnosticsQuery, IntegrityDiagnosticsQuery>();
 #endif
 
-#if false
         services.AddScoped<IApprovalDisciplineQuery, ApprovalDisciplineQuery>();
         services.AddScoped<IApprovalDisciplineRepository, ApprovalDisciplineRepository>();
-#endif
 
 #if false
         services.AddScoped<IApprovalSnapshotWriter, ApprovalSnapshotWriter>();
@@ -295,12 +293,10 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IProductStandardQuery, ProductStandardQuery>();
         services.AddScoped<IProductStandardRepository, ProductStandardRepository>();
 
-#if false
         services.AddScoped<IProductGroupQuery, ProductGroupQuery>();
         services.AddScoped<IProductGroupRepository, ProductGroupRepository>();
         services.AddScoped<IProductGroupApprovalUsageQuery, ProductGroupApprovalUsageQuery>();
         services.AddScoped<IProductGroupCategorySummaryQuery, ProductGroupCategorySummaryQuery>();
-#endif
 
 #if false
         services.AddScoped<IProjectListQuery, ProjectListQuery>();

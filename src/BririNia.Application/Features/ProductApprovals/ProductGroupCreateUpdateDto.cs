@@ -1,0 +1,8 @@
+namespace BririNia.Application.Features.ProductApprovals;
+
+public class ProductGroupCreateUpdateDto
+{
+    public string? Name { get; set; }
+    public int? ParentId { get; set; }
+    public string? EnName { get; set; }
+}
