@@ -21,7 +21,7 @@ public class ServiceCollectionExtensionsTests
         using var provider = TestServiceProviderFactory.Build(TestCertContextFactory.Create(), services);
         using var scope = provider.CreateScope();
 
-        var registered = services.Select(descriptor => descriptor.ServiceType).Where(type => type != typeof(CertContext) && !type.IsGenericTypeDefinition).Distinct().ToList();
+        var registered = services.Select(descriptor => descriptor.ServiceType).Where(type => type != typeof(CertContext)).Distinct().ToList();
         registered.ShouldNotBeEmpty();
         foreach (var serviceType in registered)
         {

@@ -6,14 +6,13 @@ namespace BririNia.UnitTest.TestSupport;
 
 public static class TestServiceProviderFactory
 {
-    // The services of AddPersistenceDataAccess() over the given CertContext, with the logging the host brings, resolved from a scope as the host does.
+    // The services of AddPersistenceDataAccess() over the given CertContext, resolved from a scope as the host does.
     public static IServiceProvider Create(CertContext dbContext) => Build(dbContext).CreateScope().ServiceProvider;
 
     public static ServiceProvider Build(CertContext dbContext, IServiceCollection? services = null)
     {
         services ??= new ServiceCollection();
         services.AddScoped(_ => dbContext);
-        services.AddLogging();
         services.AddPersistenceDataAccess();
 
         // The host brings logging; it stays out of `services`, which keeps only the registrations under test.
