@@ -9,7 +9,6 @@ using BririNia.Application.Features.Applications;
 using BririNia.Application.Features.AccessRequests;
 using BririNia.Application.Features.AdminDiagnostics;
 using BririNia.Application.Features.ApprovalSnapshots;
-using BririNia.Application.Features.AuditEvents;
 using BririNia.Application.Features.Companies;
 using BririNia.Application.Features.ControlFees;
 using BririNia.Application.Features.Dashboard;
@@ -38,7 +37,6 @@ using BririNia.Persistence.Features.AdminDiagnostics;
 using BririNia.Persistence.Features.Admin;
 using BririNia.Persistence.Features.Applications;
 using BririNia.Persistence.Features.ApprovalSnapshots;
-using BririNia.Persistence.Features.AuditEvents;
 using BririNia.Persistence.Features.Companies;
 using BririNia.Persistence.Features.ControlFees;
 using BririNia.Persistence.Features.Dashboard;
@@ -59,11 +57,13 @@ using BririNia.Persistence.Features.Users;
 using BririNia.Persistence.Features.WordList;
 #endif
 using BririNia.Application.Features.ApprovalDisciplines;
+using BririNia.Application.Features.AuditEvents;
 using BririNia.Application.Features.Documents;
 using BririNia.Application.Features.Persons;
 using BririNia.Application.Features.ProductApprovals;
 using BririNia.Application.Features.ProductGroups;
 using BririNia.Persistence.Features.ApprovalDisciplines;
+using BririNia.Persistence.Features.AuditEvents;
 using BririNia.Persistence.Features.Persons;
 using BririNia.Persistence.Features.ProductApprovals;
 using BririNia.Persistence.Features.ProductGroups;
@@ -139,10 +139,8 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IApprovalSnapshotQuery, ApprovalSnapshotQuery>();
 #endif
 
-#if false
         services.AddScoped<IAuditEventListQuery, AuditEventListQuery>();
         services.AddScoped<IPersonApprovalAuditHistoryQuery, PersonApprovalAuditHistoryQuery>();
-#endif
 
 #if false
         services.AddScoped<ICompanyReadModel, CompanyQuery>();

@@ -12,4 +12,6 @@ public class Employee : Person
     public Employee? HeadOfResearch { get; set; }
 
     public bool? FormerEmployee { get; set; }
+
+    public string? Personnummer { get; set; }
 }

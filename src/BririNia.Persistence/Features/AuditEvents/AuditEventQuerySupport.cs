@@ -195,11 +195,9 @@ internal sealed class AuditEventQuerySupport
             .AsNoTracking()
             .Where(a =>
                 (a.ApprovalType != null && EF.Functions.Like(a.ApprovalType.Code, approvalRefPattern)) ||
-                EF.Functions.Like(a.NumberOrDefault, approvalRefPattern) ||
-                (a.NumberNormalized != null && EF.Functions.Like(a.NumberNormalized, approvalRefPattern)) ||
+                EF.Functions.Like(a.Number, approvalRefPattern) ||
                 (digitsPattern.Length > MinApprovalLookupDigitLength + 1 &&
-                    a.NumberNormalized != null &&
-                    EF.Functions.Like(a.NumberNormalized, digitsPattern)))
+                    EF.Functions.Like(a.Number, digitsPattern)))
             .OrderByDescending(a => a.Id)
             .Select(a => a.Id)
             .Take(MaxApprovalRefMatches)
@@ -346,7 +344,7 @@ internal sealed class AuditEventQuerySupport
 
         var controlProjectLookup = controlProjectIds.Count == 0
             ? new Dictionary<int, string>()
-            : await _dbContext.ControlProjects
+            : await _dbContext.Projects
                 .AsNoTracking()
                 .Where(project => controlProjectIds.Contains(project.Id))
                 .Select(project => new
