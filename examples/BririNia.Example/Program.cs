@@ -1,5 +1,5 @@
-// The host's part, and no more: configuration, logging, CertContext on SQLite in memory, the audit set-up and the
-// persistence registrations. It saves a company and two persons linked to it, then reads one person back.
+// The host's part, and no more: configuration, logging, the memory cache, CertContext on SQLite in memory, the audit set-up
+// and the persistence registrations. It saves a company and two persons linked to it, then reads one person back.
 using BririNia.Application.Features.Persons;
 using BririNia.Domain.Model;
 using BririNia.Persistence;
@@ -20,6 +20,7 @@ connection.Open();
 
 var services = new ServiceCollection();
 services.AddLogging(logging => logging.AddSimpleConsole().SetMinimumLevel(LogLevel.Warning));
+services.AddMemoryCache();
 services.AddDbContext<CertContext>(options => options.UseSqlite(connection));
 services.AddAuditNetConfiguration(configuration);
 services.AddPersistenceDataAccess();

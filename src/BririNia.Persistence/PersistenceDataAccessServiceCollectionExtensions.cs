@@ -3,8 +3,6 @@ using BririNia.Application.Authentication;
 using BririNia.Application.Common.Outbox;
 using BririNia.Application.Common.Runtime;
 using BririNia.Application.Common.Transactions;
-using BririNia.Application.Features.Addresses;
-using BririNia.Application.Features.Admin;
 using BririNia.Application.Features.Applications;
 using BririNia.Application.Features.AccessRequests;
 using BririNia.Application.Features.AdminDiagnostics;
@@ -15,8 +13,6 @@ using BririNia.Application.Features.Dashboard;
 using BririNia.Application.Features.EmailTemplateEditor;
 using BririNia.Application.Features.Employees;
 using BririNia.Application.Features.FollowUps;
-using BririNia.Application.Features.GridViewTemplates;
-using BririNia.Application.Features.Lookup;
 using BririNia.Application.Features.Notifications;
 using BririNia.Application.Features.PersonApprovals;
 using BririNia.Application.Features.ProductApprovals.ApprovalControl;
@@ -31,10 +27,8 @@ using BririNia.Application.Storage;
 using BririNia.Persistence.DataAccess;
 using BririNia.Persistence.DataAccess.Common;
 using BririNia.Persistence.Authentication;
-using BririNia.Persistence.Features.Addresses;
 using BririNia.Persistence.Features.AccessRequests;
 using BririNia.Persistence.Features.AdminDiagnostics;
-using BririNia.Persistence.Features.Admin;
 using BririNia.Persistence.Features.Applications;
 using BririNia.Persistence.Features.ApprovalSnapshots;
 using BririNia.Persistence.Features.Companies;
@@ -44,8 +38,6 @@ using BririNia.Persistence.Features.Documents;
 using BririNia.Persistence.Features.EmailTemplateEditor;
 using BririNia.Persistence.Features.Employees;
 using BririNia.Persistence.Features.FollowUps;
-using BririNia.Persistence.Features.GridViewTemplates;
-using BririNia.Persistence.Features.Lookup;
 using BririNia.Persistence.Features.Notifications;
 using BririNia.Persistence.Features.PersonApprovals;
 using BririNia.Persistence.Features.ProductApprovals.ApprovalControl;
@@ -56,14 +48,22 @@ using BririNia.Persistence.Features.RolePageSettings;
 using BririNia.Persistence.Features.Users;
 using BririNia.Persistence.Features.WordList;
 #endif
+using BririNia.Application.Features.Addresses;
+using BririNia.Application.Features.Admin;
 using BririNia.Application.Features.ApprovalDisciplines;
 using BririNia.Application.Features.AuditEvents;
 using BririNia.Application.Features.Documents;
+using BririNia.Application.Features.GridViewTemplates;
+using BririNia.Application.Features.Lookup;
 using BririNia.Application.Features.Persons;
 using BririNia.Application.Features.ProductApprovals;
 using BririNia.Application.Features.ProductGroups;
+using BririNia.Persistence.Features.Addresses;
+using BririNia.Persistence.Features.Admin;
 using BririNia.Persistence.Features.ApprovalDisciplines;
 using BririNia.Persistence.Features.AuditEvents;
+using BririNia.Persistence.Features.GridViewTemplates;
+using BririNia.Persistence.Features.Lookup;
 using BririNia.Persistence.Features.Persons;
 using BririNia.Persistence.Features.ProductApprovals;
 using BririNia.Persistence.Features.ProductGroups;
@@ -95,15 +95,11 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IDocumentMigrationOwnershipRepository, DocumentMigrationOwnershipRepository>();
 #endif
 
-#if false
         services.AddScoped<IAddressTypeQuery, AddressTypeQuery>();
         services.AddScoped<IAddressRepository, AddressRepository>();
-#endif
 
-#if false
         services.AddScoped<IAdditionalEmailRecipientQuery, AdditionalEmailRecipientQuery>();
         services.AddScoped<IAdditionalEmailRecipientRepository, AdditionalEmailRecipientRepository>();
-#endif
 
 #if false
         services.AddScoped<IEmailTemplateRepository, EmailTemplateRepository>();
@@ -185,16 +181,12 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IFollowUpBulkUpdateRepository, FollowUpBulkUpdateRepository>();
 #endif
 
-#if false
         services.AddScoped<IGridViewTemplateListQuery, GridViewTemplateListQuery>();
         services.AddScoped<IGridViewTemplateMutationFacts, GridViewTemplateMutationFacts>();
         services.AddScoped<IGridViewTemplateRepository, GridViewTemplateRepository>();
-#endif
 
-#if false
         services.AddScoped<ILookupQuery, LookupQuery>();
         services.AddScoped<IScopeRepository, ScopeRepository>();
-#endif
 
 #if false
         services.AddScoped<IControlProjectManagerEmailQuery, ControlProjectManagerEmailQuery>();

@@ -1,10 +1,9 @@
-namespace BririNia.Persistence.Model.Entities
+namespace BririNia.Domain.Model;
+
+public enum GridViewTemplateVisibility
 {
-    public enum GridViewTemplateVisibility
-    {
-        Private,
-        Shared,
-        Public,
-        ResearchGroup
-    }
+    Private,
+    Shared,
+    Public,
+    ResearchGroup
 }

@@ -1,4 +1,5 @@
 using BririNia.Application.Features.GridViewTemplates;
+using BririNia.Domain.Model;
 using BririNia.Persistence.Model;
 using BririNia.Persistence.Model.Entities;
 using Microsoft.EntityFrameworkCore;

@@ -52,7 +52,9 @@ public class ServiceCollectionExtensionsTests
                     ["ConnectionStrings:Certification"] = "Server=(local);Database=Certification;Connect Timeout=1"
                 })
                 .Build();
-            var services = new ServiceCollection().AddLogging()
+            var services = new ServiceCollection()
+                .AddLogging()
+                .AddMemoryCache()
                 .AddBririNiaPersistence(configuration, new HostingEnvironment { EnvironmentName = "Production" });
 
             using var provider = services.BuildServiceProvider(new ServiceProviderOptions { ValidateOnBuild = true, ValidateScopes = true });

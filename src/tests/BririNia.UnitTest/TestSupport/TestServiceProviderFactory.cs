@@ -15,7 +15,7 @@ public static class TestServiceProviderFactory
         services.AddScoped(_ => dbContext);
         services.AddPersistenceDataAccess();
 
-        // The host brings logging; it stays out of `services`, which keeps only the registrations under test.
+        // The host brings logging and a memory cache; they stay out of `services`, which keeps only the registrations under test.
         IServiceCollection hosted = new ServiceCollection();
         foreach (var descriptor in services)
         {
@@ -23,6 +23,7 @@ public static class TestServiceProviderFactory
         }
 
         hosted.AddLogging();
+        hosted.AddMemoryCache();
         return hosted.BuildServiceProvider(new ServiceProviderOptions { ValidateOnBuild = true, ValidateScopes = true });
     }
 }

@@ -1,0 +1,3 @@
+namespace BririNia.Application.Features.GridViewTemplates;
+
+public sealed record GridViewTemplateVisibilityScope(int EmployeeId, int? HeadOfResearchId);

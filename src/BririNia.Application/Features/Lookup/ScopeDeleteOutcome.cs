@@ -1,0 +1,8 @@
+namespace BririNia.Application.Features.Lookup;
+
+public enum ScopeDeleteOutcome
+{
+    Deleted,
+    NotFound,
+    Conflict
+}
