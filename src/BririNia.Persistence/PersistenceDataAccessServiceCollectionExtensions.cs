@@ -23,8 +23,6 @@ using BririNia.Application.Features.RevisionChecklists;
 using BririNia.Application.Features.RolePageSettings;
 using BririNia.Application.Features.Users;
 using BririNia.Application.Features.WordList;
-using BririNia.Application.Storage;
-using BririNia.Persistence.DataAccess;
 using BririNia.Persistence.DataAccess.Common;
 using BririNia.Persistence.Authentication;
 using BririNia.Persistence.Features.AccessRequests;
@@ -34,7 +32,6 @@ using BririNia.Persistence.Features.ApprovalSnapshots;
 using BririNia.Persistence.Features.Companies;
 using BririNia.Persistence.Features.ControlFees;
 using BririNia.Persistence.Features.Dashboard;
-using BririNia.Persistence.Features.Documents;
 using BririNia.Persistence.Features.EmailTemplateEditor;
 using BririNia.Persistence.Features.Employees;
 using BririNia.Persistence.Features.FollowUps;
@@ -58,10 +55,13 @@ using BririNia.Application.Features.Lookup;
 using BririNia.Application.Features.Persons;
 using BririNia.Application.Features.ProductApprovals;
 using BririNia.Application.Features.ProductGroups;
+using BririNia.Application.Storage;
+using BririNia.Persistence.DataAccess;
 using BririNia.Persistence.Features.Addresses;
 using BririNia.Persistence.Features.Admin;
 using BririNia.Persistence.Features.ApprovalDisciplines;
 using BririNia.Persistence.Features.AuditEvents;
+using BririNia.Persistence.Features.Documents;
 using BririNia.Persistence.Features.GridViewTemplates;
 using BririNia.Persistence.Features.Lookup;
 using BririNia.Persistence.Features.Persons;
@@ -90,10 +90,7 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IAuthorizationEmployeeLookup, AuthorizationEmployeeLookup>();
 #endif
 
-#if false
-        services.AddScoped<IPendingDocumentMigrationQuery, PendingDocumentMigrationQuery>();
         services.AddScoped<IDocumentMigrationOwnershipRepository, DocumentMigrationOwnershipRepository>();
-#endif
 
         services.AddScoped<IAddressTypeQuery, AddressTypeQuery>();
         services.AddScoped<IAddressRepository, AddressRepository>();
@@ -154,14 +151,12 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IDashboardHomeQuery, DashboardHomeQuery>();
 #endif
 
-#if false
         services.AddScoped<IApprovalDocumentListQuery, ApprovalDocumentListQuery>();
         services.AddScoped<IApprovalDocumentStorageContextQuery, ApprovalDocumentStorageContextQuery>();
         services.AddScoped<IPublishedDocumentQuery, PublishedDocumentQuery>();
         services.AddScoped<IPublishedDocumentMetadataRepository, PublishedDocumentMetadataRepository>();
         services.AddScoped<IDocumentUrlRepository, DocumentUrlRepository>();
         services.AddScoped<IPublishedDocumentDeletionRepository, PublishedDocumentDeletionRepository>();
-#endif
 
 #if false
         services.AddScoped<IEmployeeListQuery, EmployeeListQuery>();

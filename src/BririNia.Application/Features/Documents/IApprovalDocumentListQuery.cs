@@ -1,0 +1,6 @@
+namespace BririNia.Application.Features.Documents;
+
+public interface IApprovalDocumentListQuery
+{
+    Task<List<DocumentListDto>> GetAsync(int approvalId, CancellationToken cancellationToken);
+}

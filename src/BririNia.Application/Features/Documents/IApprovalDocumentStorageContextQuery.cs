@@ -1,0 +1,6 @@
+namespace BririNia.Application.Features.Documents;
+
+public interface IApprovalDocumentStorageContextQuery
+{
+    Task<ApprovalDocumentStorageContext> GetAsync(int approvalId, CancellationToken cancellationToken);
+}

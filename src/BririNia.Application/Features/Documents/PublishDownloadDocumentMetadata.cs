@@ -1,0 +1,3 @@
+namespace BririNia.Application.Features.Documents;
+
+public sealed record PublishDownloadDocumentMetadata(string FileName, string? StorageKey, byte[]? FileData);

@@ -1,0 +1,6 @@
+namespace BririNia.Application.Storage;
+
+public interface IDocumentMigrationOwnershipRepository
+{
+    Task<int> TryMarkMigratedAsync(int documentId, string storageKey, CancellationToken cancellationToken);
+}
