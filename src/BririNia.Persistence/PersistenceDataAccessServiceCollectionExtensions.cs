@@ -14,7 +14,6 @@ using BririNia.Application.Features.EmailTemplateEditor;
 using BririNia.Application.Features.Employees;
 using BririNia.Application.Features.FollowUps;
 using BririNia.Application.Features.Notifications;
-using BririNia.Application.Features.PersonApprovals;
 using BririNia.Application.Features.ProductApprovals.ApprovalControl;
 using BririNia.Application.Features.ProductApprovals.Indexing;
 using BririNia.Application.Features.Projects;
@@ -36,7 +35,6 @@ using BririNia.Persistence.Features.EmailTemplateEditor;
 using BririNia.Persistence.Features.Employees;
 using BririNia.Persistence.Features.FollowUps;
 using BririNia.Persistence.Features.Notifications;
-using BririNia.Persistence.Features.PersonApprovals;
 using BririNia.Persistence.Features.ProductApprovals.ApprovalControl;
 using BririNia.Persistence.Features.Projects;
 using BririNia.Persistence.Features.Reports;
@@ -52,6 +50,7 @@ using BririNia.Application.Features.AuditEvents;
 using BririNia.Application.Features.Documents;
 using BririNia.Application.Features.GridViewTemplates;
 using BririNia.Application.Features.Lookup;
+using BririNia.Application.Features.PersonApprovals;
 using BririNia.Application.Features.Persons;
 using BririNia.Application.Features.ProductApprovals;
 using BririNia.Application.Features.ProductGroups;
@@ -64,6 +63,7 @@ using BririNia.Persistence.Features.AuditEvents;
 using BririNia.Persistence.Features.Documents;
 using BririNia.Persistence.Features.GridViewTemplates;
 using BririNia.Persistence.Features.Lookup;
+using BririNia.Persistence.Features.PersonApprovals;
 using BririNia.Persistence.Features.Persons;
 using BririNia.Persistence.Features.ProductApprovals;
 using BririNia.Persistence.Features.ProductGroups;
@@ -193,11 +193,14 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IPersonApprovalListQuery, PersonApprovalListQuery>();
         services.AddScoped<IPersonApprovalDetailsQuery, PersonApprovalDetailsQuery>();
         services.AddScoped<IPersonApprovalNotificationQuery, PersonApprovalNotificationQuery>();
+#endif
         services.AddScoped<IPersonApprovalMutationFacts, PersonApprovalMutationFacts>();
+#if false
         services.AddScoped<IPersonApprovalRepository, PersonApprovalRepository>();
+#endif
         services.AddScoped<IPersonApprovalNumberQuery, PersonApprovalNumberQuery>();
         services.AddScoped<IPersonApprovalHistoryIdentityQuery, PersonApprovalHistoryIdentityQuery>();
-#endif
+        services.AddScoped<IPersonApprovalNumberRegistry, PersonApprovalNumberRegistry>();
 
 #if false
         services.AddScoped<IPersonListQuery, PersonListQuery>();

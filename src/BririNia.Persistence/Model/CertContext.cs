@@ -84,6 +84,7 @@ public class CertContext : AuditDbContext
     public virtual DbSet<ProductApprovalGtin> ProductApprovalGtins { get; set; }
 
     public virtual DbSet<PersonApprovalScope> PersonApprovalScopes { get; set; }
+    public virtual DbSet<PersonApprovalNumberClaim> PersonApprovalNumberClaims { get; set; }
     public virtual DbSet<Scopes> Scopes { get; set; }
 
     public virtual DbSet<PersonPicture> PersonPictures { get; set; }

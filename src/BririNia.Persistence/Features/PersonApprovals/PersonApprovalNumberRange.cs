@@ -54,9 +54,9 @@ internal static class PersonApprovalNumberRange
             .Concat(claimedNumbers)
             .Select(Parse)
             .Where(number => number >= minNumber && (maxNumber is null || number <= maxNumber))
-            .Max() ?? minNumber;
+            .Max();
 
-        var nextNumber = lastNumber + 1;
+        var nextNumber = lastNumber + 1 ?? minNumber;
         if (maxNumber is not null && nextNumber > maxNumber.Value)
         {
             return new PersonApprovalNumberCandidate(

@@ -17,10 +17,10 @@ public sealed class PersonApprovalNumberRegistry : IPersonApprovalNumberRegistry
 
     public PersonApprovalNumberRegistry(
         CertContext context,
-        TimeProvider timeProvider)
+        TimeProvider? timeProvider = null)
     {
         _context = context;
-        _timeProvider = timeProvider;
+        _timeProvider = timeProvider ?? TimeProvider.System;
     }
 
     public async Task<PersonApprovalNumberCandidate> ClaimNextAsync(

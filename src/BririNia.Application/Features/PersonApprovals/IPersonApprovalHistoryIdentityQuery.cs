@@ -1,0 +1,6 @@
+namespace BririNia.Application.Features.PersonApprovals;
+
+public interface IPersonApprovalHistoryIdentityQuery
+{
+    Task<int?> GetCertifiedPersonIdAsync(int personApprovalId, CancellationToken cancellationToken = default);
+}

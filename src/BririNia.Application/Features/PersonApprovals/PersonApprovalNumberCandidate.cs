@@ -1,0 +1,3 @@
+namespace BririNia.Application.Features.PersonApprovals;
+
+public sealed record PersonApprovalNumberCandidate(PersonApprovalNumberCandidateStatus Status, string? Number = null);

@@ -1,0 +1,7 @@
+namespace BririNia.Application.Features.PersonApprovals;
+
+public enum PersonApprovalNumberClaimOrigin
+{
+    Generated,
+    Manual
+}
