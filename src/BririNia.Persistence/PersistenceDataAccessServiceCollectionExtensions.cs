@@ -12,7 +12,6 @@ using BririNia.Application.Features.ControlFees;
 using BririNia.Application.Features.Dashboard;
 using BririNia.Application.Features.EmailTemplateEditor;
 using BririNia.Application.Features.Employees;
-using BririNia.Application.Features.FollowUps;
 using BririNia.Application.Features.Notifications;
 using BririNia.Application.Features.ProductApprovals.ApprovalControl;
 using BririNia.Application.Features.ProductApprovals.Indexing;
@@ -33,7 +32,6 @@ using BririNia.Persistence.Features.ControlFees;
 using BririNia.Persistence.Features.Dashboard;
 using BririNia.Persistence.Features.EmailTemplateEditor;
 using BririNia.Persistence.Features.Employees;
-using BririNia.Persistence.Features.FollowUps;
 using BririNia.Persistence.Features.Notifications;
 using BririNia.Persistence.Features.ProductApprovals.ApprovalControl;
 using BririNia.Persistence.Features.Projects;
@@ -48,6 +46,7 @@ using BririNia.Application.Features.Admin;
 using BririNia.Application.Features.ApprovalDisciplines;
 using BririNia.Application.Features.AuditEvents;
 using BririNia.Application.Features.Documents;
+using BririNia.Application.Features.FollowUps;
 using BririNia.Application.Features.GridViewTemplates;
 using BririNia.Application.Features.Lookup;
 using BririNia.Application.Features.PersonApprovals;
@@ -61,6 +60,7 @@ using BririNia.Persistence.Features.Admin;
 using BririNia.Persistence.Features.ApprovalDisciplines;
 using BririNia.Persistence.Features.AuditEvents;
 using BririNia.Persistence.Features.Documents;
+using BririNia.Persistence.Features.FollowUps;
 using BririNia.Persistence.Features.GridViewTemplates;
 using BririNia.Persistence.Features.Lookup;
 using BririNia.Persistence.Features.PersonApprovals;
@@ -166,15 +166,12 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IEmployeeRoleAssignmentQuery, EmployeeRoleAssignmentQuery>();
 #endif
 
-#if false
-        services.AddScoped<IFollowUpQuery, FollowUpQuery>();
         services.AddScoped<IFollowUpReferenceQuery, FollowUpReferenceQuery>();
         services.AddScoped<IFollowUpMutationRepository, FollowUpMutationRepository>();
         services.AddScoped<IFollowUpScheduleQuery, FollowUpScheduleQuery>();
         services.AddScoped<IFollowUpBulkCreationRepository, FollowUpBulkCreationRepository>();
         services.AddScoped<IFollowUpBulkUpdateQuery, FollowUpBulkUpdateQuery>();
         services.AddScoped<IFollowUpBulkUpdateRepository, FollowUpBulkUpdateRepository>();
-#endif
 
         services.AddScoped<IGridViewTemplateListQuery, GridViewTemplateListQuery>();
         services.AddScoped<IGridViewTemplateMutationFacts, GridViewTemplateMutationFacts>();

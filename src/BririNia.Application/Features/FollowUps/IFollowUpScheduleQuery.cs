@@ -1,0 +1,6 @@
+namespace BririNia.Application.Features.FollowUps;
+
+public interface IFollowUpScheduleQuery
+{
+    Task<FollowUpCreateAllState> GetCreateAllStateAsync(int projectManagerId, int year, CancellationToken cancellationToken = default);
+}
