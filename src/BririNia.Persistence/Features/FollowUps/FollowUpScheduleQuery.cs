@@ -20,26 +20,26 @@ public sealed class FollowUpScheduleQuery : IFollowUpScheduleQuery
 	public async Task<FollowUpCreateAllState> GetCreateAllStateAsync(int projectManagerId, int year, CancellationToken cancellationToken = default)
 	{
 		bool projectManagerExists = await _dbContext.Employees
-			.AnyAsync(employee => employee.Id == projectManagerId && employee.IsProjectManager, cancellationToken);
+			.AnyAsync(employee => employee.Id == projectManagerId && _dbContext.Projects.Any(project => project.ProjectManagerId == employee.Id), cancellationToken);
 
-		List<CreateAllApprovalProjection> approvalRows = await _dbContext.Approvals
+		List<CreateAllApprovalProjection> approvalRows = await _dbContext.ProductApprovals
 			.AsNoTracking()
-			.Where(approval => approval.ProductManagerId == projectManagerId
-				&& approval.StatusId == ValidApprovalStatusId)
-			.Select(approval => new CreateAllApprovalProjection
+			.Where(approval => approval.ControlProject != null && approval.ControlProject.ProjectManagerId == projectManagerId
+				&& approval.ApprovalStatusId == ValidApprovalStatusId)
+			.SelectMany(approval => _dbContext.Products.Where(product => product.ProductApprovalId == approval.Id), (approval, product) => new CreateAllApprovalProjection
 			{
 				ApprovalId = approval.Id,
-				ProjectId = approval.ProjectId,
+				ProjectId = approval.ControlProjectId,
 				IssuedDate = approval.IssuedDate,
 				CertificateExpirationDate = approval.CertificateExpirationDate,
 				InspectionFrequencyId = approval.InspectionFrequencyId,
-				InspectionFrequency = approval.InspectionFrequency,
-				InspectionInterval = approval.InspectionInterval,
+				InspectionFrequency = approval.InspectionFrequency.Frequency,
+				InspectionInterval = approval.InspectionFrequency.Interval,
 				ControlFrequencyId = approval.ControlFrequencyId,
-				ControlFrequency = approval.ControlFrequency,
-				ControlInterval = approval.ControlInterval,
-				ProductId = approval.Product.Id,
-				ManufacturerIds = approval.Product.ProductCompanies
+				ControlFrequency = approval.ControlFrequency.Frequency,
+				ControlInterval = approval.ControlFrequency.Interval,
+				ProductId = product.Id,
+				ManufacturerIds = _dbContext.ProductCompanies.Where(link => link.ProductId == product.Id)
 					.Select(link => (int?)link.CompanyId)
 					.ToList(),
 			})
