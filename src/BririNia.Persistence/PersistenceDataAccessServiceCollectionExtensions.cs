@@ -12,12 +12,10 @@ using BririNia.Application.Features.ControlFees;
 using BririNia.Application.Features.Dashboard;
 using BririNia.Application.Features.EmailTemplateEditor;
 using BririNia.Application.Features.Employees;
-using BririNia.Application.Features.Notifications;
 using BririNia.Application.Features.ProductApprovals.ApprovalControl;
 using BririNia.Application.Features.ProductApprovals.Indexing;
 using BririNia.Application.Features.Projects;
 using BririNia.Application.Features.Reports;
-using BririNia.Application.Features.RevisionChecklists;
 using BririNia.Application.Features.RolePageSettings;
 using BririNia.Application.Features.Users;
 using BririNia.Application.Features.WordList;
@@ -36,7 +34,6 @@ using BririNia.Persistence.Features.Notifications;
 using BririNia.Persistence.Features.ProductApprovals.ApprovalControl;
 using BririNia.Persistence.Features.Projects;
 using BririNia.Persistence.Features.Reports;
-using BririNia.Persistence.Features.RevisionChecklists;
 using BririNia.Persistence.Features.RolePageSettings;
 using BririNia.Persistence.Features.Users;
 using BririNia.Persistence.Features.WordList;
@@ -49,10 +46,12 @@ using BririNia.Application.Features.Documents;
 using BririNia.Application.Features.FollowUps;
 using BririNia.Application.Features.GridViewTemplates;
 using BririNia.Application.Features.Lookup;
+using BririNia.Application.Features.Notifications;
 using BririNia.Application.Features.PersonApprovals;
 using BririNia.Application.Features.Persons;
 using BririNia.Application.Features.ProductApprovals;
 using BririNia.Application.Features.ProductGroups;
+using BririNia.Application.Features.RevisionChecklists;
 using BririNia.Application.Storage;
 using BririNia.Persistence.DataAccess;
 using BririNia.Persistence.Features.Addresses;
@@ -67,6 +66,7 @@ using BririNia.Persistence.Features.PersonApprovals;
 using BririNia.Persistence.Features.Persons;
 using BririNia.Persistence.Features.ProductApprovals;
 using BririNia.Persistence.Features.ProductGroups;
+using BririNia.Persistence.Features.RevisionChecklists;
 using BririNia.Persistence.Reliability;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -301,31 +301,25 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IDashboardExpiringApprovalQuery, DashboardExpiringApprovalQuery>();
 #endif
 
-#if false
         services.AddScoped<RevisionChecklistRepository>();
         services.AddScoped<IRevisionChecklistQuery>(provider => provider.GetRequiredService<RevisionChecklistRepository>());
         services.AddScoped<IRevisionChecklistMutationRepository>(provider => provider.GetRequiredService<RevisionChecklistRepository>());
         services.AddScoped<IRevisionChecklistDeletionStagingRepository>(provider => provider.GetRequiredService<RevisionChecklistRepository>());
-#endif
 
-#if false
         services.AddScoped<RevisionChecklistEntryRepository>();
         services.AddScoped<IRevisionChecklistEntryQuery>(provider => provider.GetRequiredService<RevisionChecklistEntryRepository>());
         services.AddScoped<IRevisionChecklistEntryRepository>(provider => provider.GetRequiredService<RevisionChecklistEntryRepository>());
-#endif
 
-#if false
         services.AddScoped<IHolderChecklistMessageNotificationRepository, HolderChecklistMessageNotificationRepository>();
         services.AddScoped<IRevisionChecklistStateRepository, RevisionChecklistStateRepository>();
+#if false
         services.AddScoped<IRevisionChecklistAccessQuery, RevisionChecklistAccessQuery>();
 #endif
 
-#if false
         services.AddScoped<RevisionChecklistTemplateRepository>();
         services.AddScoped<IRevisionChecklistTemplateQuery>(provider => provider.GetRequiredService<RevisionChecklistTemplateRepository>());
         services.AddScoped<IRevisionChecklistTemplateRepository>(provider => provider.GetRequiredService<RevisionChecklistTemplateRepository>());
         services.AddScoped<IRevisionPortfolioChecklistQuery>(provider => provider.GetRequiredService<RevisionChecklistTemplateRepository>());
-#endif
 
 #if false
         services.AddScoped<ICurrentUserEmployeeQuery, CurrentUserEmployeeQuery>();

@@ -18,8 +18,8 @@ internal static class RevisionChecklistNotificationRecipients
         int approvalId,
         RevisionChecklistTaskMessage entry,
         string? actorDisplayName,
-        int? actorEmployeeId,
-        CancellationToken cancellationToken) {
+        int? actorEmployeeId = null,
+        CancellationToken cancellationToken = default) {
         var approval = await context.ProductApprovals
             .AsNoTracking()
             .ApplyRevisionPortfolioRouting()

@@ -1,0 +1,5 @@
+namespace BririNia.Application.Features.RevisionChecklists;
+
+public sealed record RevisionChecklistEntryCreateResult(
+    RevisionChecklistTaskMessageDto Entry,
+    IReadOnlyList<RevisionChecklistNotificationEmail> Notifications);

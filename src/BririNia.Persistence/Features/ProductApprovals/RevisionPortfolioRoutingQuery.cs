@@ -1,0 +1,13 @@
+using BririNia.Domain.Model;
+using BririNia.Domain.Utility;
+
+namespace BririNia.Persistence.Features.ProductApprovals;
+
+public static class RevisionPortfolioRoutingQuery
+{
+    // The approvals that the revision portfolio routes: all but those excluded from it.
+    public static IQueryable<ProductApproval> ApplyRevisionPortfolioRouting(this IQueryable<ProductApproval> approvals)
+    {
+        return approvals.Where(approval => approval.RevisionPortfolioRoutingMode != RevisionPortfolioRoutingMode.ExcludedFromPortfolio);
+    }
+}
