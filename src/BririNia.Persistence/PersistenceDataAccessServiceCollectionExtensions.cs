@@ -267,13 +267,11 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IProductApprovalExpiryRepository>(provider => provider.GetRequiredService<ProductApprovalLifecycleRepository>());
 #endif
 
-#if false
         services.AddScoped<ProductApprovalNumberService>();
         services.AddScoped<IApprovalNumberAllocator>(provider => provider.GetRequiredService<ProductApprovalNumberService>());
         services.AddScoped<IProductApprovalNumberHintQuery>(provider => provider.GetRequiredService<ProductApprovalNumberService>());
         services.AddScoped<ProductApprovalNumberGuard>();
         services.AddScoped<ProductApprovalValidToExtensionWriter>();
-#endif
 
         services.AddScoped<IProductStandardQuery, ProductStandardQuery>();
         services.AddScoped<IProductStandardRepository, ProductStandardRepository>();

@@ -53,7 +53,7 @@ public sealed class ProductApprovalValidToExtensionWriter
             .Where(extension => extension.ProductApprovalId == approvalId)
             .OrderBy(extension => extension.ExtendedAt)
             .ThenBy(extension => extension.Id)
-            .Select(extension => extension.OriginalValidToDate)
+            .Select(extension => (DateTime?)extension.OriginalValidToDate)
             .FirstOrDefaultAsync(cancellationToken);
 
         return recordedOriginalValidToDate ?? fallback;
