@@ -14,6 +14,10 @@ namespace BririNia.Persistence.Migrations
     [Migration("20260515120000_MoveMessagesToSection")]
     public partial class MoveMessagesToSection : Migration
     {
+        public MoveMessagesToSection()
+        {
+        }
+
         /// <inheritdoc />
         protected override void Up(MigrationBuilder migrationBuilder)
         {

@@ -2,6 +2,7 @@ using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Migrations;
 using BririNia.Persistence.Model;
+using BririNia.Persistence.Model.Entities;
 
 namespace BririNia.Persistence.Migrations
 {

@@ -1,10 +1,14 @@
 namespace BririNia.Persistence.Migrations;
 
+using BririNia.Persistence.Model;
+using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 
 /// <summary>
 /// Renames the English email template display names to their Norwegian translations.
 /// </summary>
+[DbContext(typeof(CertContext))]
+[Migration("20260827135222_TranslateEmailTemplateDisplayNamesToNorwegian")]
 public partial class TranslateEmailTemplateDisplayNamesToNorwegian : Migration
 {
     private static readonly (string TemplateKey, string Norwegian, string English)[] Translations =
@@ -32,4 +36,30 @@ public partial class TranslateEmailTemplateDisplayNamesToNorwegian : Migration
         ("EnvironmentCertificateInternalRevision", "Miljøsertifikat - Internt revisjonsvarsel", "Environmental Certificate - Internal revision notice"),
         ("TechnicalApprovalInternalRevision", "Teknisk Godkjenning - Internt revisjonsvarsel", "Technical Approval - Internal revision notice"),
     ];
+
+    protected override void Up(MigrationBuilder migrationBuilder)
+    {
+        foreach (var (key, newName, _) in Translations)
+        {
+            migrationBuilder.UpdateData(
+                table: "EmailTemplateMappings",
+                keyColumn: "Key",
+                keyValue: key,
+                column: "DisplayName",
+                value: newName);
+        }
+    }
+
+    protected override void Down(MigrationBuilder migrationBuilder)
+    {
+        foreach (var (key, _, oldName) in Translations)
+        {
+            migrationBuilder.UpdateData(
+                table: "EmailTemplateMappings",
+                keyColumn: "Key",
+                keyValue: key,
+                column: "DisplayName",
+                value: oldName);
+        }
+    }
 }

@@ -9,4 +9,10 @@ public class EmailTemplateMapping
     public string? SendgridVersionId { get; set; }
     public string? Subject { get; set; }
     public DateTime CreatedAt { get; set; } = TimeProvider.System.GetUtcNow().UtcDateTime;
+
+    public static class KeyTypes
+    {
+        public const string TechnicalApprovalReminder = "TechnicalApprovalReminder";
+        public const string TechnicalApprovalExpired = "TechnicalApprovalExpired";
+    }
 }
