@@ -1,6 +1,7 @@
 using BririNia.Persistence.Model;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Design;
+using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace BririNia.Persistence.Utility;
 
@@ -18,6 +19,7 @@ public class CertContextFactory : IDesignTimeDbContextFactory<CertContext>
                 sqlServerOptions.MigrationsAssembly("BririNia.Persistence");
                 sqlServerOptions.CommandTimeout(300);
             });
+        builder.ReplaceService<IMigrationsSqlGenerator, CertContextMigrationsSqlGenerator>();
 
         return new CertContext(builder.Options);
     }
