@@ -1,7 +1,5 @@
 #if false
 using BririNia.Application.Authentication;
-using BririNia.Application.Common.Outbox;
-using BririNia.Application.Common.Runtime;
 using BririNia.Application.Common.Transactions;
 using BririNia.Application.Features.Applications;
 using BririNia.Application.Features.AccessRequests;
@@ -10,7 +8,6 @@ using BririNia.Application.Features.ApprovalSnapshots;
 using BririNia.Application.Features.Companies;
 using BririNia.Application.Features.ControlFees;
 using BririNia.Application.Features.Dashboard;
-using BririNia.Application.Features.EmailTemplateEditor;
 using BririNia.Application.Features.Employees;
 using BririNia.Application.Features.ProductApprovals.ApprovalControl;
 using BririNia.Application.Features.ProductApprovals.Indexing;
@@ -18,8 +15,6 @@ using BririNia.Application.Features.Projects;
 using BririNia.Application.Features.Reports;
 using BririNia.Application.Features.RolePageSettings;
 using BririNia.Application.Features.Users;
-using BririNia.Application.Features.WordList;
-using BririNia.Persistence.DataAccess.Common;
 using BririNia.Persistence.Authentication;
 using BririNia.Persistence.Features.AccessRequests;
 using BririNia.Persistence.Features.AdminDiagnostics;
@@ -28,16 +23,14 @@ using BririNia.Persistence.Features.ApprovalSnapshots;
 using BririNia.Persistence.Features.Companies;
 using BririNia.Persistence.Features.ControlFees;
 using BririNia.Persistence.Features.Dashboard;
-using BririNia.Persistence.Features.EmailTemplateEditor;
 using BririNia.Persistence.Features.Employees;
-using BririNia.Persistence.Features.Notifications;
 using BririNia.Persistence.Features.ProductApprovals.ApprovalControl;
 using BririNia.Persistence.Features.Projects;
 using BririNia.Persistence.Features.Reports;
 using BririNia.Persistence.Features.RolePageSettings;
 using BririNia.Persistence.Features.Users;
-using BririNia.Persistence.Features.WordList;
 #endif
+using BririNia.Application.Common.Outbox;
 using BririNia.Application.Features.Addresses;
 using BririNia.Application.Features.Admin;
 using BririNia.Application.Features.ApprovalDisciplines;
@@ -54,6 +47,7 @@ using BririNia.Application.Features.ProductGroups;
 using BririNia.Application.Features.RevisionChecklists;
 using BririNia.Application.Storage;
 using BririNia.Persistence.DataAccess;
+using BririNia.Persistence.DataAccess.Common;
 using BririNia.Persistence.Features.Addresses;
 using BririNia.Persistence.Features.Admin;
 using BririNia.Persistence.Features.ApprovalDisciplines;
@@ -77,14 +71,7 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
     internal static IServiceCollection AddPersistenceDataAccessRegistrations(this IServiceCollection services)
     {
         // These support transactional outbox publishing from any feature workflow.
-#if false
         services.AddScoped<IOutboxWriter, OutboxWriter>();
-        services.AddScoped<IOutboxDataAccess, OutboxDataAccess>();
-#endif
-
-#if false
-        services.AddScoped<IExclusiveWorkClaim, SqlServerExclusiveWorkClaim>();
-#endif
 
 #if false
         services.AddScoped<IAuthorizationEmployeeLookup, AuthorizationEmployeeLookup>();
@@ -97,10 +84,6 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
 
         services.AddScoped<IAdditionalEmailRecipientQuery, AdditionalEmailRecipientQuery>();
         services.AddScoped<IAdditionalEmailRecipientRepository, AdditionalEmailRecipientRepository>();
-
-#if false
-        services.AddScoped<IEmailTemplateRepository, EmailTemplateRepository>();
-#endif
 
 #if false
         services.AddScoped<IApplicationSubmissionQuery, ApplicationSubmissionQuery>();
@@ -179,12 +162,6 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
 
         services.AddScoped<ILookupQuery, LookupQuery>();
         services.AddScoped<IScopeRepository, ScopeRepository>();
-
-#if false
-        services.AddScoped<IControlProjectManagerEmailQuery, ControlProjectManagerEmailQuery>();
-        services.AddScoped<ICurrentUserNotificationFeedQuery, CurrentUserNotificationFeedQuery>();
-        services.AddScoped<IUserNotificationReadStateRepository, UserNotificationReadStateRepository>();
-#endif
 
 #if false
         services.AddScoped<IPersonApprovalListQuery, PersonApprovalListQuery>();
@@ -321,11 +298,6 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
 
 #if false
         services.AddScoped<ICurrentUserEmployeeQuery, CurrentUserEmployeeQuery>();
-#endif
-
-#if false
-        services.AddScoped<ISearchWordQuery, SearchWordQuery>();
-        services.AddScoped<ISearchWordRepository, SearchWordRepository>();
 #endif
 
 #if false
