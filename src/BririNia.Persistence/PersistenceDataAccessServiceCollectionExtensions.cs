@@ -11,7 +11,6 @@ using BririNia.Application.Features.Dashboard;
 using BririNia.Application.Features.Employees;
 using BririNia.Application.Features.ProductApprovals.ApprovalControl;
 using BririNia.Application.Features.ProductApprovals.Indexing;
-using BririNia.Application.Features.Projects;
 using BririNia.Application.Features.Reports;
 using BririNia.Application.Features.RolePageSettings;
 using BririNia.Application.Features.Users;
@@ -25,7 +24,6 @@ using BririNia.Persistence.Features.ControlFees;
 using BririNia.Persistence.Features.Dashboard;
 using BririNia.Persistence.Features.Employees;
 using BririNia.Persistence.Features.ProductApprovals.ApprovalControl;
-using BririNia.Persistence.Features.Projects;
 using BririNia.Persistence.Features.Reports;
 using BririNia.Persistence.Features.RolePageSettings;
 using BririNia.Persistence.Features.Users;
@@ -44,6 +42,7 @@ using BririNia.Application.Features.PersonApprovals;
 using BririNia.Application.Features.Persons;
 using BririNia.Application.Features.ProductApprovals;
 using BririNia.Application.Features.ProductGroups;
+using BririNia.Application.Features.Projects;
 using BririNia.Application.Features.RevisionChecklists;
 using BririNia.Application.Storage;
 using BririNia.Persistence.DataAccess;
@@ -60,6 +59,7 @@ using BririNia.Persistence.Features.PersonApprovals;
 using BririNia.Persistence.Features.Persons;
 using BririNia.Persistence.Features.ProductApprovals;
 using BririNia.Persistence.Features.ProductGroups;
+using BririNia.Persistence.Features.Projects;
 using BririNia.Persistence.Features.RevisionChecklists;
 using BririNia.Persistence.Reliability;
 using Microsoft.Extensions.DependencyInjection;
@@ -260,11 +260,11 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
 
 #if false
         services.AddScoped<IProjectListQuery, ProjectListQuery>();
+#endif
         services.AddScoped<IProjectDetailsQuery, ProjectDetailsQuery>();
         services.AddScoped<IProjectApprovalRelationshipQuery, ProjectApprovalRelationshipQuery>();
         services.AddScoped<IProjectMutationFacts, ProjectMutationFacts>();
         services.AddScoped<IProjectRepository, ProjectRepository>();
-#endif
 
 #if false
         services.AddScoped<IControlCostsReportQuery, ControlCostsReportQuery>();

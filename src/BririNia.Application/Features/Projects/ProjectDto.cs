@@ -1,3 +1,4 @@
+using BririNia.Application.Features.ControlFees;
 using BririNia.Application.Features.Employees;
 
 namespace BririNia.Application.Features.Projects;
@@ -11,4 +12,7 @@ public class ProjectDto
     public int? ProjectManagerId { get; set; }
     public EmployeeDto? ProjectManager { get; set; }
     public int? ControlFee { get; set; }
+    public List<HistoricalControlFeeDto>? HistoricalControlFees { get; set; }
+    public int? InitialProjectApprovals { get; set; }
+    public int? ControlProjectApprovals { get; set; }
 }

@@ -1,0 +1,3 @@
+namespace BririNia.Application.Features.Projects;
+
+public sealed record ProjectManagerFact(bool? FormerEmployee);

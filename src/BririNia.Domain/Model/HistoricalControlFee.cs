@@ -1,0 +1,11 @@
+namespace BririNia.Domain.Model;
+
+public class HistoricalControlFee
+{
+    public int Id { get; set; }
+
+    public int ProjectId { get; set; }
+
+    public int ControlFee { get; set; }
+    public DateTime ValidToDate { get; set; }
+}
