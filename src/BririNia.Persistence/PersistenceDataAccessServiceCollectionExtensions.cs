@@ -176,18 +176,13 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IPersonApprovalHistoryIdentityQuery, PersonApprovalHistoryIdentityQuery>();
         services.AddScoped<IPersonApprovalNumberRegistry, PersonApprovalNumberRegistry>();
 
-#if false
         services.AddScoped<IPersonListQuery, PersonListQuery>();
-#endif
         services.AddScoped<IPersonDetailsQuery, PersonDetailsQuery>();
-#if false
-        services.AddScoped<IPersonCompanyQuery, PersonCompanyQuery>();
         services.AddScoped<IPersonRelationshipQuery, PersonRelationshipQuery>();
         services.AddScoped<IPersonMutationFacts, PersonMutationFacts>();
         services.AddScoped<IPersonRepository, PersonRepository>();
         services.AddScoped<IPersonPhotoQuery, PersonPhotoQuery>();
         services.AddScoped<IPersonPhotoRepository, PersonPhotoRepository>();
-#endif
 
 #if false
         services.AddScoped<ProductApprovalIndexingQuery>();

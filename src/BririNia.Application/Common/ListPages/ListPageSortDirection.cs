@@ -1,0 +1,7 @@
+namespace BririNia.Application.Common.ListPages;
+
+public enum ListPageSortDirection
+{
+    Asc,
+    Desc
+}

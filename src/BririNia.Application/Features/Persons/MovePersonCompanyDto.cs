@@ -1,0 +1,7 @@
+namespace BririNia.Application.Features.Persons;
+
+public class MovePersonCompanyDto
+{
+    public int? FromCompanyId { get; set; }
+    public int? ToCompanyId { get; set; }
+}

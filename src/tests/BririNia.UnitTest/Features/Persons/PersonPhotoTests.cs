@@ -1,0 +1,37 @@
+using BririNia.Application.Features.Persons;
+using BririNia.Domain.Model;
+using BririNia.UnitTest.TestSupport;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Shouldly;
+
+namespace BririNia.UnitTest.Features.Persons;
+
+public class PersonPhotoTests
+{
+    [Fact]
+    public async Task PublishPhotoAsync_StoresOrReplacesThePhotoThatGetPersonPhotoReadsAndDeleteRemoves()
+    {
+        var cancellationToken = TestContext.Current.CancellationToken;
+        var dbContext = TestCertContextFactory.CreateSqlite();
+        var person = new Person { FirstName = "Kari", LastName = "Nordmann" };
+        dbContext.People.Add(person);
+        await dbContext.SaveChangesAsync(cancellationToken);
+        var services = TestServiceProviderFactory.Create(dbContext);
+        var repository = services.GetRequiredService<IPersonPhotoRepository>();
+        var query = services.GetRequiredService<IPersonPhotoQuery>();
+
+        (await query.GetPersonPhoto(person.Id, cancellationToken)).ShouldBeNull();
+        await repository.PublishPhotoAsync(person.Id, [1, 2, 3], "png", cancellationToken);
+        await repository.PublishPhotoAsync(person.Id, [4, 5], "jpeg", cancellationToken);
+
+        var photo = await query.GetPersonPhoto(person.Id, cancellationToken);
+        photo.ShouldNotBeNull();
+        (photo.PictureFormat, photo.Picture64).ShouldBe(("jpeg", Convert.ToBase64String([4, 5])));
+        (await dbContext.PersonPictures.CountAsync(cancellationToken)).ShouldBe(1);
+
+        (await repository.DeletePersonPhoto(person.Id, cancellationToken)).ShouldBeTrue();
+        (await repository.DeletePersonPhoto(person.Id, cancellationToken)).ShouldBeFalse();
+        (await query.GetPersonPhoto(person.Id, cancellationToken)).ShouldBeNull();
+    }
+}
