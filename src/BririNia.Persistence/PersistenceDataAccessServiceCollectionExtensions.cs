@@ -163,15 +163,11 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<ILookupQuery, LookupQuery>();
         services.AddScoped<IScopeRepository, ScopeRepository>();
 
-#if false
         services.AddScoped<IPersonApprovalListQuery, PersonApprovalListQuery>();
         services.AddScoped<IPersonApprovalDetailsQuery, PersonApprovalDetailsQuery>();
         services.AddScoped<IPersonApprovalNotificationQuery, PersonApprovalNotificationQuery>();
-#endif
         services.AddScoped<IPersonApprovalMutationFacts, PersonApprovalMutationFacts>();
-#if false
         services.AddScoped<IPersonApprovalRepository, PersonApprovalRepository>();
-#endif
         services.AddScoped<IPersonApprovalNumberQuery, PersonApprovalNumberQuery>();
         services.AddScoped<IPersonApprovalHistoryIdentityQuery, PersonApprovalHistoryIdentityQuery>();
         services.AddScoped<IPersonApprovalNumberRegistry, PersonApprovalNumberRegistry>();

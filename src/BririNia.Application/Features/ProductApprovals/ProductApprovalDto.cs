@@ -6,5 +6,5 @@ public class ProductApprovalDto : ApprovalDto
 {
     public List<ProductGroupDto> ProductGroups { get; set; } = [];
     public List<ProductDto> Products { get; set; } = [];
-    public List<ProductApprovalProductStandardDto> ProductStandards { get; set; } = [];
+    public List<ProductStandardDto> ProductStandards { get; set; } = [];
 }

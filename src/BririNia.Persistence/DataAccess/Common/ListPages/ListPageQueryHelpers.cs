@@ -72,6 +72,37 @@ public static class ListPageQueryHelpers
         return predicate is null ? query : query.Where(Compose(selector, predicate, number ?? 0));
     }
 
+    // Dates are compared by whole days: the value names a day, the field may hold a time of day.
+    public static IQueryable<T> ApplyDateFilter<T>(
+        IQueryable<T> query,
+        ListPageDateFilterOperator filterOperator,
+        string? value,
+        Expression<Func<T, DateTime?>> selector)
+    {
+        DateTime? day = DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var parsed) ? parsed.Date : null;
+        var start = day ?? default;
+        var end = start.AddDays(1);
+        Expression<Func<DateTime?, bool>>? predicate = filterOperator switch
+        {
+            ListPageDateFilterOperator.IsEmpty => field => field == null,
+            ListPageDateFilterOperator.IsNotEmpty => field => field != null,
+            _ when day is null => null,
+            ListPageDateFilterOperator.Equals or ListPageDateFilterOperator.Is => field => field >= start && field < end,
+            ListPageDateFilterOperator.Not => field => field == null || field < start || field >= end,
+            ListPageDateFilterOperator.After => field => field >= end,
+            ListPageDateFilterOperator.OnOrAfter => field => field >= start,
+            ListPageDateFilterOperator.Before => field => field < start,
+            ListPageDateFilterOperator.OnOrBefore => field => field < end,
+            _ => null
+        };
+
+        return predicate is null
+            ? query
+            : query.Where(Expression.Lambda<Func<T, bool>>(
+                ReplacingExpressionVisitor.Replace(predicate.Parameters[0], selector.Body, predicate.Body),
+                selector.Parameters));
+    }
+
     // Sorts by the key, then by the tie-breaker ascending, so that pages are stable.
     public static IOrderedQueryable<T> ApplySort<T, TKey, TTieBreaker>(
         IQueryable<T> query,
