@@ -4,27 +4,23 @@ using BririNia.Application.Common.Transactions;
 using BririNia.Application.Features.Applications;
 using BririNia.Application.Features.AccessRequests;
 using BririNia.Application.Features.AdminDiagnostics;
-using BririNia.Application.Features.ApprovalSnapshots;
 using BririNia.Application.Features.Companies;
 using BririNia.Application.Features.ControlFees;
 using BririNia.Application.Features.Dashboard;
 using BririNia.Application.Features.Employees;
 using BririNia.Application.Features.ProductApprovals.ApprovalControl;
 using BririNia.Application.Features.ProductApprovals.Indexing;
-using BririNia.Application.Features.Reports;
 using BririNia.Application.Features.RolePageSettings;
 using BririNia.Application.Features.Users;
 using BririNia.Persistence.Authentication;
 using BririNia.Persistence.Features.AccessRequests;
 using BririNia.Persistence.Features.AdminDiagnostics;
 using BririNia.Persistence.Features.Applications;
-using BririNia.Persistence.Features.ApprovalSnapshots;
 using BririNia.Persistence.Features.Companies;
 using BririNia.Persistence.Features.ControlFees;
 using BririNia.Persistence.Features.Dashboard;
 using BririNia.Persistence.Features.Employees;
 using BririNia.Persistence.Features.ProductApprovals.ApprovalControl;
-using BririNia.Persistence.Features.Reports;
 using BririNia.Persistence.Features.RolePageSettings;
 using BririNia.Persistence.Features.Users;
 #endif
@@ -32,6 +28,7 @@ using BririNia.Application.Common.Outbox;
 using BririNia.Application.Features.Addresses;
 using BririNia.Application.Features.Admin;
 using BririNia.Application.Features.ApprovalDisciplines;
+using BririNia.Application.Features.ApprovalSnapshots;
 using BririNia.Application.Features.AuditEvents;
 using BririNia.Application.Features.Documents;
 using BririNia.Application.Features.FollowUps;
@@ -43,6 +40,7 @@ using BririNia.Application.Features.Persons;
 using BririNia.Application.Features.ProductApprovals;
 using BririNia.Application.Features.ProductGroups;
 using BririNia.Application.Features.Projects;
+using BririNia.Application.Features.Reports;
 using BririNia.Application.Features.RevisionChecklists;
 using BririNia.Application.Storage;
 using BririNia.Persistence.DataAccess;
@@ -50,6 +48,7 @@ using BririNia.Persistence.DataAccess.Common;
 using BririNia.Persistence.Features.Addresses;
 using BririNia.Persistence.Features.Admin;
 using BririNia.Persistence.Features.ApprovalDisciplines;
+using BririNia.Persistence.Features.ApprovalSnapshots;
 using BririNia.Persistence.Features.AuditEvents;
 using BririNia.Persistence.Features.Documents;
 using BririNia.Persistence.Features.FollowUps;
@@ -60,6 +59,7 @@ using BririNia.Persistence.Features.Persons;
 using BririNia.Persistence.Features.ProductApprovals;
 using BririNia.Persistence.Features.ProductGroups;
 using BririNia.Persistence.Features.Projects;
+using BririNia.Persistence.Features.Reports;
 using BririNia.Persistence.Features.RevisionChecklists;
 using BririNia.Persistence.Reliability;
 using Microsoft.Extensions.DependencyInjection;
@@ -110,10 +110,7 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IApprovalDisciplineQuery, ApprovalDisciplineQuery>();
         services.AddScoped<IApprovalDisciplineRepository, ApprovalDisciplineRepository>();
 
-#if false
-        services.AddScoped<IApprovalSnapshotWriter, ApprovalSnapshotWriter>();
         services.AddScoped<IApprovalSnapshotQuery, ApprovalSnapshotQuery>();
-#endif
 
         services.AddScoped<IAuditEventListQuery, AuditEventListQuery>();
         services.AddScoped<IPersonApprovalAuditHistoryQuery, PersonApprovalAuditHistoryQuery>();
@@ -257,13 +254,12 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IProjectMutationFacts, ProjectMutationFacts>();
         services.AddScoped<IProjectRepository, ProjectRepository>();
 
-#if false
-        services.AddScoped<IControlCostsReportQuery, ControlCostsReportQuery>();
         services.AddScoped<IPendingReportsQuery, PendingReportsQuery>();
         services.AddScoped<IApprovalYearReportQuery, ApprovalYearReportQuery>();
         services.AddScoped<IAvailableReportYearsQuery, AvailableReportYearsQuery>();
         services.AddScoped<IDashboardApprovalSeriesQuery, DashboardApprovalSeriesQuery>();
         services.AddScoped<ILatestPublishedApprovalQuery, LatestPublishedApprovalQuery>();
+#if false
         services.AddScoped<IDashboardExpiringApprovalQuery, DashboardExpiringApprovalQuery>();
 #endif
 

@@ -268,6 +268,92 @@ public sealed class ApprovalSnapshotQuery : IApprovalSnapshotQuery
             .ToList();
     }
 
+    /// <inheritdoc />
+    public async Task<List<ApprovalSnapshotGroupCount>> GetCompactGroupCountsAsync(
+        List<DateTime> snapshotMonths,
+        CancellationToken cancellationToken = default)
+    {
+        if (snapshotMonths.Count == 0)
+        {
+            return [];
+        }
+
+        return await certContext.ApprovalSnapshotCounts.AsNoTracking()
+            .Where(snapshot =>
+                snapshotMonths.Contains(snapshot.SnapshotDate) &&
+                snapshot.Category != ApprovalSnapshotCategory.Type)
+            .Select(snapshot => new ApprovalSnapshotGroupCount(
+                snapshot.SnapshotDate,
+                snapshot.Category,
+                snapshot.ApprovalTypeId,
+                snapshot.GroupId,
+                snapshot.GroupName ?? (snapshot.Category == ApprovalSnapshotCategory.CprGroup ? MissingCprGroupName : MissingProductGroupName),
+                snapshot.Count))
+            .ToListAsync(cancellationToken);
+    }
+
+    /// <inheritdoc />
+    public async Task<List<ApprovalSnapshotGroupCount>> GetLegacyGroupCountsAsync(
+        List<DateTime> snapshotMonths,
+        CancellationToken cancellationToken = default)
+    {
+        if (snapshotMonths.Count == 0)
+        {
+            return [];
+        }
+
+        IQueryable<ApprovalSnapshot> snapshots = certContext.ApprovalSnapshots.AsNoTracking()
+            .Where(snapshot => snapshotMonths.Contains(snapshot.SnapshotDate))
+            .WhereCountable();
+
+        List<ApprovalSnapshotRules.LegacyGroupRow> productGroupRows = await (
+                from snapshot in snapshots.Where(snapshot => ApprovalSnapshotRules.ProductGroupApprovalTypeIds.Contains(snapshot.ApprovalTypeId))
+                join link in certContext.ProductApprovalProductGroups.AsNoTracking()
+                    on snapshot.ApprovalId equals link.ProductApprovalId into links
+                from link in links.DefaultIfEmpty()
+                select new ApprovalSnapshotRules.LegacyGroupRow
+                {
+                    SnapshotDate = snapshot.SnapshotDate,
+                    ApprovalTypeId = snapshot.ApprovalTypeId,
+                    GroupId = link == null ? null : link.ProductGroupId,
+                    ApprovalId = snapshot.ApprovalId,
+                    GroupName = (link == null ? null : link.ProductGroup!.Name) ?? MissingProductGroupName
+                })
+            .ToListAsync(cancellationToken);
+
+        List<ApprovalSnapshotRules.LegacyGroupRow> cprGroupRows = await (
+                from snapshot in snapshots.Where(snapshot => snapshot.ApprovalTypeId == ApprovalTypeId.Cpr)
+                join link in certContext.ProductApprovalCprGroups.AsNoTracking()
+                    on snapshot.ApprovalId equals link.ProductApprovalId into links
+                from link in links.DefaultIfEmpty()
+                select new ApprovalSnapshotRules.LegacyGroupRow
+                {
+                    SnapshotDate = snapshot.SnapshotDate,
+                    ApprovalTypeId = snapshot.ApprovalTypeId,
+                    GroupId = link == null ? null : link.CprGroupId,
+                    ApprovalId = snapshot.ApprovalId,
+                    GroupName = (link == null ? null : link.CprGroup!.Name) ?? MissingCprGroupName
+                })
+            .ToListAsync(cancellationToken);
+
+        return CountLegacyGroups(productGroupRows, ApprovalSnapshotCategory.ProductGroup)
+            .Concat(CountLegacyGroups(cprGroupRows, ApprovalSnapshotCategory.CprGroup))
+            .ToList();
+    }
+
+    // An approval counts once in each group it is linked to, and once in the missing group when it has no link.
+    private static IEnumerable<ApprovalSnapshotGroupCount> CountLegacyGroups(
+        IEnumerable<ApprovalSnapshotRules.LegacyGroupRow> rows,
+        ApprovalSnapshotCategory category) =>
+        rows.GroupBy(row => (row.SnapshotDate, row.ApprovalTypeId, row.GroupId, row.GroupName))
+            .Select(group => new ApprovalSnapshotGroupCount(
+                group.Key.SnapshotDate,
+                category,
+                group.Key.ApprovalTypeId,
+                group.Key.GroupId,
+                group.Key.GroupName,
+                group.Select(row => row.ApprovalId).Distinct().Count()));
+
     private static readonly ApprovalTypeId[] ProductGroupApprovalTypeIds =
     [
         ApprovalTypeId.CprMon_v4_0,

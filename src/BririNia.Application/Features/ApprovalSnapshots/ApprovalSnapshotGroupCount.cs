@@ -1,0 +1,11 @@
+using BririNia.Domain.Utility;
+
+namespace BririNia.Application.Features.ApprovalSnapshots;
+
+public sealed record ApprovalSnapshotGroupCount(
+    DateTime SnapshotDate,
+    ApprovalSnapshotCategory Category,
+    ApprovalTypeId ApprovalTypeId,
+    int? GroupId,
+    string GroupName,
+    int Count);

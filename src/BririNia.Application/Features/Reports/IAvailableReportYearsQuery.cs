@@ -1,0 +1,6 @@
+namespace BririNia.Application.Features.Reports;
+
+public interface IAvailableReportYearsQuery
+{
+    Task<List<int>> GetAvailableYearsAsync(int currentYear, CancellationToken cancellationToken);
+}
