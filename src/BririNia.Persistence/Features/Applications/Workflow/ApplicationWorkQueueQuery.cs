@@ -1,18 +1,112 @@
-using System.Text.Json;
 using BririNia.Application.Features.Applications;
-using BririNia.Application.Features.Applications.Policies;
 using BririNia.Application.Features.Applications.Workflow;
 using BririNia.Domain.Model;
 using BririNia.Domain.Utility;
-using BririNia.Persistence.Configuration;
-using BririNia.Persistence.Features.Applications.Submissions;
-using BririNia.Persistence.Features.Tasks;
+using BririNia.Persistence.Model;
 using Microsoft.EntityFrameworkCore;
 
 namespace BririNia.Persistence.Features.Applications.Workflow;
 
 public sealed partial class ApplicationWorkQueueQuery : IApplicationWorkflowQuery
 {
+    private readonly CertContext _context;
+    private readonly TimeProvider _timeProvider;
+
+    public ApplicationWorkQueueQuery(CertContext context, TimeProvider? timeProvider = null)
+    {
+        _context = context;
+        _timeProvider = timeProvider ?? TimeProvider.System;
+    }
+
+    public async Task<ApplicationWorkflowQueueResult> GetQueueAsync(
+        ApplicationWorkflowQueueQuery query,
+        ApplicationWorkflowQueueActor actor,
+        CancellationToken cancellationToken = default)
+    {
+        var page = Math.Max(1, query.Page);
+        var size = Math.Clamp(query.PageSize, 1, 100);
+        var accessScope = actor.AccessScope;
+        var applications = _context.ApplicationSubmissions
+            .AsNoTracking()
+            .ApplyReadAccessScope(accessScope)
+            .Where(application => application.ApprovalTypeId != ApprovalTypeId.ContentionResolution);
+        var actionableTasks = ApplyTaskActionability(_context.ApplicationWorkflowTasks.AsNoTracking(), actor);
+        var displayTasks = ApplyDisplayTasks(_context.ApplicationWorkflowTasks.AsNoTracking());
+        var myActionsCount = await ApplyActive(ApplyView(applications, "MyActions", actor, actionableTasks)).CountAsync(cancellationToken);
+        var waitingCount = await ApplyActive(ApplyView(applications, "Waiting", actor, actionableTasks)).CountAsync(cancellationToken);
+        var handledCount = await ApplyView(applications, "Handled", actor, actionableTasks).CountAsync(cancellationToken);
+
+        applications = ApplyView(applications, query.View, actor, actionableTasks);
+        if (!query.IncludeHandled && query.View != "Handled")
+        {
+            applications = applications.Where(application =>
+                application.ArchivedAt == null &&
+                application.Status != ApplicationStatus.Rejected &&
+                application.Status != ApplicationStatus.Accepted);
+        }
+        if (!string.IsNullOrWhiteSpace(query.Search))
+        {
+            var search = query.Search.Trim();
+            applications = applications.Where(application =>
+                application.SubmissionNumber.Contains(search) ||
+                (application.Company != null && application.Company.Name.Contains(search)) ||
+                (application.InternalWorkflow != null && application.InternalWorkflow.ReviewedCompanyName != null && application.InternalWorkflow.ReviewedCompanyName.Contains(search)));
+        }
+        if (query.Stage.HasValue)
+        {
+            var stage = query.Stage.Value;
+            applications = applications.Where(application =>
+                application.InternalWorkflow != null
+                    ? application.InternalWorkflow.Stage == stage
+                    : stage == ApplicationInternalWorkflowStage.None);
+        }
+        if (query.TaskState.HasValue)
+        {
+            var state = query.TaskState.Value;
+            applications = applications.Where(application =>
+                application.InternalWorkflow != null
+                    ? application.InternalWorkflow.Tasks.Any(task => task.State == state)
+                    : state == ApplicationWorkflowTaskState.Active);
+        }
+        if (query.DueBefore.HasValue)
+        {
+            var dueStart = query.DueBefore.Value.AddDays(1).ToDateTime(TimeOnly.MinValue);
+            applications = ApplyDueBefore(applications, dueStart, actionableTasks, displayTasks);
+        }
+        if (query.Deadline.HasValue)
+        {
+            applications = ApplyDeadline(applications, query.Deadline.Value, actor, actionableTasks, displayTasks);
+        }
+
+        IQueryable<ApplicationSubmission> ordered = applications
+            .OrderByDescending(application => application.SubmittedAt)
+            .ThenBy(application => application.Id);
+        var count = await applications.CountAsync(cancellationToken);
+        ordered = ordered.Skip((page - 1) * size).Take(size);
+        var rows = await ordered
+            .Include(application => application.Company)
+            .Include(application => application.ProjectLeaderAssignments)
+            .Include(application => application.InternalWorkflow)
+                .ThenInclude(workflow => workflow!.Tasks)
+                .ThenInclude(task => task.AssignedEmployee)
+            .Include(application => application.InternalWorkflow)
+                .ThenInclude(workflow => workflow!.Recommendations)
+            .Include(application => application.InternalWorkflow)
+                .ThenInclude(workflow => workflow!.FollowUps)
+            .AsSplitQuery()
+            .ToListAsync(cancellationToken);
+
+        return new ApplicationWorkflowQueueResult(
+            rows.Select(application =>
+            {
+                return MapQueueItem(application, actor);
+            }).ToArray(),
+            count,
+            page,
+            size,
+            new ApplicationWorkflowQueueCounts(myActionsCount, waitingCount, handledCount));
+    }
+
     private static ApplicationWorkflowActionabilityState CreateActionabilityState(ApplicationSubmission application)
     {
         var workflow = application.InternalWorkflow;
@@ -53,93 +147,246 @@ public sealed partial class ApplicationWorkQueueQuery : IApplicationWorkflowQuer
                 followUp.State)).ToArray() ?? []);
     }
 
-    public static ApplicationWorkflowDetailDto Map(
-        ApplicationSubmission application,
-        int employeeId,
-        bool canReadPeerSubmissions = false,
-        IReadOnlyDictionary<int, string>? employeeNames = null)
+    /// <summary>
+    /// Отбирает заявки для выбранного представления очереди:
+    /// обработанные, ожидающие или текущие.
+    /// </summary>
+    internal static IQueryable<ApplicationSubmission> ApplyView(
+        IQueryable<ApplicationSubmission> applications,
+        string view, ApplicationWorkflowQueueActor actor,
+        IQueryable<ApplicationWorkflowTask> actionableTasks)
     {
-        var workflow = application.InternalWorkflow;
-        var tasks = Tasks(application);
-        var recommendation = MapRecommendation(workflow);
-        var task = tasks.FirstOrDefault(task => task.AssignedEmployeeId == employeeId && task.State == ApplicationWorkflowTaskState.Open) ??
-            tasks.FirstOrDefault(task => task.AssignedEmployeeId is null && task.State == ApplicationWorkflowTaskState.Open);
-        var assessments = application.ProjectLeaderAssignments
-            .Where(assignment => assignment.AssessmentId.HasValue)
-            .Select(assignment => MapAssessment(assignment, employeeId, canReadPeerSubmissions))
-            .ToArray();
-        var completed = tasks.Where(task => task.State == ApplicationWorkflowTaskState.Completed).ToArray();
-        var reviewedData = workflow is null ? null : new ApplicationWorkflowReviewedDataDto(
-            workflow.ReviewedCompanyName, workflow.ReviewedCompanyOrganizationNumber,
-            workflow.ReviewedClassification, workflow.ReviewedProductType,
-            Read<int[]>(workflow.ReviewedProductGroupIds, []),
-            workflow.ReviewedDataVersion, workflow.ReviewedCompanyId,
-            workflow.ReviewedApprovalTypeId);
-        return new ApplicationWorkflowDetailDto(
-            application.Id,
-            workflow?.Stage ?? ApplicationInternalWorkflowStage.SicReview,
-            application.WorkflowVersion,
-            task,
-            tasks,
-            assessments,
-            recommendation,
-            [],
-            completed,
-            reviewedData,
-            workflow?.FollowUps.Select(followUp => new ApplicationWorkflowFollowUpDto(
-                followUp.Id, followUp.Reason, followUp.Question,
-                followUp.CoordinatorEmployeeId, followUp.TargetReviewerEmployeeId,
-                Read<Guid[]>(followUp.AffectedAssessmentIds, []), followUp.State,
-                followUp.ContactChannel, followUp.ContactedAt, followUp.NextFollowUpAt,
-                followUp.EvidenceRevision, followUp.Version,
-                followUp.ReviewOutcome, followUp.ReviewReason,
-                followUp.ContactReference, followUp.ReceivedNote)).ToArray() ?? [],
-            workflow?.Attachments.Select(file => new ApplicationInternalAttachmentDto(
-                file.Id, file.FollowUpId, file.FileName, file.ContentType, file.SizeBytes,
-                file.UploadedByEmployeeId, file.UploadedAt, file.SourceDescription)).ToArray()
-            ?? [],
-            workflow?.Events.OrderByDescending(value => value.CreatedAt).ThenByDescending(value => value.Id)
-                .Select(value => new ApplicationInternalWorkflowEventDto(
-                    value.Id, value.EventType.ToString(), value.ActorEmployeeId,
-                    value.CreatedAt, value.Reason, value.CorrelationId)).ToArray()
-            ?? [],
-            (employeeNames ?? new Dictionary<int, string>())
-                .Select(value => new ApplicationWorkflowEmployeeDto(value.Key, value.Value))
-                .OrderBy(value => value.Name).ThenBy(value => value.EmployeeId).ToArray(),
-            WorkflowInitialized: workflow is not null,
-            LegacyMigrationNotice: workflow?.InitializationOrigin == ApplicationWorkflowInitializationOrigin.LegacyMigration
-                ? "Legacy state requires SIC review."
-                : null,
-            application.Status,
-            application.ArchivedAt,
-            application.AssignedHeadOfResearchId,
-            employeeId,
-            EvidenceRevision: workflow?.EvidenceRevision ?? 0,
-            IntakeCheck: ApplicationIntakeCheckPolicy.Evaluate(
-                application.PayloadJson,
-                [.. application.Attachments.Select(file => new ApplicationIntakeAttachmentMetadata(
-                    file.FileName, file.ContentType, file.SizeBytes))],
-                application.ApprovalTypeId,
-                application.PayloadSchemaVersion));
+        return view switch
+        {
+            "Handled" => applications.Where(application =>
+                application.ArchivedAt != null || application.Status ==
+                ApplicationStatus.Accepted || application.Status ==
+                ApplicationStatus.Rejected),
+            "Waiting" => applications.Where(application =>
+                !(application.InternalWorkflow == null && actor.WorkflowEnabled && actor.IsSic
+                  && application.ArchivedAt == null
+                  && application.Status != ApplicationStatus.Accepted
+                  && application.Status != ApplicationStatus.Rejected)
+                && !actionableTasks.Any(task => task.ApplicationSubmissionId == application.Id)),
+            _ => applications.Where(application =>
+                application.InternalWorkflow == null && actor.WorkflowEnabled && actor.IsSic
+                && application.ArchivedAt == null
+                && application.Status != ApplicationStatus.Accepted
+                && application.Status != ApplicationStatus.Rejected
+                || actionableTasks.Any(task =>
+                    task.ApplicationSubmissionId == application.Id))
+        };
     }
 
     /// <summary>
-    /// Extracts employee ids that determine reader-specific summary access
-    /// without loading workflow detail rows.
+    /// Задачи помощника, которые сотрудник может взять в работу.
     /// </summary>
-    private static int[] WorkflowEmployeeIds(ApplicationSubmission application) =>
-        application.InternalWorkflow is { } workflow
-            ? [.. workflow.Tasks.Select(task => task.AssignedEmployeeId)
-                .Concat(workflow.Recommendations.Select(recommendation => (int?)recommendation.AuthorEmployeeId))
-                .Concat(workflow.FollowUps.SelectMany(followUp =>
-                    new int?[] { followUp.RequestingEmployeeId, followUp.CoordinatorEmployeeId, followUp.TargetReviewerEmployeeId }))
-                .Concat(workflow.Attachments.Select(attachment =>
-                    (int?)attachment.UploadedByEmployeeId))
-                .Concat(workflow.Events.Select(value => value.ActorEmployeeId))
-                .Concat(application.ProjectLeaderAssignments.Select(assignment => (int?)assignment.ProjectLeaderId))
-                .Concat(application.ProjectLeaderAssignments.SelectMany(assignment =>
-                    assignment.AssessmentSubmissions.Select(submission => (int?)submission.AuthorEmployeeId)))
-                .Concat([application.AssignedHeadOfResearchId])
-                .Where(value => value.HasValue).Select(value => value!.Value).Distinct()]
-            : [];
+    internal static IQueryable<ApplicationWorkflowTask> ApplyTaskActionability(
+        IQueryable<ApplicationWorkflowTask> tasks,
+        ApplicationWorkflowQueueActor actor)
+    {
+        var employeeId = actor.EmployeeId;
+        var canTakeUnassigned = actor.AccessScope.CanReadAll;
+        var canReviewFollowUp = actor.IsSic || actor.IsResearchLeader || actor.IsProjectLeader;
+
+        return tasks.Where(task =>
+            task.State == ApplicationWorkflowTaskState.Ready
+            && (task.AssignedEmployeeId == employeeId
+                || task.AssignedEmployeeId == null && canTakeUnassigned)
+            && task.Workflow.ApplicationSubmission.ArchivedAt == null
+            && task.Workflow.ApplicationSubmission.Status != ApplicationStatus.Accepted
+            && task.Workflow.ApplicationSubmission.Status != ApplicationStatus.Rejected
+            && (
+                task.Type == ApplicationWorkflowTaskType.AssignmentReview
+                && actor.IsSic
+                && task.Workflow.Stage == ApplicationInternalWorkflowStage.AssignmentReview ||
+                task.Type == ApplicationWorkflowTaskType.ResearchStructuring
+                && actor.IsResearchLeader
+                && task.Workflow.ApplicationSubmission.AssignedHeadOfResearchId == employeeId
+                && task.Workflow.Stage == ApplicationInternalWorkflowStage.ResearchStructuring ||
+                task.Type == ApplicationWorkflowTaskType.ProjectAssessment
+                && actor.IsProjectLeader
+                && task.AssessmentId != null
+                && task.Workflow.ApplicationSubmission.ProjectLeaderAssignments.Any(
+                    assignment => assignment.AssessmentId == task.AssessmentId
+                        && assignment.ProjectLeaderId == employeeId
+                        && (assignment.AssessmentState == ApplicationAssessmentState.Waiting
+                            || assignment.AssessmentState == ApplicationAssessmentState.InProgress))
+                && !task.Workflow.Tasks.Any(other =>
+                    other.AssessmentId == task.AssessmentId
+                    && other.State == ApplicationWorkflowTaskState.InProgress) ||
+                task.Type == ApplicationWorkflowTaskType.ProjectAssessmentFinalization
+                && actor.IsResearchLeader
+                && task.Workflow.ApplicationSubmission.AssignedHeadOfResearchId == employeeId
+                && task.AssessmentId != null
+                && task.Workflow.ApplicationSubmission.ProjectLeaderAssignments.Any(assignment =>
+                    assignment.AssessmentId == task.AssessmentId
+                    && assignment.AssessmentState == ApplicationAssessmentState.Completed) ||
+                task.Type == ApplicationWorkflowTaskType.ResearchResultsPreparation
+                && actor.IsResearchLeader
+                && task.Workflow.ApplicationSubmission.AssignedHeadOfResearchId == employeeId
+                && task.Workflow.Stage == ApplicationInternalWorkflowStage.ResearchResultsPreparation ||
+                task.Type == ApplicationWorkflowTaskType.FinalDecisionPreparation
+                && actor.IsSic
+                && task.Workflow.Stage == ApplicationInternalWorkflowStage.FinalDecision ||
+                task.Type == ApplicationWorkflowTaskType.FollowUpLetterPreparation
+                && actor.IsSic
+                && task.FollowUpId != null
+                && task.Workflow.FollowUps.Any(followUp =>
+                    followUp.Id == task.FollowUpId
+                    && (followUp.State == ApplicationInternalFollowUpState.NotStarted
+                        || followUp.State == ApplicationInternalFollowUpState.RevisionRequested)
+                    && (followUp.CoordinatorEmployeeId == null
+                        || followUp.CoordinatorEmployeeId == employeeId)) ||
+                task.Type == ApplicationWorkflowTaskType.FollowUpLetterReview
+                && canReviewFollowUp
+                && task.FollowUpId != null
+                && task.Workflow.FollowUps.Any(followUp =>
+                    followUp.Id == task.FollowUpId
+                    && followUp.TargetReviewerEmployeeId == employeeId
+                    && followUp.State == ApplicationInternalFollowUpState.PreparedForReview)));
+    }
+
+    /// <summary>
+    /// Задачи, которые помощник должен показывать в колонке «Текущее задание»:
+    /// и те, что можно взять в работу прямо сейчас, и те, что уже взяты.
+    /// Завершённые, отменённые и ожидающие зависимостей не являются текущим заданием.
+    /// </summary>
+    internal static IQueryable<ApplicationWorkflowTask> ApplyDisplayTasks(
+        IQueryable<ApplicationWorkflowTask> tasks)
+    {
+        return tasks.Where(task =>
+            task.State == ApplicationWorkflowTaskState.Ready
+            || task.State == ApplicationWorkflowTaskState.InProgress);
+    }
+
+    private static IQueryable<ApplicationSubmission> ApplyActive(
+        IQueryable<ApplicationSubmission> applications)
+    {
+        return applications.Where(application =>
+            application.ArchivedAt == null
+            && application.Status != ApplicationStatus.Accepted
+            && application.Status != ApplicationStatus.Rejected);
+    }
+
+    private static ApplicationWorkflowQueueItemDto MapQueueItem(
+        ApplicationSubmission application, ApplicationWorkflowQueueActor actor)
+    {
+        var tasks = Tasks(application);
+        var actionabilityState = CreateActionabilityState(application);
+        var decision = ApplicationWorkflowActionabilityDecision.Evaluate(actor, actionabilityState);
+        var nextTask = tasks.FirstOrDefault(decision.IsTaskActionable)
+                       ?? tasks.FirstOrDefault(ApplicationWorkflowActionabilityDecision.IsTaskDisplayable);
+        var requiredAssessments = application.ProjectLeaderAssignments.Count(assignment =>
+            assignment.IsRequired
+            && assignment.AssessmentState != ApplicationAssessmentState.Cancelled);
+        var blockedAssessments = application.ProjectLeaderAssignments.Count(assignment =>
+            assignment.IsRequired
+            && assignment.AssessmentState == ApplicationAssessmentState.RevisionRequested);
+        var internalWorkflow = application.InternalWorkflow;
+
+        return new ApplicationWorkflowQueueItemDto(
+            application.Id,
+            application.SubmissionNumber,
+            internalWorkflow?.ReviewedCompanyName ?? application.Company?.Name,
+            internalWorkflow?.Stage ?? ApplicationInternalWorkflowStage.AssignmentReview,
+            nextTask,
+            tasks,
+            requiredAssessments,
+            blockedAssessments,
+            application.AssignedHeadOfResearchId,
+            HeadOfResearchName: null,
+            internalWorkflow != null,
+            Enum.GetValues<ApplicationWorkflowCapability>()
+                .Where(decision.AllowedCapabilities.Contains)
+                .ToArray(),
+            application.Status,
+            application.ArchivedAt);
+    }
+
+    internal static IQueryable<ApplicationSubmission> ApplyDueBefore(
+        IQueryable<ApplicationSubmission> applications,
+        DateTime before,
+        IQueryable<ApplicationWorkflowTask> actionableTasks,
+        IQueryable<ApplicationWorkflowTask> displayTasks) =>
+        applications.Where(application =>
+            actionableTasks
+                .Where(task => task.ApplicationSubmissionId == application.Id)
+                .OrderBy(task => task.DueAt ?? DateTime.MaxValue)
+                .ThenBy(task => task.Id)
+                .Take(1)
+                .Any(task => task.DueAt < before)
+            ||
+            (!actionableTasks.Any(task => task.ApplicationSubmissionId == application.Id) &&
+                displayTasks
+                    .Where(task => task.ApplicationSubmissionId == application.Id)
+                    .OrderBy(task => task.DueAt ?? DateTime.MaxValue)
+                    .ThenBy(task => task.Id)
+                    .Take(1)
+                    .Any(task => task.DueAt < before)));
+
+    internal IQueryable<ApplicationSubmission> ApplyDeadline(
+        IQueryable<ApplicationSubmission> applications,
+        ApplicationWorkflowDeadlineFilter filter,
+        ApplicationWorkflowQueueActor actor,
+        IQueryable<ApplicationWorkflowTask> actionableTasks,
+        IQueryable<ApplicationWorkflowTask> displayTasks)
+    {
+        var now = _timeProvider.GetLocalNow();
+        var today = now.Date;
+        var tomorrow = today.AddDays(1);
+
+        return filter switch
+        {
+            ApplicationWorkflowDeadlineFilter.Overdue => applications.Where(application =>
+                actionableTasks
+                    .Where(task => task.ApplicationSubmissionId == application.Id)
+                    .OrderBy(task => task.DueAt ?? DateTime.MaxValue)
+                    .ThenBy(task => task.Id)
+                    .Take(1)
+                    .Any(task => task.DueAt < today) ||
+                (!actionableTasks.Any(task => task.ApplicationSubmissionId == application.Id) &&
+                    displayTasks
+                        .Where(task => task.ApplicationSubmissionId == application.Id)
+                        .OrderBy(task => task.DueAt ?? DateTime.MaxValue)
+                        .ThenBy(task => task.Id)
+                        .Take(1)
+                        .Any(task => task.DueAt < today))),
+
+            ApplicationWorkflowDeadlineFilter.DueToday => applications.Where(application =>
+                actionableTasks
+                    .Where(task => task.ApplicationSubmissionId == application.Id)
+                    .OrderBy(task => task.DueAt ?? DateTime.MaxValue)
+                    .ThenBy(task => task.Id)
+                    .Take(1)
+                    .Any(task => task.DueAt >= today && task.DueAt < tomorrow) ||
+                (!actionableTasks.Any(task => task.ApplicationSubmissionId == application.Id) &&
+                    displayTasks
+                        .Where(task => task.ApplicationSubmissionId == application.Id)
+                        .OrderBy(task => task.DueAt ?? DateTime.MaxValue)
+                        .ThenBy(task => task.Id)
+                        .Take(1)
+                        .Any(task => task.DueAt >= today && task.DueAt < tomorrow))),
+
+            ApplicationWorkflowDeadlineFilter.NoDueDate => applications.Where(application =>
+                (application.InternalWorkflow == null && actor.AccessScope.CanReadAll) ||
+                actionableTasks
+                    .Where(task => task.ApplicationSubmissionId == application.Id)
+                    .OrderBy(task => task.DueAt ?? DateTime.MaxValue)
+                    .ThenBy(task => task.Id)
+                    .Take(1)
+                    .Any(task => task.DueAt == null) ||
+                (!actionableTasks.Any(task => task.ApplicationSubmissionId == application.Id) &&
+                    displayTasks
+                        .Where(task => task.ApplicationSubmissionId == application.Id)
+                        .OrderBy(task => task.DueAt ?? DateTime.MaxValue)
+                        .ThenBy(task => task.Id)
+                        .Take(1)
+                        .Any(task => task.DueAt == null)) ||
+                (!actionableTasks.Any(task => task.ApplicationSubmissionId == application.Id) &&
+                    !displayTasks.Any(task => task.ApplicationSubmissionId == application.Id))),
+
+            _ => applications.Where(_ => false)
+        };
+    }
 }
