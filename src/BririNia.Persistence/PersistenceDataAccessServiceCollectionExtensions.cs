@@ -1,8 +1,5 @@
 #if false
 using BririNia.Application.Authentication;
-using BririNia.Application.Common.Transactions;
-using BririNia.Application.Features.Applications;
-using BririNia.Application.Features.AccessRequests;
 using BririNia.Application.Features.AdminDiagnostics;
 using BririNia.Application.Features.Companies;
 using BririNia.Application.Features.ControlFees;
@@ -13,9 +10,7 @@ using BririNia.Application.Features.ProductApprovals.Indexing;
 using BririNia.Application.Features.RolePageSettings;
 using BririNia.Application.Features.Users;
 using BririNia.Persistence.Authentication;
-using BririNia.Persistence.Features.AccessRequests;
 using BririNia.Persistence.Features.AdminDiagnostics;
-using BririNia.Persistence.Features.Applications;
 using BririNia.Persistence.Features.Companies;
 using BririNia.Persistence.Features.ControlFees;
 using BririNia.Persistence.Features.Dashboard;
@@ -25,8 +20,14 @@ using BririNia.Persistence.Features.RolePageSettings;
 using BririNia.Persistence.Features.Users;
 #endif
 using BririNia.Application.Common.Outbox;
+using BririNia.Application.Common.Transactions;
+using BririNia.Application.Features.AccessRequests;
 using BririNia.Application.Features.Addresses;
 using BririNia.Application.Features.Admin;
+using BririNia.Application.Features.Applications;
+using BririNia.Application.Features.Applications.FollowUp;
+using BririNia.Application.Features.Applications.PersonApplications;
+using BririNia.Application.Features.Applications.Workflow;
 using BririNia.Application.Features.ApprovalDisciplines;
 using BririNia.Application.Features.ApprovalSnapshots;
 using BririNia.Application.Features.AuditEvents;
@@ -45,8 +46,13 @@ using BririNia.Application.Features.RevisionChecklists;
 using BririNia.Application.Storage;
 using BririNia.Persistence.DataAccess;
 using BririNia.Persistence.DataAccess.Common;
+using BririNia.Persistence.Features.AccessRequests;
 using BririNia.Persistence.Features.Addresses;
 using BririNia.Persistence.Features.Admin;
+using BririNia.Persistence.Features.Applications;
+using BririNia.Persistence.Features.Applications.FollowUp;
+using BririNia.Persistence.Features.Applications.PersonApplications;
+using BririNia.Persistence.Features.Applications.Workflow;
 using BririNia.Persistence.Features.ApprovalDisciplines;
 using BririNia.Persistence.Features.ApprovalSnapshots;
 using BririNia.Persistence.Features.AuditEvents;
@@ -85,19 +91,18 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IAdditionalEmailRecipientQuery, AdditionalEmailRecipientQuery>();
         services.AddScoped<IAdditionalEmailRecipientRepository, AdditionalEmailRecipientRepository>();
 
-#if false
-        services.AddScoped<IApplicationSubmissionQuery, ApplicationSubmissionQuery>();
         services.AddScoped<IApplicationSubmissionMutationFacts, ApplicationSubmissionMutationFacts>();
-        services.AddScoped<IApplicationSubmissionRepository, ApplicationSubmissionRepository>();
         services.AddScoped<IApplicationReviewWorkflowRepository, ApplicationReviewWorkflowRepository>();
         services.AddScoped<IApplicationApprovalPrefillQuery, ApplicationApprovalPrefillQuery>();
         services.AddScoped<IApplicationFileReferenceQuery, ApplicationFileReferenceQuery>();
-#endif
+        services.AddScoped<IApplicantAccountRepository, ApplicantAccountRepository>();
+        services.AddScoped<IApplicationInternalFileQuery, ApplicationInternalFileQuery>();
+        services.AddScoped<IPersonApplicationReferenceQuery, PersonApplicationReferenceQuery>();
+        services.AddScoped<IApplicationWorkflowQuery, ApplicationWorkQueueQuery>();
+        services.AddScoped<IApplicationWorkflowReferenceQuery, ApplicationWorkflowReferenceQuery>();
 
-#if false
         services.AddScoped<IAccessRequestQuery, AccessRequestQuery>();
         services.AddScoped<IAccessRequestRepository, AccessRequestRepository>();
-#endif
 
 #if false
         services.AddScoped<IIdentifierDiagnosticsQuery, IdentifierDiagnosticsQuery>();
@@ -287,9 +292,10 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<ICurrentUserEmployeeQuery, CurrentUserEmployeeQuery>();
 #endif
 
+        services
+            .AddScoped<IUnitOfWork, EfUnitOfWork>();
 #if false
         services
-            .AddScoped<IUnitOfWork, EfUnitOfWork>()
             .AddScoped<IRolePageSettingsStore, RolePageSettingsStore>();
 #endif
         return services;

@@ -5,9 +5,5 @@ public enum ApplicationStatus
     Pending,
     Approved,
     Accepted,
-    Rejected,
-    RequireRevision,
-    Complete,
-    Completed,
-    Returned
+    Rejected
 }

@@ -2,6 +2,5 @@ namespace BririNia.Domain.Utility;
 
 public enum ApplicationWorkflowInitializationOrigin
 {
-    New,
-    LegacyMigration
+    LegacyMigration = 1
 }

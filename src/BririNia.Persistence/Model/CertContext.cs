@@ -112,6 +112,9 @@ public class CertContext : AuditDbContext
     public virtual DbSet<ApplicationSubmission> ApplicationSubmissions { get; set; }
     public virtual DbSet<ApplicationSubmissionAttachment> ApplicationSubmissionAttachments { get; set; }
     public virtual DbSet<ApplicationSubmissionProductGroup> ApplicationSubmissionProductGroups { get; set; }
+    public virtual DbSet<ApplicationWorkflowTask> ApplicationWorkflowTasks { get; set; }
+    public virtual DbSet<ApplicationWorkflowCommandReceipt> ApplicationWorkflowCommandReceipts { get; set; }
+    public virtual DbSet<ApplicationInternalAttachment> ApplicationInternalAttachments { get; set; }
     public virtual DbSet<SubmissionCounter> SubmissionCounters { get; set; }
     public virtual DbSet<AccessRequest> AccessRequests { get; set; }
 

@@ -6,7 +6,13 @@ public abstract record Result<T>
     {
     }
 
-    public sealed record Succeeded(T Value) : Result<T>;
+    // The value of a success (default for a failure: check for Failed first).
+    public T Value => this is Succeeded succeeded ? succeeded.Value : default!;
+
+    public sealed record Succeeded(T Value) : Result<T>
+    {
+        public new T Value { get; } = Value;
+    }
 
     public sealed record Failed(ResultFailure Failure) : Result<T>;
 }

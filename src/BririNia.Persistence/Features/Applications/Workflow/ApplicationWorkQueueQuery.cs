@@ -389,4 +389,19 @@ public sealed partial class ApplicationWorkQueueQuery : IApplicationWorkflowQuer
             _ => applications.Where(_ => false)
         };
     }
+
+    private static ApplicationWorkflowTaskDto[] Tasks(ApplicationSubmission application) =>
+        application.InternalWorkflow?.Tasks
+            .OrderBy(task => task.DueAt ?? DateTime.MaxValue)
+            .ThenBy(task => task.Id)
+            .Select(task => new ApplicationWorkflowTaskDto(
+                task.Id,
+                task.Type,
+                task.State,
+                task.AssignedEmployeeId,
+                task.AssignedEmployee?.Name,
+                task.AssessmentId,
+                task.FollowUpId,
+                task.DueAt))
+            .ToArray() ?? [];
 }
