@@ -1,7 +1,6 @@
 #if false
 using BririNia.Application.Authentication;
 using BririNia.Application.Features.AdminDiagnostics;
-using BririNia.Application.Features.Companies;
 using BririNia.Application.Features.ControlFees;
 using BririNia.Application.Features.Dashboard;
 using BririNia.Application.Features.Employees;
@@ -11,7 +10,6 @@ using BririNia.Application.Features.RolePageSettings;
 using BririNia.Application.Features.Users;
 using BririNia.Persistence.Authentication;
 using BririNia.Persistence.Features.AdminDiagnostics;
-using BririNia.Persistence.Features.Companies;
 using BririNia.Persistence.Features.ControlFees;
 using BririNia.Persistence.Features.Dashboard;
 using BririNia.Persistence.Features.Employees;
@@ -31,6 +29,7 @@ using BririNia.Application.Features.Applications.Workflow;
 using BririNia.Application.Features.ApprovalDisciplines;
 using BririNia.Application.Features.ApprovalSnapshots;
 using BririNia.Application.Features.AuditEvents;
+using BririNia.Application.Features.Companies;
 using BririNia.Application.Features.Documents;
 using BririNia.Application.Features.FollowUps;
 using BririNia.Application.Features.GridViewTemplates;
@@ -56,6 +55,7 @@ using BririNia.Persistence.Features.Applications.Workflow;
 using BririNia.Persistence.Features.ApprovalDisciplines;
 using BririNia.Persistence.Features.ApprovalSnapshots;
 using BririNia.Persistence.Features.AuditEvents;
+using BririNia.Persistence.Features.Companies;
 using BririNia.Persistence.Features.Documents;
 using BririNia.Persistence.Features.FollowUps;
 using BririNia.Persistence.Features.GridViewTemplates;
@@ -120,12 +120,8 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IAuditEventListQuery, AuditEventListQuery>();
         services.AddScoped<IPersonApprovalAuditHistoryQuery, PersonApprovalAuditHistoryQuery>();
 
-#if false
         services.AddScoped<ICompanyReadModel, CompanyQuery>();
-        services.AddScoped<ICompanyRepository, CompanyRepository>();
-        services.AddScoped<ICompanyContactRepository, CompanyContactRepository>();
         services.AddScoped<ICompanyProductsByProducerQuery, CompanyProductsByProducerQuery>();
-#endif
 
 #if false
         services.AddScoped<IControlFeeQuery, ControlFeeQuery>();
