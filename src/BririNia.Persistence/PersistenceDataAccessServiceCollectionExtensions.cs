@@ -247,9 +247,7 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IProductGroupApprovalUsageQuery, ProductGroupApprovalUsageQuery>();
         services.AddScoped<IProductGroupCategorySummaryQuery, ProductGroupCategorySummaryQuery>();
 
-#if false
         services.AddScoped<IProjectListQuery, ProjectListQuery>();
-#endif
         services.AddScoped<IProjectDetailsQuery, ProjectDetailsQuery>();
         services.AddScoped<IProjectApprovalRelationshipQuery, ProjectApprovalRelationshipQuery>();
         services.AddScoped<IProjectMutationFacts, ProjectMutationFacts>();

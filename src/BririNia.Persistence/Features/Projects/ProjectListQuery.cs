@@ -80,7 +80,7 @@ public sealed class ProjectListQuery(CertContext dbContext) : IProjectListQuery
     {
         var pageParameters = parameters with { PageIndex = 0, PageSize = int.MaxValue };
         var result = await GetProjectsPageAsync(pageParameters, cancellationToken);
-        return ListPageCsvExportHelpers.BuildCsv(result.Rows, CsvColumns);
+        return ListPageCsvExporter.BuildCsv(result.Rows, CsvColumns);
     }
 
     private IQueryable<ProjectListDto> BuildProjectListPageQuery(ProjectListType projectType, bool inactiveProjectManagerOnly)

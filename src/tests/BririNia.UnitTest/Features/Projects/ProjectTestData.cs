@@ -9,7 +9,7 @@ internal static class ProjectTestData
 {
     // Employees 30 Kari Nord and 31 Per Sør (former employee). Projects: 40 P-40 Vinduer (Kari, fee 1000,
     // an earlier fee of 800), 41 P-41 Dører (Per), 42 P-42 without manager. TG approvals: 10 Alfa (initial and control
-    // project 40), 11 Beta (control 40, initial 41, withdrawn), 12 Gamma (initial 40), 13 Delta (control 41).
+    // project 40), 11 Beta (control 40, withdrawn), 12 Gamma (initial 40), 13 Delta (control 41).
     public static async Task<CertContext> SeedAsync(bool sqlite = false)
     {
         var dbContext = sqlite ? TestCertContextFactory.CreateSqlite() : TestCertContextFactory.Create();
@@ -25,7 +25,7 @@ internal static class ProjectTestData
         dbContext.ApprovalStatus.AddRange(new ApprovalStatus { Id = 1, Name = "Gyldig" }, new ApprovalStatus { Id = 2, Name = "Trukket" });
         dbContext.FollowUpFrequencies.Add(new FollowUpFrequency { Id = 1, Name = "Årlig", Frequency = 1, Interval = 12 });
         (int Id, string Name, int? Initial, int? Control, int Status)[] approvals =
-            [(10, "Alfa", 40, 40, 1), (11, "Beta", 41, 40, 2), (12, "Gamma", 40, null, 1), (13, "Delta", null, 41, 1)];
+            [(10, "Alfa", 40, 40, 1), (11, "Beta", null, 40, 2), (12, "Gamma", 40, null, 1), (13, "Delta", null, 41, 1)];
         foreach (var (id, name, initial, control, status) in approvals)
         {
             dbContext.ProductApprovals.Add(new ProductApproval

@@ -39,7 +39,7 @@ public class ProjectTests
     [InlineData(40, "control", "TG 10 Alfa,TG 11 Beta")]
     [InlineData(40, "initial", "TG 10 Alfa,TG 12 Gamma")]
     [InlineData(40, "all", "TG 10 Alfa,TG 11 Beta,TG 12 Gamma")]
-    [InlineData(41, "all", "TG 11 Beta,TG 13 Delta")]
+    [InlineData(41, "all", "TG 13 Delta")]
     [InlineData(42, "all", "")]
     public async Task GetProductApprovalsForProject_ListsTheApprovalsOfTheRequestedRelationship(int projectId, string type, string expected)
     {

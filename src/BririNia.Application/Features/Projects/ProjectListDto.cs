@@ -1,0 +1,14 @@
+namespace BririNia.Application.Features.Projects;
+
+public class ProjectListDto
+{
+    public int Id { get; set; }
+    public string Number { get; set; } = string.Empty;
+    public string? Name { get; set; }
+    public int? ProjectManagerId { get; set; }
+    public string? ProjectManagerName { get; set; }
+    public int? ControlFee { get; set; }
+    public string? Comment { get; set; }
+    public int? ControlProjectApprovals { get; set; }
+    public int? InitialProjectApprovals { get; set; }
+}
