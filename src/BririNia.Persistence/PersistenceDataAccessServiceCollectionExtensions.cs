@@ -4,7 +4,6 @@ using BririNia.Application.Features.AdminDiagnostics;
 using BririNia.Application.Features.ControlFees;
 using BririNia.Application.Features.Dashboard;
 using BririNia.Application.Features.Employees;
-using BririNia.Application.Features.ProductApprovals.ApprovalControl;
 using BririNia.Application.Features.ProductApprovals.Indexing;
 using BririNia.Application.Features.RolePageSettings;
 using BririNia.Application.Features.Users;
@@ -13,7 +12,6 @@ using BririNia.Persistence.Features.AdminDiagnostics;
 using BririNia.Persistence.Features.ControlFees;
 using BririNia.Persistence.Features.Dashboard;
 using BririNia.Persistence.Features.Employees;
-using BririNia.Persistence.Features.ProductApprovals.ApprovalControl;
 using BririNia.Persistence.Features.RolePageSettings;
 using BririNia.Persistence.Features.Users;
 #endif
@@ -38,6 +36,7 @@ using BririNia.Application.Features.Notifications;
 using BririNia.Application.Features.PersonApprovals;
 using BririNia.Application.Features.Persons;
 using BririNia.Application.Features.ProductApprovals;
+using BririNia.Application.Features.ProductApprovals.ApprovalControl;
 using BririNia.Application.Features.ProductGroups;
 using BririNia.Application.Features.Projects;
 using BririNia.Application.Features.Reports;
@@ -63,6 +62,7 @@ using BririNia.Persistence.Features.Lookup;
 using BririNia.Persistence.Features.PersonApprovals;
 using BririNia.Persistence.Features.Persons;
 using BririNia.Persistence.Features.ProductApprovals;
+using BririNia.Persistence.Features.ProductApprovals.ApprovalControl;
 using BririNia.Persistence.Features.ProductGroups;
 using BririNia.Persistence.Features.Projects;
 using BririNia.Persistence.Features.Reports;
@@ -208,23 +208,11 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IProductApprovalDetailsQuery>(provider => provider.GetRequiredService<ProductApprovalDetailsQuery>());
 #endif
 
-#if false
-        services.AddScoped<IProductApprovalRepository, ProductApprovalRepository>();
         services.AddScoped<IApprovalControlQuery, ApprovalControlQuery>();
-        services.AddScoped<IApprovalControlRepository, ApprovalControlRepository>();
-#endif
 
-#if false
         services.AddScoped<ProductApprovalRevisionPortfolioQuery>();
         services.AddScoped<IProductApprovalRevisionPortfolioQuery>(provider => provider.GetRequiredService<ProductApprovalRevisionPortfolioQuery>());
         services.AddScoped<IUpdateProductApprovalRevisionPortfolioRepository, UpdateProductApprovalRevisionPortfolioRepository>();
-#endif
-
-#if false
-        services.AddScoped<ProductApprovalRevisionPortfolioMessageRepository>();
-        services.AddScoped<IProductApprovalRevisionPortfolioMessageQuery>(provider => provider.GetRequiredService<ProductApprovalRevisionPortfolioMessageRepository>());
-        services.AddScoped<IProductApprovalRevisionPortfolioMessageRepository>(provider => provider.GetRequiredService<ProductApprovalRevisionPortfolioMessageRepository>());
-#endif
 
 #if false
         services.AddScoped<ProductApprovalLifecycleRepository>();

@@ -1,7 +1,5 @@
 using BririNia.Application.Features.ProductApprovals;
-using BririNia.Domain.Exceptions;
 using BririNia.Domain.Model;
-using BririNia.Domain.Model.Base;
 using BririNia.Domain.Utility;
 using BririNia.Persistence.Model;
 using Microsoft.EntityFrameworkCore;

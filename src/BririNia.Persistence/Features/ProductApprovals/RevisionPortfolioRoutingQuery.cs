@@ -10,4 +10,12 @@ public static class RevisionPortfolioRoutingQuery
     {
         return approvals.Where(approval => approval.RevisionPortfolioRoutingMode != RevisionPortfolioRoutingMode.ExcludedFromPortfolio);
     }
+
+    // The routed approvals that are active: valid and not revoked.
+    public static IQueryable<ProductApproval> ApplyActiveRevisionPortfolioRouting(this IQueryable<ProductApproval> approvals)
+    {
+        return approvals
+            .ApplyRevisionPortfolioRouting()
+            .Where(approval => approval.ApprovalStatusId == (int)ApprovalStatusId.Valid && approval.RevocedDate == null);
+    }
 }

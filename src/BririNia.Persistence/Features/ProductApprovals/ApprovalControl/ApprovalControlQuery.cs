@@ -183,7 +183,7 @@ public sealed class ApprovalControlQuery(
         ApprovalControlSortField field,
         ListPageSortDirection direction)
     {
-        var descending = direction == ListPageSortDirection.Descending;
+        var descending = direction == ListPageSortDirection.Desc;
 
         return field switch
         {

@@ -5,6 +5,7 @@ using BririNia.Persistence.Model;
 using BririNia.UnitTest.TestSupport;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace BririNia.UnitTest.Features.ProductApprovals;
 
@@ -43,11 +44,21 @@ internal static class ProductApprovalSeed
         return approval;
     }
 
+    // The services over the context with a clock that reads the given time.
+    public static IServiceProvider Services(CertContext dbContext, DateTime utcNow) =>
+        TestServiceProviderFactory.Build(dbContext, new ServiceCollection().AddSingleton<TimeProvider>(new FixedTimeProvider(utcNow)))
+            .CreateScope().ServiceProvider;
+
     public static Employee Employee(CertContext dbContext, string firstName, string lastName, Action<Employee>? configure = null)
     {
         var employee = new Employee { FirstName = firstName, LastName = lastName, UserName = firstName.ToLowerInvariant() };
         configure?.Invoke(employee);
         dbContext.Employees.Add(employee);
         return employee;
+    }
+
+    private sealed class FixedTimeProvider(DateTime utcNow) : TimeProvider
+    {
+        public override DateTimeOffset GetUtcNow() => new(utcNow, TimeSpan.Zero);
     }
 }

@@ -1,0 +1,6 @@
+namespace BririNia.Application.Features.ProductApprovals;
+
+public interface IProductApprovalNotificationCandidateQuery
+{
+    Task<IReadOnlyList<int>> GetEligibleApprovalIdsAsync(DateTime expirationDate, CancellationToken cancellationToken = default);
+}

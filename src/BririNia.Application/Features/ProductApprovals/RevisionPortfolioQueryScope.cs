@@ -1,0 +1,3 @@
+namespace BririNia.Application.Features.ProductApprovals;
+
+public sealed record RevisionPortfolioQueryScope(RevisionPortfolioAccess Access);
