@@ -1,15 +1,12 @@
 #if false
 using BririNia.Application.Authentication;
 using BririNia.Application.Features.AdminDiagnostics;
-using BririNia.Application.Features.ControlFees;
 using BririNia.Application.Features.Dashboard;
 using BririNia.Application.Features.Employees;
-using BririNia.Application.Features.ProductApprovals.Indexing;
 using BririNia.Application.Features.RolePageSettings;
 using BririNia.Application.Features.Users;
 using BririNia.Persistence.Authentication;
 using BririNia.Persistence.Features.AdminDiagnostics;
-using BririNia.Persistence.Features.ControlFees;
 using BririNia.Persistence.Features.Dashboard;
 using BririNia.Persistence.Features.Employees;
 using BririNia.Persistence.Features.RolePageSettings;
@@ -28,6 +25,7 @@ using BririNia.Application.Features.ApprovalDisciplines;
 using BririNia.Application.Features.ApprovalSnapshots;
 using BririNia.Application.Features.AuditEvents;
 using BririNia.Application.Features.Companies;
+using BririNia.Application.Features.ControlFees;
 using BririNia.Application.Features.Documents;
 using BririNia.Application.Features.FollowUps;
 using BririNia.Application.Features.GridViewTemplates;
@@ -55,6 +53,7 @@ using BririNia.Persistence.Features.ApprovalDisciplines;
 using BririNia.Persistence.Features.ApprovalSnapshots;
 using BririNia.Persistence.Features.AuditEvents;
 using BririNia.Persistence.Features.Companies;
+using BririNia.Persistence.Features.ControlFees;
 using BririNia.Persistence.Features.Documents;
 using BririNia.Persistence.Features.FollowUps;
 using BririNia.Persistence.Features.GridViewTemplates;
@@ -123,10 +122,8 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<ICompanyReadModel, CompanyQuery>();
         services.AddScoped<ICompanyProductsByProducerQuery, CompanyProductsByProducerQuery>();
 
-#if false
         services.AddScoped<IControlFeeQuery, ControlFeeQuery>();
         services.AddScoped<IControlFeeRepository, ControlFeeRepository>();
-#endif
 
 #if false
         services.AddScoped<IDashboardHomeQuery, DashboardHomeQuery>();
@@ -178,12 +175,6 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IPersonPhotoQuery, PersonPhotoQuery>();
         services.AddScoped<IPersonPhotoRepository, PersonPhotoRepository>();
 
-#if false
-        services.AddScoped<ProductApprovalIndexingQuery>();
-        services.AddScoped<IProductApprovalIndexingQuery>(provider => provider.GetRequiredService<ProductApprovalIndexingQuery>());
-        services.AddScoped<IProductApprovalIndexMaintenanceQuery>(provider => provider.GetRequiredService<ProductApprovalIndexingQuery>());
-#endif
-
         services.AddScoped<IApprovalCoverageQuery, ApprovalCoverageQuery>();
         services.AddScoped<IApprovalCoverageRepository, ApprovalCoverageRepository>();
         services.AddScoped<IApprovalDuplicateQuery, ApprovalDuplicateQuery>();
@@ -197,16 +188,9 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IProductApprovalPublishedDocumentsQuery, ProductApprovalPublishedDocumentsQuery>();
 
         services.AddScoped<IProductApprovalsByStandardQuery, ProductApprovalsByStandardQuery>();
-#if false
-        services.AddScoped<ProductApprovalListQuery>();
-        services.AddScoped<IProductApprovalListPageQuery>(provider => provider.GetRequiredService<ProductApprovalListQuery>());
-        services.AddScoped<IProductApprovalListCsvExportQuery>(provider => provider.GetRequiredService<ProductApprovalListQuery>());
-#endif
 
-#if false
         services.AddScoped<ProductApprovalDetailsQuery>();
         services.AddScoped<IProductApprovalDetailsQuery>(provider => provider.GetRequiredService<ProductApprovalDetailsQuery>());
-#endif
 
         services.AddScoped<IApprovalControlQuery, ApprovalControlQuery>();
 
@@ -214,12 +198,10 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IProductApprovalRevisionPortfolioQuery>(provider => provider.GetRequiredService<ProductApprovalRevisionPortfolioQuery>());
         services.AddScoped<IUpdateProductApprovalRevisionPortfolioRepository, UpdateProductApprovalRevisionPortfolioRepository>();
 
-#if false
         services.AddScoped<ProductApprovalLifecycleRepository>();
         services.AddScoped<IProductApprovalNotificationCandidateQuery>(provider => provider.GetRequiredService<ProductApprovalLifecycleRepository>());
         services.AddScoped<IProductApprovalNotificationStateWriter>(provider => provider.GetRequiredService<ProductApprovalLifecycleRepository>());
         services.AddScoped<IProductApprovalExpiryRepository>(provider => provider.GetRequiredService<ProductApprovalLifecycleRepository>());
-#endif
 
         services.AddScoped<ProductApprovalNumberService>();
         services.AddScoped<IApprovalNumberAllocator>(provider => provider.GetRequiredService<ProductApprovalNumberService>());
