@@ -1,17 +1,12 @@
 #if false
-using BririNia.Application.Authentication;
 using BririNia.Application.Features.AdminDiagnostics;
 using BririNia.Application.Features.Dashboard;
-using BririNia.Application.Features.Employees;
 using BririNia.Application.Features.RolePageSettings;
-using BririNia.Application.Features.Users;
-using BririNia.Persistence.Authentication;
 using BririNia.Persistence.Features.AdminDiagnostics;
 using BririNia.Persistence.Features.Dashboard;
-using BririNia.Persistence.Features.Employees;
 using BririNia.Persistence.Features.RolePageSettings;
-using BririNia.Persistence.Features.Users;
 #endif
+using BririNia.Application.Authentication;
 using BririNia.Application.Common.Outbox;
 using BririNia.Application.Common.Transactions;
 using BririNia.Application.Features.AccessRequests;
@@ -27,6 +22,7 @@ using BririNia.Application.Features.AuditEvents;
 using BririNia.Application.Features.Companies;
 using BririNia.Application.Features.ControlFees;
 using BririNia.Application.Features.Documents;
+using BririNia.Application.Features.Employees;
 using BririNia.Application.Features.FollowUps;
 using BririNia.Application.Features.GridViewTemplates;
 using BririNia.Application.Features.Lookup;
@@ -39,7 +35,9 @@ using BririNia.Application.Features.ProductGroups;
 using BririNia.Application.Features.Projects;
 using BririNia.Application.Features.Reports;
 using BririNia.Application.Features.RevisionChecklists;
+using BririNia.Application.Features.Users;
 using BririNia.Application.Storage;
+using BririNia.Persistence.Authentication;
 using BririNia.Persistence.DataAccess;
 using BririNia.Persistence.DataAccess.Common;
 using BririNia.Persistence.Features.AccessRequests;
@@ -55,6 +53,7 @@ using BririNia.Persistence.Features.AuditEvents;
 using BririNia.Persistence.Features.Companies;
 using BririNia.Persistence.Features.ControlFees;
 using BririNia.Persistence.Features.Documents;
+using BririNia.Persistence.Features.Employees;
 using BririNia.Persistence.Features.FollowUps;
 using BririNia.Persistence.Features.GridViewTemplates;
 using BririNia.Persistence.Features.Lookup;
@@ -66,6 +65,7 @@ using BririNia.Persistence.Features.ProductGroups;
 using BririNia.Persistence.Features.Projects;
 using BririNia.Persistence.Features.Reports;
 using BririNia.Persistence.Features.RevisionChecklists;
+using BririNia.Persistence.Features.Users;
 using BririNia.Persistence.Reliability;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -78,9 +78,7 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         // These support transactional outbox publishing from any feature workflow.
         services.AddScoped<IOutboxWriter, OutboxWriter>();
 
-#if false
         services.AddScoped<IAuthorizationEmployeeLookup, AuthorizationEmployeeLookup>();
-#endif
 
         services.AddScoped<IDocumentMigrationOwnershipRepository, DocumentMigrationOwnershipRepository>();
 
@@ -136,13 +134,10 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IDocumentUrlRepository, DocumentUrlRepository>();
         services.AddScoped<IPublishedDocumentDeletionRepository, PublishedDocumentDeletionRepository>();
 
-#if false
         services.AddScoped<IEmployeeListQuery, EmployeeListQuery>();
         services.AddScoped<IEmployeeDetailsQuery, EmployeeDetailsQuery>();
         services.AddScoped<IEmployeeRelationshipQuery, EmployeeRelationshipQuery>();
         services.AddScoped<IEmployeeRepository, EmployeeRepository>();
-        services.AddScoped<IEmployeeRoleAssignmentQuery, EmployeeRoleAssignmentQuery>();
-#endif
 
         services.AddScoped<IFollowUpReferenceQuery, FollowUpReferenceQuery>();
         services.AddScoped<IFollowUpMutationRepository, FollowUpMutationRepository>();
@@ -252,9 +247,7 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IRevisionChecklistTemplateRepository>(provider => provider.GetRequiredService<RevisionChecklistTemplateRepository>());
         services.AddScoped<IRevisionPortfolioChecklistQuery>(provider => provider.GetRequiredService<RevisionChecklistTemplateRepository>());
 
-#if false
         services.AddScoped<ICurrentUserEmployeeQuery, CurrentUserEmployeeQuery>();
-#endif
 
         services
             .AddScoped<IUnitOfWork, EfUnitOfWork>();

@@ -18,6 +18,7 @@ internal static class EmployeeDetailsLoader
     {
         var employee = await context.Employees
             .Include(candidate => candidate.HeadOfResearch)
+            .Include(candidate => candidate.Group)
             .FirstOrDefaultAsync(candidate => candidate.Id == id, cancellationToken);
         if (employee is null) return null;
 

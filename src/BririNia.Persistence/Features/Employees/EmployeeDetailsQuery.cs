@@ -18,6 +18,7 @@ public sealed class EmployeeDetailsQuery : IEmployeeDetailsQuery
 	{
 		Employee? employee = await _dbContext.Employees
 			.Include(candidate => candidate.HeadOfResearch)
+			.Include(candidate => candidate.Group)
 			.FirstOrDefaultAsync(candidate => candidate.Id == id, cancellationToken);
 
 		if (employee is null)

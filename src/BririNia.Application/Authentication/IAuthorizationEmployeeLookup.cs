@@ -1,0 +1,6 @@
+namespace BririNia.Application.Authentication;
+
+public interface IAuthorizationEmployeeLookup
+{
+    Task<IReadOnlyList<AuthorizationEmployee>> LoadCandidatesByNormalizedEmailAsync(string normalizedEmail, CancellationToken cancellationToken = default);
+}

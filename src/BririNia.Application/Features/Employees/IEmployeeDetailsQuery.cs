@@ -1,0 +1,6 @@
+namespace BririNia.Application.Features.Employees;
+
+public interface IEmployeeDetailsQuery
+{
+    Task<EmployeeDetailsDto?> GetEmployeeAsync(int id, CancellationToken cancellationToken = default);
+}
