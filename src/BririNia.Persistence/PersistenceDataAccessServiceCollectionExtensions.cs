@@ -1,8 +1,6 @@
 #if false
-using BririNia.Application.Features.AdminDiagnostics;
 using BririNia.Application.Features.Dashboard;
 using BririNia.Application.Features.RolePageSettings;
-using BririNia.Persistence.Features.AdminDiagnostics;
 using BririNia.Persistence.Features.Dashboard;
 using BririNia.Persistence.Features.RolePageSettings;
 #endif
@@ -12,6 +10,7 @@ using BririNia.Application.Common.Transactions;
 using BririNia.Application.Features.AccessRequests;
 using BririNia.Application.Features.Addresses;
 using BririNia.Application.Features.Admin;
+using BririNia.Application.Features.AdminDiagnostics;
 using BririNia.Application.Features.Applications;
 using BririNia.Application.Features.Applications.FollowUp;
 using BririNia.Application.Features.Applications.PersonApplications;
@@ -43,6 +42,7 @@ using BririNia.Persistence.DataAccess.Common;
 using BririNia.Persistence.Features.AccessRequests;
 using BririNia.Persistence.Features.Addresses;
 using BririNia.Persistence.Features.Admin;
+using BririNia.Persistence.Features.AdminDiagnostics;
 using BririNia.Persistence.Features.Applications;
 using BririNia.Persistence.Features.Applications.FollowUp;
 using BririNia.Persistence.Features.Applications.PersonApplications;
@@ -101,13 +101,7 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IAccessRequestQuery, AccessRequestQuery>();
         services.AddScoped<IAccessRequestRepository, AccessRequestRepository>();
 
-#if false
-        services.AddScoped<IIdentifierDiagnosticsQuery, IdentifierDiagnosticsQuery>();
-        services.AddScoped<IApprovalDiagnosticsQuery, ApprovalDiagnosticsQuery>();
-        services.AddScoped<ICompanyDiagnosticsQuery, CompanyDiagnosticsQuery>();
         services.AddScoped<IPersonDiagnosticsQuery, PersonDiagnosticsQuery>();
-        services.AddScoped<IIntegrityDiagnosticsQuery, IntegrityDiagnosticsQuery>();
-#endif
 
         services.AddScoped<IApprovalDisciplineQuery, ApprovalDisciplineQuery>();
         services.AddScoped<IApprovalDisciplineRepository, ApprovalDisciplineRepository>();
