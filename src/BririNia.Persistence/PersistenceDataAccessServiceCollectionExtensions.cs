@@ -12,6 +12,7 @@ using BririNia.Application.Features.Addresses;
 using BririNia.Application.Features.Admin;
 using BririNia.Application.Features.AdminDiagnostics;
 using BririNia.Application.Features.Applications;
+using BririNia.Application.Features.Applications.ApprovalHandoff;
 using BririNia.Application.Features.Applications.FollowUp;
 using BririNia.Application.Features.Applications.PersonApplications;
 using BririNia.Application.Features.Applications.Workflow;
@@ -39,6 +40,7 @@ using BririNia.Application.Storage;
 using BririNia.Persistence.Authentication;
 using BririNia.Persistence.DataAccess;
 using BririNia.Persistence.DataAccess.Common;
+using BririNia.Persistence.DataAccess.Features.Applications.ApprovalHandoff;
 using BririNia.Persistence.Features.AccessRequests;
 using BririNia.Persistence.Features.Addresses;
 using BririNia.Persistence.Features.Admin;
@@ -97,6 +99,7 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IPersonApplicationReferenceQuery, PersonApplicationReferenceQuery>();
         services.AddScoped<IApplicationWorkflowQuery, ApplicationWorkQueueQuery>();
         services.AddScoped<IApplicationWorkflowReferenceQuery, ApplicationWorkflowReferenceQuery>();
+        services.AddScoped<IApplicationApprovalHandoffGate, ApplicationApprovalHandoffGate>();
 
         services.AddScoped<IAccessRequestQuery, AccessRequestQuery>();
         services.AddScoped<IAccessRequestRepository, AccessRequestRepository>();

@@ -5,6 +5,7 @@ using System.Text.Json;
 using BririNia.Application.Common.Results;
 using BririNia.Application.Common.Transactions;
 using BririNia.Application.Features.Applications.ApprovalHandoff;
+using BririNia.Persistence.DataAccess.Common;
 using BririNia.Persistence.Model;
 using BririNia.Domain.Model;
 using BririNia.Domain.Utility;
@@ -20,11 +21,11 @@ public sealed class ApplicationApprovalHandoffGate : IApplicationApprovalHandoff
     public ApplicationApprovalHandoffGate(
         CertContext context,
         IUnitOfWork unitOfWork,
-        TimeProvider timeProvider)
+        TimeProvider? timeProvider = null)
     {
         this.context = context;
         this.unitOfWork = unitOfWork;
-        this.timeProvider = timeProvider;
+        this.timeProvider = timeProvider ?? TimeProvider.System;
     }
 
     public async Task<Result<ApplicationApprovalHandoffResult>> ExecuteCreateOrLinkAsync(CreateApprovalFromApplicationCommand command, int actorEmployeeId,
@@ -92,7 +93,7 @@ public sealed class ApplicationApprovalHandoffGate : IApplicationApprovalHandoff
         }
 
         var draft = command.ProductApproval;
-        if (!ApprovalStatusRules.UnderWorkStatusIds.Contains(draft.ApprovalStatusId)
+        if (!ApprovalStatusQueryRules.UnderWorkStatusIds.Contains(draft.ApprovalStatusId)
             || draft.IssuedDate is not null || draft.ValidToDate is not null
             || draft.CertificateExpirationDate is not null)
             throw Validation("Source handoff creates an unissued case under work; issuance remains a separate approval process.");
