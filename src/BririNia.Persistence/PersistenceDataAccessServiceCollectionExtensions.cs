@@ -1,8 +1,6 @@
 #if false
 using BririNia.Application.Features.Dashboard;
-using BririNia.Application.Features.RolePageSettings;
 using BririNia.Persistence.Features.Dashboard;
-using BririNia.Persistence.Features.RolePageSettings;
 #endif
 using BririNia.Application.Authentication;
 using BririNia.Application.Common.Outbox;
@@ -248,10 +246,6 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
 
         services
             .AddScoped<IUnitOfWork, EfUnitOfWork>();
-#if false
-        services
-            .AddScoped<IRolePageSettingsStore, RolePageSettingsStore>();
-#endif
         return services;
     }
 }
