@@ -233,9 +233,7 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
 
         services.AddScoped<IHolderChecklistMessageNotificationRepository, HolderChecklistMessageNotificationRepository>();
         services.AddScoped<IRevisionChecklistStateRepository, RevisionChecklistStateRepository>();
-#if false
-        services.AddScoped<IRevisionChecklistAccessQuery, RevisionChecklistAccessQuery>();
-#endif
+        services.AddScoped<IRevisionChecklistAccessQuery>(provider => provider.GetRequiredService<ProductApprovalRevisionPortfolioQuery>());
 
         services.AddScoped<RevisionChecklistTemplateRepository>();
         services.AddScoped<IRevisionChecklistTemplateQuery>(provider => provider.GetRequiredService<RevisionChecklistTemplateRepository>());

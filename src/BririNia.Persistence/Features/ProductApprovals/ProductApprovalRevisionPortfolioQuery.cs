@@ -1,12 +1,13 @@
 using System.Linq.Expressions;
 using BririNia.Application.Features.ProductApprovals;
+using BririNia.Application.Features.RevisionChecklists;
 using BririNia.Persistence.Model;
 using Microsoft.EntityFrameworkCore;
 using ProductApproval = BririNia.Domain.Model.ProductApproval;
 
 namespace BririNia.Persistence.Features.ProductApprovals;
 
-public sealed partial class ProductApprovalRevisionPortfolioQuery : IProductApprovalRevisionPortfolioQuery
+public sealed partial class ProductApprovalRevisionPortfolioQuery : IProductApprovalRevisionPortfolioQuery, IRevisionChecklistAccessQuery
 {
     private readonly CertContext _dbContext;
     private readonly TimeProvider _timeProvider;
