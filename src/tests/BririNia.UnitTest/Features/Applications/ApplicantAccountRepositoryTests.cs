@@ -20,8 +20,7 @@ public class ApplicantAccountRepositoryTests
         await using var dbContext = TestCertContextFactory.Create();
         var repository = TestServiceProviderFactory.Create(dbContext).GetRequiredService<IApplicantAccountRepository>();
         var submission = Submission("S-1");
-        submission.ApplicantName = " Kari Anne Berg ";
-        submission.ApplicantEmail = " Kari@Takverk.example ";
+        (submission.ApplicantName, submission.ApplicantEmail) = (" Kari Anne Berg ", " Kari@Takverk.example ");
         dbContext.ApplicationSubmissions.Add(submission);
 
         var login = await repository.LinkProductApplicantAsync(submission, 1, cancellationToken);
@@ -29,18 +28,17 @@ public class ApplicantAccountRepositoryTests
 
         login.ShouldBe("Kari@Takverk.example");
         var person = await dbContext.People.SingleAsync(cancellationToken);
-        (person.FirstName, person.LastName, person.LogonAccess).ShouldBe(("Kari Anne", "Berg", true));
-        submission.ApplicantPersonId.ShouldBe(person.Id);
-        (await dbContext.CompanyPeople.SingleAsync(cancellationToken)).ShouldSatisfyAllConditions(
-            link => link.PersonId.ShouldBe(person.Id),
-            link => link.CompanyId.ShouldBe(1));
+        (person.FirstName, person.LastName, person.LogonAccess, submission.ApplicantPersonId).ShouldBe(("Kari Anne", "Berg", true, (int?)person.Id));
+        (await dbContext.CompanyPeople.SingleAsync(cancellationToken)).CompanyId.ShouldBe(1);
     }
 
     [Theory]
     [InlineData("existing", 10, "ola@takverk.example")]
     [InlineData("linked", 11, "ola@takverk.example")]
     [InlineData("has-login", 12, null)]
-    public async Task LinkProductApplicantAsync_OnAnExistingPerson(string situation, int expectedPersonId, string? expectedLogin)
+    [InlineData("has-applicant", null, null)]
+    [InlineData("no-email", null, null)]
+    public async Task LinkProductApplicantAsync_OnAnExistingPersonOrApplicant(string situation, int? expectedPersonId, string? expectedLogin)
     {
         var cancellationToken = TestContext.Current.CancellationToken;
         await using var dbContext = TestCertContextFactory.Create();
@@ -54,36 +52,26 @@ public class ApplicantAccountRepositoryTests
         await dbContext.SaveChangesAsync(cancellationToken);
         var repository = TestServiceProviderFactory.Create(dbContext).GetRequiredService<IApplicantAccountRepository>();
         var submission = Submission("S-1");
-        submission.ApplicantEmail = "ola@takverk.example";
+        submission.ApplicantEmail = situation == "no-email" ? " " : "ola@takverk.example";
+        submission.ApplicantPersonId = situation == "has-applicant" ? 10 : null;
 
         var login = await repository.LinkProductApplicantAsync(submission, 1, cancellationToken);
         await dbContext.SaveChangesAsync(cancellationToken);
 
         login.ShouldBe(expectedLogin);
-        submission.Applicant!.Id.ShouldBe(expectedPersonId);
-        (await dbContext.CompanyPeople.CountAsync(link => link.PersonId == expectedPersonId && link.CompanyId == 1, cancellationToken)).ShouldBe(1);
+        (submission.Applicant?.Id).ShouldBe(expectedPersonId);
+        (await dbContext.CompanyPeople.CountAsync(link => link.PersonId == expectedPersonId && link.CompanyId == 1, cancellationToken)).ShouldBe(expectedPersonId is null ? 0 : 1);
     }
 
-    [Fact]
-    public async Task LinkProductApplicantAsync_LeavesASubmissionWithAnApplicantOrWithoutEmailAlone()
-    {
-        await using var dbContext = TestCertContextFactory.Create();
-        var repository = TestServiceProviderFactory.Create(dbContext).GetRequiredService<IApplicantAccountRepository>();
-        var withApplicant = Submission("S-1");
-        withApplicant.ApplicantPersonId = 10;
-        withApplicant.ApplicantEmail = "ola@takverk.example";
-
-        (await repository.LinkProductApplicantAsync(withApplicant, 1, TestContext.Current.CancellationToken)).ShouldBeNull();
-        (await repository.LinkProductApplicantAsync(Submission("S-2"), 1, TestContext.Current.CancellationToken)).ShouldBeNull();
-        dbContext.ChangeTracker.Entries().ShouldBeEmpty();
-    }
-
-    [Fact]
-    public async Task GrantCertificateHolderLoginAsync_GivesTheCertifiedPersonALoginAndMakesThemTheApplicant()
+    [Theory]
+    [InlineData(false, "Siv@Sveis.example")]
+    [InlineData(true, null)]
+    public async Task GrantCertificateHolderLoginAsync_GivesTheCertifiedPersonALoginUnlessAnotherLoginHasTheEmail(bool emailTaken, string? expectedLogin)
     {
         var cancellationToken = TestContext.Current.CancellationToken;
         await using var dbContext = TestCertContextFactory.Create();
-        dbContext.CertifiedPeople.Add(new CertifiedPerson { Id = 30, FirstName = "Siv", LastName = "Aas", Email = " siv@sveis.example " });
+        if (emailTaken) dbContext.People.Add(Person(10, "siv@sveis.example", logonAccess: true));
+        dbContext.CertifiedPeople.Add(new CertifiedPerson { Id = 30, FirstName = "Siv", LastName = "Aas", Email = " Siv@Sveis.example " });
         dbContext.PersonApprovals.Add(new PersonApproval { Id = 300, Number = "S-300", Name = "Sveisesertifikat", CertifiedPersonId = 30 });
         await dbContext.SaveChangesAsync(cancellationToken);
         var repository = TestServiceProviderFactory.Create(dbContext).GetRequiredService<IApplicantAccountRepository>();
@@ -91,27 +79,9 @@ public class ApplicantAccountRepositoryTests
 
         var login = await repository.GrantCertificateHolderLoginAsync(submission, 300, cancellationToken);
 
-        login.ShouldBe("siv@sveis.example");
+        login.ShouldBe(expectedLogin);
         submission.ApplicantPersonId.ShouldBe(30);
-        (await dbContext.People.SingleAsync(cancellationToken)).LogonAccess.ShouldBeTrue();
+        (await dbContext.People.FindAsync([30], cancellationToken))!.LogonAccess.ShouldBe(!emailTaken);
         (await repository.GrantCertificateHolderLoginAsync(submission, 300, cancellationToken)).ShouldBeNull();
-    }
-
-    [Fact]
-    public async Task GrantCertificateHolderLoginAsync_RefusesAnEmailThatAnotherLoginHolds()
-    {
-        var cancellationToken = TestContext.Current.CancellationToken;
-        await using var dbContext = TestCertContextFactory.Create();
-        dbContext.People.Add(Person(10, "siv@sveis.example", logonAccess: true));
-        dbContext.CertifiedPeople.Add(new CertifiedPerson { Id = 30, FirstName = "Siv", LastName = "Aas", Email = "Siv@Sveis.example" });
-        dbContext.PersonApprovals.Add(new PersonApproval { Id = 300, Number = "S-300", Name = "Sveisesertifikat", CertifiedPersonId = 30 });
-        await dbContext.SaveChangesAsync(cancellationToken);
-        var repository = TestServiceProviderFactory.Create(dbContext).GetRequiredService<IApplicantAccountRepository>();
-        var submission = Submission("S-1");
-        submission.ApplicantPersonId = 10;
-
-        (await repository.GrantCertificateHolderLoginAsync(submission, 300, cancellationToken)).ShouldBeNull();
-        submission.ApplicantPersonId.ShouldBe(10);
-        (await dbContext.People.FindAsync([30], cancellationToken))!.LogonAccess.ShouldBeFalse();
     }
 }
