@@ -15,6 +15,8 @@ namespace BririNia.UnitTest.Authentication;
 
 public class AuthorizationEmployeeLookupTests
 {
+    private static CancellationToken Ct => TestContext.Current.CancellationToken;
+
     [Fact]
     public async Task LoadCandidatesByNormalizedEmailAsync_ReturnsTheMatchingEmployeesWithTheirActiveRoleNames()
     {
@@ -28,15 +30,15 @@ public class AuthorizationEmployeeLookupTests
             new Role { Name = "r3", RoleName = "Leser", EmployeeId = 10, Active = false },
             new Role { Name = "r4", RoleName = " ", EmployeeId = 10, Active = true },
             new Role { Name = "r5", RoleName = "Saksbehandler", EmployeeId = 11, Active = true });
-        await dbContext.SaveChangesAsync(TestContext.Current.CancellationToken);
+        await dbContext.SaveChangesAsync(Ct);
         var sut = TestServiceProviderFactory.Create(dbContext).GetRequiredService<IAuthorizationEmployeeLookup>();
 
-        var result = await sut.LoadCandidatesByNormalizedEmailAsync("hilde@sintef.no", TestContext.Current.CancellationToken);
+        var result = await sut.LoadCandidatesByNormalizedEmailAsync("hilde@sintef.no", Ct);
 
         var candidate = result.ShouldHaveSingleItem();
         candidate.ShouldBe(candidate with { Id = 10, UserName = "hilde", Email = "Hilde@Sintef.no", FormerEmployee = false, HeadOfResearchId = 3 });
         candidate.RoleNames.ShouldBe(["Admin"]);
-        (await sut.LoadCandidatesByNormalizedEmailAsync("nobody@sintef.no", TestContext.Current.CancellationToken)).ShouldBeEmpty();
+        (await sut.LoadCandidatesByNormalizedEmailAsync("nobody@sintef.no", Ct)).ShouldBeEmpty();
     }
 
     [Theory]
@@ -52,7 +54,7 @@ public class AuthorizationEmployeeLookupTests
             .Options;
         var sut = TestServiceProviderFactory.Create(new CertContext(options)).GetRequiredService<IAuthorizationEmployeeLookup>();
 
-        var exception = await Should.ThrowAsync<Exception>(() => sut.LoadCandidatesByNormalizedEmailAsync("hilde@sintef.no", TestContext.Current.CancellationToken));
+        var exception = await Should.ThrowAsync<Exception>(() => sut.LoadCandidatesByNormalizedEmailAsync("hilde@sintef.no", Ct));
 
         if (expectedOperation is null)
         {

@@ -8,6 +8,8 @@ namespace BririNia.UnitTest.Features.AdminDiagnostics;
 
 public class PersonDiagnosticsQueryTests
 {
+    private static CancellationToken Ct => TestContext.Current.CancellationToken;
+
     private const int Ola = 10, Kari = 20;
 
     // Ola, a former employee, is approval officer and holder contact of 20001 (its holder has no link to him) and head of
@@ -31,7 +33,7 @@ public class PersonDiagnosticsQueryTests
             new CompanyPerson { Company = fjordbygg, Person = kari, Email = "kari@fjordbygg.no" },
             new Person { Id = 30, FirstName = "A", LastName = "Felles", Email = "felles@firma.no" },
             new Person { Id = 31, FirstName = "B", LastName = "Felles", Email = "felles@firma.no" });
-        await dbContext.SaveChangesAsync(TestContext.Current.CancellationToken);
+        await dbContext.SaveChangesAsync(Ct);
         return TestServiceProviderFactory.Create(dbContext).GetRequiredService<IPersonDiagnosticsQuery>();
     }
 
@@ -40,7 +42,7 @@ public class PersonDiagnosticsQueryTests
     {
         var sut = await SeedAsync();
 
-        var result = await sut.GetPersonDiagnosticsAsync(Ola, null, TestContext.Current.CancellationToken);
+        var result = await sut.GetPersonDiagnosticsAsync(Ola, null, Ct);
 
         var summary = result.Summary;
         (summary.Name, summary.Discriminator, summary.EmployeeNumber, summary.UserName, summary.FormerEmployee).ShouldBe(("Ola Aas", "Employee", (int?)42, "ola", (bool?)true));
@@ -56,7 +58,7 @@ public class PersonDiagnosticsQueryTests
     {
         var sut = await SeedAsync();
 
-        var result = await sut.GetPersonDiagnosticsAsync(null, email, TestContext.Current.CancellationToken);
+        var result = await sut.GetPersonDiagnosticsAsync(null, email, Ct);
 
         (result.Summary.PersonId, result.Summary.PersonApprovalCount, result.Summary.CompanyLinkCount, result.Summary.HolderContactMismatchCount)
             .ShouldBe((Kari, 1, 1, 0));
@@ -75,7 +77,7 @@ public class PersonDiagnosticsQueryTests
     {
         var sut = await SeedAsync();
 
-        var exception = await Should.ThrowAsync<Exception>(() => sut.GetPersonDiagnosticsAsync(personId, email, TestContext.Current.CancellationToken));
+        var exception = await Should.ThrowAsync<Exception>(() => sut.GetPersonDiagnosticsAsync(personId, email, Ct));
 
         exception.ShouldBeOfType(expected);
     }
@@ -89,7 +91,7 @@ public class PersonDiagnosticsQueryTests
     {
         var sut = await SeedAsync();
 
-        var result = await sut.GetPersonApprovalUsagesAsync(personId, page, pageSize, TestContext.Current.CancellationToken);
+        var result = await sut.GetPersonApprovalUsagesAsync(personId, page, pageSize, Ct);
 
         result.Rows.Select(row => row.UsageType).ShouldBe(expectedTypes);
         (result.Page, result.PageSize).ShouldBe((Math.Max(page, 1), expectedPageSize));
@@ -101,15 +103,14 @@ public class PersonDiagnosticsQueryTests
     public async Task HolderContactUsagesAndCompanyLinks_ListThemAndFlagAContactWithoutLink()
     {
         var sut = await SeedAsync();
-        var cancellationToken = TestContext.Current.CancellationToken;
 
-        var olaUsage = (await sut.GetPersonHolderContactUsagesAsync(Ola, 1, 10, cancellationToken)).Rows.ShouldHaveSingleItem();
-        var kariUsage = (await sut.GetPersonHolderContactUsagesAsync(Kari, 1, 10, cancellationToken)).Rows.ShouldHaveSingleItem();
-        var kariLink = (await sut.GetPersonCompanyLinksAsync(Kari, 1, 10, cancellationToken)).Rows.ShouldHaveSingleItem();
+        var olaUsage = (await sut.GetPersonHolderContactUsagesAsync(Ola, 1, 10, Ct)).Rows.ShouldHaveSingleItem();
+        var kariUsage = (await sut.GetPersonHolderContactUsagesAsync(Kari, 1, 10, Ct)).Rows.ShouldHaveSingleItem();
+        var kariLink = (await sut.GetPersonCompanyLinksAsync(Kari, 1, 10, Ct)).Rows.ShouldHaveSingleItem();
 
         (olaUsage.ApprovalCode, olaUsage.HolderCompanyName, olaUsage.HolderContactMismatch).ShouldBe(("TG 20001", "Fjordbygg AS", true));
         (kariUsage.ApprovalCode, kariUsage.HolderContactMismatch).ShouldBe(("TG 20003", false));
         (kariLink.CompanyName, kariLink.CompanyOrgNumber, kariLink.LinkEmail).ShouldBe(("Fjordbygg AS", "911", "kari@fjordbygg.no"));
-        await Should.ThrowAsync<KeyNotFoundException>(() => sut.GetPersonCompanyLinksAsync(99, 1, 10, cancellationToken));
+        await Should.ThrowAsync<KeyNotFoundException>(() => sut.GetPersonCompanyLinksAsync(99, 1, 10, Ct));
     }
 }

@@ -11,6 +11,8 @@ namespace BririNia.UnitTest.Features.Companies;
 
 public class CompanyQueryTests
 {
+    private static CancellationToken Ct => TestContext.Current.CancellationToken;
+
     private const int Fjordbygg = 1, Takgruppen = 2, GamleBygg = 3;
 
     // Fjordbygg (active: a Norwegian address, one valid and one expired approval, a product, a contact),
@@ -32,7 +34,7 @@ public class CompanyQueryTests
             seed.ProductApproval("19999", holder: fjordbygg, validTo: new DateTime(2000, 1, 1)),
             new ProductCompany { Company = fjordbygg, Product = new Product { Name = "Takplate", ProductApproval = valid } },
             new CompanyPerson { Company = fjordbygg, Email = "kari@fjordbygg.no", Person = new Person { FirstName = "Kari", LastName = "Nordmann", Mobile = "900" } });
-        await dbContext.SaveChangesAsync(TestContext.Current.CancellationToken);
+        await dbContext.SaveChangesAsync(Ct);
         return TestServiceProviderFactory.Create(dbContext);
     }
 
@@ -44,14 +46,14 @@ public class CompanyQueryTests
     {
         var sut = await SeedQueryAsync();
 
-        var result = await sut.GetCompaniesListPageAsync(new CompanyListPageParams { PageSize = 10 }, TestContext.Current.CancellationToken);
+        var result = await sut.GetCompaniesListPageAsync(new CompanyListPageParams { PageSize = 10 }, Ct);
 
         result.TotalCount.ShouldBe(2);
         (result.Summary.ActiveCount, result.Summary.InactiveCount, result.Summary.ActiveWithoutRelationsCount).ShouldBe((2, 1, 1));
         result.Rows.Select(row => (row.Id, row.Country)).ShouldBe([(Fjordbygg, "Norge"), (Takgruppen, "Sverige (f)")]);
         var fjordbygg = result.Rows[0];
         (fjordbygg.ApprovalCount, fjordbygg.ValidApprovalCount, fjordbygg.ProductCount, fjordbygg.ContactCount).ShouldBe((2, 1, 1, 1));
-        (await sut.GetCompaniesForListPageAsync(cancellationToken: TestContext.Current.CancellationToken))
+        (await sut.GetCompaniesForListPageAsync(cancellationToken: Ct))
             .Select(row => row.Id).ShouldBe([Fjordbygg, Takgruppen]);
     }
 
@@ -69,7 +71,7 @@ public class CompanyQueryTests
 
         var result = await sut.GetCompaniesListPageAsync(
             new CompanyListPageParams { StatusTab = statusTab, Search = search, PageSize = 10 },
-            TestContext.Current.CancellationToken);
+            Ct);
 
         result.Rows.Select(row => row.Id).ShouldBe(expectedIds);
         result.Summary.ActiveCount.ShouldBe(2);
@@ -92,7 +94,7 @@ public class CompanyQueryTests
             Filters = [new CompanyListFilter { Field = field, Operator = filterOperator, Value = value }],
             SortField = sortField,
             PageSize = 10
-        }, TestContext.Current.CancellationToken);
+        }, Ct);
 
         result.Rows.Select(row => row.Id).ShouldBe(expectedIds);
     }
@@ -104,7 +106,7 @@ public class CompanyQueryTests
 
         var csv = await sut.ExportCompaniesCsvAsync(
             new CompanyListPageParams { SortField = CompanyListSortField.OrgNumber, SortDirection = ListPageSortDirection.Desc, PageIndex = 3, PageSize = 1 },
-            TestContext.Current.CancellationToken);
+            Ct);
 
         Encoding.UTF8.GetString(csv, 3, csv.Length - 3).ShouldBe(
             "Org.nr;Name;Land;Kontakter;Innehaver;Innehaver av gyldige;Produsent\r\n"
@@ -121,11 +123,10 @@ public class CompanyQueryTests
     public async Task SearchLists_MatchNameOrOrgNumberAndLeaveOutInactiveUnlessAsked(string? search, bool includeInactive, int[] expectedIds)
     {
         var sut = await SeedQueryAsync();
-        var cancellationToken = TestContext.Current.CancellationToken;
 
-        (await sut.GetAllAsync(includeInactive, search, cancellationToken)).Select(row => row.Id).ShouldBe(expectedIds);
-        (await sut.GetListAsync(includeInactive, search, cancellationToken)).Select(row => row.Id).ShouldBe(expectedIds);
-        (await sut.GetCompaniesSimpleAsync(search ?? "", includeInactive, cancellationToken)).Select(row => row.Id).ShouldBe(expectedIds);
+        (await sut.GetAllAsync(includeInactive, search, Ct)).Select(row => row.Id).ShouldBe(expectedIds);
+        (await sut.GetListAsync(includeInactive, search, Ct)).Select(row => row.Id).ShouldBe(expectedIds);
+        (await sut.GetCompaniesSimpleAsync(search ?? "", includeInactive, Ct)).Select(row => row.Id).ShouldBe(expectedIds);
     }
 
     [Fact]
@@ -133,7 +134,7 @@ public class CompanyQueryTests
     {
         var sut = await SeedQueryAsync();
 
-        var result = await sut.GetAllAsync(cancellationToken: TestContext.Current.CancellationToken);
+        var result = await sut.GetAllAsync(cancellationToken: Ct);
 
         var takgruppen = result.Single(row => row.Id == Takgruppen);
         (takgruppen.Address, takgruppen.CountryCode, takgruppen.Country).ShouldBe(("Box 7", "SE", "Sverige (f)"));
@@ -148,7 +149,7 @@ public class CompanyQueryTests
     {
         var sut = await SeedQueryAsync();
 
-        var result = await sut.GetCompanyAuditLookupAsync(TestContext.Current.CancellationToken);
+        var result = await sut.GetCompanyAuditLookupAsync(Ct);
 
         result.Select(company => company.Name).ShouldBe(["Fjordbygg AS", "Gamle Bygg AS", "Takgruppen AS"]);
     }
@@ -158,7 +159,7 @@ public class CompanyQueryTests
     {
         var sut = await SeedQueryAsync();
 
-        var result = await sut.GetAsync(Fjordbygg, TestContext.Current.CancellationToken);
+        var result = await sut.GetAsync(Fjordbygg, Ct);
 
         result.ShouldNotBeNull();
         (result.Name, result.OrgNumber, result.Email, result.IsActive).ShouldBe(("Fjordbygg AS", "911", "post@fjordbygg.no", true));
@@ -169,7 +170,7 @@ public class CompanyQueryTests
         (product.Name, product.ProductNumber, product.ApprovalTypeId).ShouldBe(("Takplate", "20001", "TechnicalApproval"));
         result.Approvals.Select(approval => approval.Number).Order().ShouldBe(["19999", "20001"]);
         result.Approvals.ShouldAllBe(approval => approval.ApprovalStatus!.Name == "Gyldig");
-        (await sut.GetAsync(99, TestContext.Current.CancellationToken)).ShouldBeNull();
+        (await sut.GetAsync(99, Ct)).ShouldBeNull();
     }
 
     [Fact]
@@ -178,10 +179,10 @@ public class CompanyQueryTests
         var services = await SeedAsync(TestCertContextFactory.CreateSqlite());
         var sut = services.GetRequiredService<ICompanyProductsByProducerQuery>();
 
-        var result = await sut.GetProductsByProducerAsync(Fjordbygg, TestContext.Current.CancellationToken);
+        var result = await sut.GetProductsByProducerAsync(Fjordbygg, Ct);
 
         var product = result.ShouldHaveSingleItem();
         (product.Name, product.ApprovalName).ShouldBe(("Takplate", "TG 20001"));
-        (await sut.GetProductsByProducerAsync(Takgruppen, TestContext.Current.CancellationToken)).ShouldBeEmpty();
+        (await sut.GetProductsByProducerAsync(Takgruppen, Ct)).ShouldBeEmpty();
     }
 }

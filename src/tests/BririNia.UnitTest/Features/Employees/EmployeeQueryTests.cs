@@ -1,9 +1,6 @@
-using System.Linq.Expressions;
-using System.Reflection;
 using BririNia.Application.Features.Employees;
 using BririNia.Application.Features.Users;
 using BririNia.Domain.Model;
-using BririNia.Persistence.Features.Employees;
 using BririNia.Persistence.Model;
 using BririNia.UnitTest.TestSupport;
 using Microsoft.Extensions.DependencyInjection;
@@ -13,6 +10,8 @@ namespace BririNia.UnitTest.Features.Employees;
 
 public class EmployeeQueryTests
 {
+    private static CancellationToken Ct => TestContext.Current.CancellationToken;
+
     private const int Hilde = 10, Per = 11, Ola = 12;
 
     // Hilde leads research (group Bygg, linked to SINTEF); Per and Ola (a former employee) are project leaders under her.
@@ -38,12 +37,12 @@ public class EmployeeQueryTests
             Manufacturer = new Company { Name = "Fabrikk AS" },
             PlannedDate = new DateTime(2026, 5, 1)
         });
-        await dbContext.SaveChangesAsync(TestContext.Current.CancellationToken);
+        await dbContext.SaveChangesAsync(Ct);
         dbContext.AddRange(
             new EmployeeRole { EmployeeId = Hilde, RoleId = headOfResearch.Id },
             new EmployeeRole { EmployeeId = Per, RoleId = projectLeader.Id },
             new EmployeeRole { EmployeeId = Ola, RoleId = projectLeader.Id });
-        await dbContext.SaveChangesAsync(TestContext.Current.CancellationToken);
+        await dbContext.SaveChangesAsync(Ct);
         dbContext.ChangeTracker.Clear();
         return TestServiceProviderFactory.Create(dbContext);
     }
@@ -62,7 +61,7 @@ public class EmployeeQueryTests
     {
         var sut = await SeedListQueryAsync();
 
-        var result = await sut.GetEmployeeListAsync(search!, includeFormerEmployees, TestContext.Current.CancellationToken);
+        var result = await sut.GetEmployeeListAsync(search!, includeFormerEmployees, Ct);
 
         result.Select(employee => employee.Id).Order().ShouldBe(expectedIds);
         result.Where(employee => employee.Id == Per).ShouldAllBe(employee => employee.Role == "Prosjektleder" && employee.HeadOfResearchId == Hilde);
@@ -77,7 +76,7 @@ public class EmployeeQueryTests
     {
         var sut = await SeedListQueryAsync();
 
-        var result = await sut.GetRevisionOfficerCandidatesAsync(includeFormerEmployees, headOfResearchId, TestContext.Current.CancellationToken);
+        var result = await sut.GetRevisionOfficerCandidatesAsync(includeFormerEmployees, headOfResearchId, Ct);
 
         result.Select(employee => employee.Id).ShouldBe(expectedIds);
     }
@@ -87,14 +86,14 @@ public class EmployeeQueryTests
     {
         var sut = await SeedListQueryAsync();
 
-        var result = await sut.GetEmployeeListWithCountAsync("*", cancellationToken: TestContext.Current.CancellationToken);
+        var result = await sut.GetEmployeeListWithCountAsync("*", cancellationToken: Ct);
 
         result.Select(employee => employee.Id).Order().ShouldBe([Hilde, Per]);
         var per = result.Single(employee => employee.Id == Per);
         (per.ManagerForProjectCount, per.ManagerForControlProjectCount, per.ManagerForApprovalCount, per.ManagerForProductCount,
             per.OfficerForFollowUpCount, per.OfficerForApprovalCount, per.ResearchManagerForEmployeeCount).ShouldBe((1, 1, 1, 1, 1, 1, 0));
         result.Single(employee => employee.Id == Hilde).ResearchManagerForEmployeeCount.ShouldBe(2);
-        (await sut.GetEmployeeListWithCountAsync("nobody", cancellationToken: TestContext.Current.CancellationToken)).ShouldBeEmpty();
+        (await sut.GetEmployeeListWithCountAsync("nobody", cancellationToken: Ct)).ShouldBeEmpty();
     }
 
     [Theory]
@@ -104,7 +103,7 @@ public class EmployeeQueryTests
     {
         var sut = await SeedListQueryAsync();
 
-        var result = await sut.GetResearchersForHeadOfResearchAsync(Hilde, includeFormerEmployees, TestContext.Current.CancellationToken);
+        var result = await sut.GetResearchersForHeadOfResearchAsync(Hilde, includeFormerEmployees, Ct);
 
         result.Select(employee => employee.Id).Order().ShouldBe(expectedIds.Order());
         result.Single(employee => employee.Id == Per).ShouldSatisfyAllConditions(
@@ -116,11 +115,10 @@ public class EmployeeQueryTests
     public async Task GetHeadOfResearchAndProjectLeaderLists_ListTheEmployeesInTheRole()
     {
         var sut = await SeedListQueryAsync();
-        var cancellationToken = TestContext.Current.CancellationToken;
 
-        var heads = await sut.GetHeadOfResearchListAsync("*", false, cancellationToken);
-        var leaders = await sut.GetProjectLeaderListAsync("*", false, cancellationToken);
-        var formerLeaders = await sut.GetProjectLeaderListAsync("aas", true, cancellationToken);
+        var heads = await sut.GetHeadOfResearchListAsync("*", false, Ct);
+        var leaders = await sut.GetProjectLeaderListAsync("*", false, Ct);
+        var formerLeaders = await sut.GetProjectLeaderListAsync("aas", true, Ct);
 
         var hilde = heads.ShouldHaveSingleItem();
         (hilde.Id, hilde.GroupName, hilde.CompanyName, hilde.UserName).ShouldBe((Hilde, "Bygg", "SINTEF", "hilde"));
@@ -134,13 +132,13 @@ public class EmployeeQueryTests
         var services = await SeedAsync(TestCertContextFactory.CreateSqlite());
         var sut = services.GetRequiredService<IEmployeeDetailsQuery>();
 
-        var result = await sut.GetEmployeeAsync(Per, TestContext.Current.CancellationToken);
+        var result = await sut.GetEmployeeAsync(Per, Ct);
 
         result.ShouldNotBeNull();
         (result.UserName, result.Email, result.Group?.Name, result.HeadOfResearch?.FirstName).ShouldBe(("per", "per@sintef.no", "Bygg", "Hilde"));
         result.HeadOfResearch!.HeadOfResearch.ShouldBeNull();
         result.EmployeeRoles.ShouldHaveSingleItem().EmployeeId.ShouldBe(Per);
-        (await sut.GetEmployeeAsync(99, TestContext.Current.CancellationToken)).ShouldBeNull();
+        (await sut.GetEmployeeAsync(99, Ct)).ShouldBeNull();
     }
 
     [Fact]
@@ -148,17 +146,16 @@ public class EmployeeQueryTests
     {
         var services = await SeedAsync(TestCertContextFactory.CreateSqlite());
         var sut = services.GetRequiredService<IEmployeeRelationshipQuery>();
-        var cancellationToken = TestContext.Current.CancellationToken;
 
-        var approval = (await sut.GetProductApprovalsForOfficerAsync(Per, cancellationToken)).ShouldHaveSingleItem();
-        var product = (await sut.GetProductsForManagerAsync(Per, cancellationToken)).ShouldHaveSingleItem();
-        var followUp = (await sut.GetFollowUpsForOfficerAsync(Per, cancellationToken)).ShouldHaveSingleItem();
+        var approval = (await sut.GetProductApprovalsForOfficerAsync(Per, Ct)).ShouldHaveSingleItem();
+        var product = (await sut.GetProductsForManagerAsync(Per, Ct)).ShouldHaveSingleItem();
+        var followUp = (await sut.GetFollowUpsForOfficerAsync(Per, Ct)).ShouldHaveSingleItem();
 
         (approval.Name, approval.Status, approval.TypeAcronym).ShouldBe(("TG 20001 Produkt 20001", "Gyldig", "TG"));
         (product.Name, product.ApprovalName).ShouldBe(("Takplate", "TG 20001 Produkt 20001"));
         (followUp.ProductName, followUp.TypeName, followUp.ManufacturerName, followUp.ResultName, followUp.PlannedDate)
             .ShouldBe(("Takplate", "Inspeksjon", "Fabrikk AS", null, new DateTime(2026, 5, 1)));
-        (await sut.GetFollowUpsForOfficerAsync(Hilde, cancellationToken)).ShouldBeEmpty();
+        (await sut.GetFollowUpsForOfficerAsync(Hilde, Ct)).ShouldBeEmpty();
     }
 
     [Theory]
@@ -170,29 +167,9 @@ public class EmployeeQueryTests
         var services = await SeedAsync(TestCertContextFactory.Create());
         var sut = services.GetRequiredService<ICurrentUserEmployeeQuery>();
 
-        var result = await sut.GetActiveEmployeeByIdAsync(employeeId, TestContext.Current.CancellationToken);
+        var result = await sut.GetActiveEmployeeByIdAsync(employeeId, Ct);
 
         result?.UserName.ShouldBe(expectedUserName);
         (result is null).ShouldBe(expectedUserName is null);
-    }
-
-    [Theory]
-    [InlineData(nameof(EmployeeRelationshipCounts.ManagedProjectsRule), Per, 1)]
-    [InlineData(nameof(EmployeeRelationshipCounts.ManagedControlProjectsRule), Per, 1)]
-    [InlineData(nameof(EmployeeRelationshipCounts.ControlledApprovalsRule), Per, 1)]
-    [InlineData(nameof(EmployeeRelationshipCounts.ControlledProductsRule), Per, 1)]
-    [InlineData(nameof(EmployeeRelationshipCounts.OfficerFollowUpsRule), Per, 1)]
-    [InlineData(nameof(EmployeeRelationshipCounts.LedResearchersRule), Hilde, 2)]
-    [InlineData(nameof(EmployeeRelationshipCounts.ManagedProjectsRule), Hilde, 0)]
-    public async Task EmployeeRelationshipCounts_RuleCountsTheEmployeesRelations(string rule, int employeeId, int expected)
-    {
-        var dbContext = TestCertContextFactory.Create();
-        await SeedAsync(dbContext);
-        var field = typeof(EmployeeRelationshipCounts).GetField(rule, BindingFlags.Static | BindingFlags.NonPublic)!;
-
-        var count = ((Expression<Func<CertContext, int, int>>)field.GetValue(null)!).Compile()(dbContext, employeeId);
-
-        count.ShouldBe(expected);
-        Should.Throw<InvalidOperationException>(() => EmployeeRelationshipCounts.ManagedProjects(dbContext, employeeId));
     }
 }

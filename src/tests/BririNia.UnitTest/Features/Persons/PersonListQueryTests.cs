@@ -11,6 +11,8 @@ namespace BririNia.UnitTest.Features.Persons;
 
 public class PersonListQueryTests
 {
+    private static CancellationToken Ct => TestContext.Current.CancellationToken;
+
     // Kari (Fjordbygg AS, holder contact of two approvals), Ola (two e-mail addresses, no company), Per (an employee).
     private static async Task<IPersonListQuery> SeedAsync(CertContext dbContext)
     {
@@ -25,7 +27,7 @@ public class PersonListQueryTests
             seed.ProductApproval("1", holderContact: kari, controlProject: project),
             seed.ProductApproval("2", holderContact: kari),
             new Product { Name = "Plate", ProductApproval = seed.ProductApproval("3", controlProject: project) });
-        await dbContext.SaveChangesAsync(TestContext.Current.CancellationToken);
+        await dbContext.SaveChangesAsync(Ct);
         return TestServiceProviderFactory.Create(dbContext).GetRequiredService<IPersonListQuery>();
     }
 
@@ -42,7 +44,7 @@ public class PersonListQueryTests
             SortDirection = ListPageSortDirection.Desc,
             PageIndex = 1,
             PageSize = 2
-        }, TestContext.Current.CancellationToken);
+        }, Ct);
 
         result.TotalCount.ShouldBe(3);
         result.PageIndex.ShouldBe(1);
@@ -75,7 +77,7 @@ public class PersonListQueryTests
         {
             Filters = [new PersonListFilter { Field = field, Operator = filterOperator, Value = value }],
             PageSize = 10
-        }, TestContext.Current.CancellationToken);
+        }, Ct);
 
         result.Rows.Select(row => row.Id!.Value).Order().ShouldBe(expectedIds);
     }
@@ -94,7 +96,7 @@ public class PersonListQueryTests
 
         var result = await sut.GetPersonsListPageAsync(
             new PersonListPageParams { SortField = sortField, SortDirection = direction, PageSize = 10 },
-            TestContext.Current.CancellationToken);
+            Ct);
 
         result.Rows.Select(row => row.Id!.Value).ShouldBe(expectedIds);
     }
@@ -110,7 +112,7 @@ public class PersonListQueryTests
 
         var result = await sut.GetPersonsListPageAsync(
             new PersonListPageParams { Search = search, PageSize = 10 },
-            TestContext.Current.CancellationToken);
+            Ct);
 
         result.Rows.Select(row => row.Id!.Value).Order().ShouldBe(expectedIds);
     }
@@ -124,7 +126,7 @@ public class PersonListQueryTests
     {
         var sut = await SeedAsync(TestCertContextFactory.CreateSqlite());
 
-        var result = await sut.GetPersons(search, includeEmployees, TestContext.Current.CancellationToken);
+        var result = await sut.GetPersons(search, includeEmployees, Ct);
 
         result.Select(person => person.Id).ShouldBe(expectedIds);
     }
@@ -134,7 +136,7 @@ public class PersonListQueryTests
     {
         var sut = await SeedAsync(TestCertContextFactory.CreateSqlite());
 
-        var result = await sut.GetPersons("*", includeEmployees: true, TestContext.Current.CancellationToken);
+        var result = await sut.GetPersons("*", includeEmployees: true, Ct);
 
         var per = result.Single(person => person.Id == 3);
         (per.Employee, per.ProjectCount, per.ControlProjectCount, per.ProductApprovalCount, per.ProductCount).ShouldBe((true, 1, 1, 2, 1));
@@ -147,7 +149,7 @@ public class PersonListQueryTests
     {
         var sut = await SeedAsync(TestCertContextFactory.CreateSqlite());
 
-        var csv = await sut.ExportPersonsCsvAsync(new PersonListPageParams { Search = "*" }, TestContext.Current.CancellationToken);
+        var csv = await sut.ExportPersonsCsvAsync(new PersonListPageParams { Search = "*" }, Ct);
 
         csv.Take(3).ShouldBe(Encoding.UTF8.GetPreamble());
         Encoding.UTF8.GetString(csv, 3, csv.Length - 3).ShouldBe(

@@ -8,10 +8,11 @@ namespace BririNia.UnitTest.Features.Persons;
 
 public class PersonRelationshipQueryTests
 {
+    private static CancellationToken Ct => TestContext.Current.CancellationToken;
+
     [Fact]
     public async Task Queries_ListTheProjectsAndApprovalsAPersonOrCompanyIsLinkedTo()
     {
-        var cancellationToken = TestContext.Current.CancellationToken;
         var dbContext = TestCertContextFactory.CreateSqlite();
         var seed = new ApprovalSeed();
         var manager = new Employee { FirstName = "Per", LastName = "Berg", UserName = "per" };
@@ -23,13 +24,13 @@ public class PersonRelationshipQueryTests
             seed.ProductApproval("20002", holder: holder, controlProject: controlProject),
             seed.ProductApproval("20001", holder: holder, holderContact: contact, controlProject: controlProject),
             seed.ProductApproval("20003", holderContact: contact));
-        await dbContext.SaveChangesAsync(cancellationToken);
+        await dbContext.SaveChangesAsync(Ct);
         var sut = TestServiceProviderFactory.Create(dbContext).GetRequiredService<IPersonRelationshipQuery>();
 
-        var projects = await sut.GetProjectsForManagerAsync(manager.Id, cancellationToken);
-        var managed = await sut.GetProductApprovalsForManagerAsync(manager.Id, cancellationToken);
-        var held = await sut.GetProductApprovalsForHolderAsync(holder.Id, cancellationToken);
-        var contactFor = await sut.GetProductApprovalsForHolderContactAsync(contact.Id, cancellationToken);
+        var projects = await sut.GetProjectsForManagerAsync(manager.Id, Ct);
+        var managed = await sut.GetProductApprovalsForManagerAsync(manager.Id, Ct);
+        var held = await sut.GetProductApprovalsForHolderAsync(holder.Id, Ct);
+        var contactFor = await sut.GetProductApprovalsForHolderContactAsync(contact.Id, Ct);
 
         projects.Select(project => (project.Name, project.ControlProject)).ShouldBe([("P1 ", false), ("P2 Kontroll", true)]);
         managed.Select(approval => approval.Name).ShouldBe(["TG 20001 Produkt 20001", "TG 20002 Produkt 20002"]);

@@ -10,6 +10,8 @@ namespace BririNia.UnitTest.Features.Persons;
 
 public class PersonRepositoryTests
 {
+    private static CancellationToken Ct => TestContext.Current.CancellationToken;
+
     private static IPersonRepository Resolve(CertContext dbContext) =>
         TestServiceProviderFactory.Create(dbContext).GetRequiredService<IPersonRepository>();
 
@@ -23,12 +25,12 @@ public class PersonRepositoryTests
 
         var result = await Resolve(dbContext).CreatePersonAsync(
             new PersonCreateDto { FirstName = "Kari", LastName = "Nordmann", Email = email, LogonAccess = logonAccess },
-            TestContext.Current.CancellationToken);
+            Ct);
 
         result.InvitationEmail.ShouldBe(expectedInvitation);
         result.Value.Id.ShouldBeGreaterThan(0);
         result.Value.Name.ShouldBe("Kari Nordmann");
-        (await dbContext.People.SingleAsync(TestContext.Current.CancellationToken)).Email.ShouldBe(email);
+        (await dbContext.People.SingleAsync(Ct)).Email.ShouldBe(email);
     }
 
     [Theory]
@@ -44,12 +46,12 @@ public class PersonRepositoryTests
         dbContext.AddRange(
             new CompanyPerson { Company = new Company { Name = "Fjordbygg AS" }, Person = person, Email = "old@fjordbygg.no" },
             new CompanyPerson { Company = new Company { Name = "Takgruppen AS" }, Person = person });
-        await dbContext.SaveChangesAsync(TestContext.Current.CancellationToken);
+        await dbContext.SaveChangesAsync(Ct);
 
         var result = await Resolve(dbContext).UpdatePersonAsync(
             person.Id,
             new PersonUpdateDto { FirstName = "Kari", LastName = "Berg", Email = email, PrivateEmail = " ", LogonAccess = logonAccess },
-            TestContext.Current.CancellationToken);
+            Ct);
 
         result.InvitationEmail.ShouldBe(expectedInvitation);
         result.Value.LastName.ShouldBe("Berg");
@@ -57,7 +59,7 @@ public class PersonRepositoryTests
         var expectedEmail = string.IsNullOrWhiteSpace(email) ? null : email.Trim();
         person.Email.ShouldBe(expectedEmail);
         person.PrivateEmail.ShouldBeNull();
-        (await dbContext.CompanyPeople.Select(link => link.Email).ToListAsync(TestContext.Current.CancellationToken))
+        (await dbContext.CompanyPeople.Select(link => link.Email).ToListAsync(Ct))
             .ShouldAllBe(linkEmail => linkEmail == (expectedEmail ?? string.Empty));
     }
 
@@ -65,7 +67,7 @@ public class PersonRepositoryTests
     public async Task UpdatePersonAsync_PersonIsGone_Throws()
     {
         await Should.ThrowAsync<InvalidOperationException>(() => Resolve(TestCertContextFactory.Create())
-            .UpdatePersonAsync(5, new PersonUpdateDto(), TestContext.Current.CancellationToken));
+            .UpdatePersonAsync(5, new PersonUpdateDto(), Ct));
     }
 
     [Fact]
@@ -74,14 +76,14 @@ public class PersonRepositoryTests
         var dbContext = TestCertContextFactory.CreateSqlite();
         var person = new Person { FirstName = "Kari", LastName = "Nordmann" };
         dbContext.Add(new CompanyPerson { Company = new Company { Name = "Fjordbygg AS" }, Person = person });
-        await dbContext.SaveChangesAsync(TestContext.Current.CancellationToken);
+        await dbContext.SaveChangesAsync(Ct);
         var sut = Resolve(dbContext);
 
-        (await sut.DeletePersonAsync(person.Id, TestContext.Current.CancellationToken)).ShouldBeTrue();
-        (await sut.DeletePersonAsync(person.Id, TestContext.Current.CancellationToken)).ShouldBeFalse();
+        (await sut.DeletePersonAsync(person.Id, Ct)).ShouldBeTrue();
+        (await sut.DeletePersonAsync(person.Id, Ct)).ShouldBeFalse();
 
-        (await dbContext.People.AnyAsync(TestContext.Current.CancellationToken)).ShouldBeFalse();
-        (await dbContext.CompanyPeople.AnyAsync(TestContext.Current.CancellationToken)).ShouldBeFalse();
+        (await dbContext.People.AnyAsync(Ct)).ShouldBeFalse();
+        (await dbContext.CompanyPeople.AnyAsync(Ct)).ShouldBeFalse();
     }
 
     [Fact]
@@ -92,18 +94,18 @@ public class PersonRepositoryTests
         var to = new Company { Name = "Takgruppen AS" };
         var person = new Person { FirstName = "Kari", LastName = "Nordmann", Email = "kari@fjordbygg.no" };
         dbContext.AddRange(to, new CompanyPerson { Company = from, Person = person });
-        await dbContext.SaveChangesAsync(TestContext.Current.CancellationToken);
+        await dbContext.SaveChangesAsync(Ct);
 
         var result = await Resolve(dbContext).MovePersonCompanyAsync(
             person.Id,
             new MovePersonCompanyDto { FromCompanyId = from.Id, ToCompanyId = to.Id },
-            TestContext.Current.CancellationToken);
+            Ct);
 
         result.Outcome.ShouldBe(PersonCompanyMoveOutcome.Success);
         result.Person.ShouldNotBeNull();
         result.Person.CompanyId.ShouldBe(to.Id);
         result.Person.Organisations.Select(organisation => organisation.Name).ShouldBe(["Takgruppen AS"]);
-        var link = await dbContext.CompanyPeople.AsNoTracking().SingleAsync(TestContext.Current.CancellationToken);
+        var link = await dbContext.CompanyPeople.AsNoTracking().SingleAsync(Ct);
         (link.CompanyId, link.Email).ShouldBe((to.Id, "kari@fjordbygg.no"));
     }
 
@@ -117,15 +119,15 @@ public class PersonRepositoryTests
         var dbContext = TestCertContextFactory.CreateSqlite();
         var person = new Person { Id = 1, FirstName = "Kari", LastName = "Nordmann" };
         dbContext.AddRange(new Company { Id = 2, Name = "Takgruppen AS" }, new CompanyPerson { Company = new Company { Id = 1, Name = "Fjordbygg AS" }, Person = person });
-        await dbContext.SaveChangesAsync(TestContext.Current.CancellationToken);
+        await dbContext.SaveChangesAsync(Ct);
 
         var result = await Resolve(dbContext).MovePersonCompanyAsync(
             personId,
             new MovePersonCompanyDto { FromCompanyId = fromCompanyId, ToCompanyId = toCompanyId },
-            TestContext.Current.CancellationToken);
+            Ct);
 
         result.ShouldBe(new PersonCompanyMoveResult(expected));
-        (await dbContext.CompanyPeople.AsNoTracking().SingleAsync(TestContext.Current.CancellationToken)).CompanyId.ShouldBe(1);
+        (await dbContext.CompanyPeople.AsNoTracking().SingleAsync(Ct)).CompanyId.ShouldBe(1);
     }
 
     [Theory]
@@ -135,10 +137,10 @@ public class PersonRepositoryTests
     {
         var dbContext = TestCertContextFactory.Create();
         dbContext.People.Add(new Person { Id = 1, FirstName = "Kari", LastName = "Nordmann" });
-        await dbContext.SaveChangesAsync(TestContext.Current.CancellationToken);
+        await dbContext.SaveChangesAsync(Ct);
 
         var sut = TestServiceProviderFactory.Create(dbContext).GetRequiredService<IPersonMutationFacts>();
 
-        (await sut.PersonExistsAsync(id, TestContext.Current.CancellationToken)).ShouldBe(expected);
+        (await sut.PersonExistsAsync(id, Ct)).ShouldBe(expected);
     }
 }
