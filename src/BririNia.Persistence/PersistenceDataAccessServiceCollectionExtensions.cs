@@ -1,7 +1,3 @@
-#if false
-using BririNia.Application.Features.Dashboard;
-using BririNia.Persistence.Features.Dashboard;
-#endif
 using BririNia.Application.Authentication;
 using BririNia.Application.Common.Outbox;
 using BririNia.Application.Common.Transactions;
@@ -19,6 +15,7 @@ using BririNia.Application.Features.ApprovalSnapshots;
 using BririNia.Application.Features.AuditEvents;
 using BririNia.Application.Features.Companies;
 using BririNia.Application.Features.ControlFees;
+using BririNia.Application.Features.Dashboard;
 using BririNia.Application.Features.Documents;
 using BririNia.Application.Features.Employees;
 using BririNia.Application.Features.FollowUps;
@@ -52,6 +49,7 @@ using BririNia.Persistence.Features.ApprovalSnapshots;
 using BririNia.Persistence.Features.AuditEvents;
 using BririNia.Persistence.Features.Companies;
 using BririNia.Persistence.Features.ControlFees;
+using BririNia.Persistence.Features.Dashboard;
 using BririNia.Persistence.Features.Documents;
 using BririNia.Persistence.Features.Employees;
 using BririNia.Persistence.Features.FollowUps;
@@ -118,9 +116,13 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IControlFeeQuery, ControlFeeQuery>();
         services.AddScoped<IControlFeeRepository, ControlFeeRepository>();
 
-#if false
         services.AddScoped<IDashboardHomeQuery, DashboardHomeQuery>();
-#endif
+        services.AddScoped<IProjectLeaderDashboardHomeQuery, ProjectLeaderDashboardHomeQuery>();
+        services.AddScoped<IProjectLeaderRevisionListQuery, ProjectLeaderRevisionListQuery>();
+        services.AddScoped<IProjectLeaderRecentActivityQuery, ProjectLeaderRecentActivityQuery>();
+        services.AddScoped<IHeadOfResearchDashboardHomeQuery, HeadOfResearchDashboardHomeQuery>();
+        services.AddScoped<ISicDashboardHomeQuery, SicDashboardHomeQuery>();
+        services.AddScoped<IPersonCertificationDashboardHomeQuery, PersonCertificationDashboardHomeQuery>();
 
         services.AddScoped<IApprovalDocumentListQuery, ApprovalDocumentListQuery>();
         services.AddScoped<IApprovalDocumentStorageContextQuery, ApprovalDocumentStorageContextQuery>();
@@ -218,9 +220,7 @@ internal static class PersistenceDataAccessServiceCollectionExtensions
         services.AddScoped<IAvailableReportYearsQuery, AvailableReportYearsQuery>();
         services.AddScoped<IDashboardApprovalSeriesQuery, DashboardApprovalSeriesQuery>();
         services.AddScoped<ILatestPublishedApprovalQuery, LatestPublishedApprovalQuery>();
-#if false
-        services.AddScoped<IDashboardExpiringApprovalQuery, DashboardExpiringApprovalQuery>();
-#endif
+        services.AddScoped<IDashboardExpiringPersonApprovalQuery, DashboardExpiringPersonApprovalQuery>();
 
         services.AddScoped<RevisionChecklistRepository>();
         services.AddScoped<IRevisionChecklistQuery>(provider => provider.GetRequiredService<RevisionChecklistRepository>());

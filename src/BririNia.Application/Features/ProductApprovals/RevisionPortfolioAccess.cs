@@ -1,3 +1,5 @@
+using BririNia.Application.Authentication;
+
 namespace BririNia.Application.Features.ProductApprovals;
 
 // What of the revision portfolio an employee may read; the default reads nothing.
@@ -10,4 +12,14 @@ public sealed record RevisionPortfolioAccess
     public bool CanReadProjectLeaderPortfolio { get; init; }
 
     public bool HasScopedPortfolioReadAccess => CanReadOwnResearchPortfolio || CanReadProjectLeaderPortfolio;
+
+    // The signed-in employee's access: a project leader reads the portfolio of their head of research.
+    public static RevisionPortfolioAccess For(CurrentEmployeeContext userContext) => new()
+    {
+        EmployeeId = userContext.EmployeeId,
+        ProjectLeaderHeadOfResearchId = userContext.HeadOfResearchId,
+        CanReadAllPortfolios = userContext.CanReadAllPortfolios,
+        CanReadOwnResearchPortfolio = userContext.CanReadOwnResearchPortfolio,
+        CanReadProjectLeaderPortfolio = userContext.CanReadProjectLeaderPortfolio
+    };
 }

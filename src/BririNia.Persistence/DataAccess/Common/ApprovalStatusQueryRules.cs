@@ -21,7 +21,13 @@ internal static class ApprovalStatusQueryRules
 
     internal static Expression<Func<ProductApproval, bool>> ProductApprovalExpiringWithin(
         DateTime asOf,
+        DateTime cutoff) => ExpiringWithin<ProductApproval>(asOf, cutoff);
+
+    // Valid, unrevoked approvals of any kind whose valid-to date falls between the two days.
+    internal static Expression<Func<TApproval, bool>> ExpiringWithin<TApproval>(
+        DateTime asOf,
         DateTime cutoff)
+        where TApproval : Approval
     {
         var startDate = asOf.Date;
         var cutoffDate = cutoff.Date;
@@ -32,6 +38,9 @@ internal static class ApprovalStatusQueryRules
             approval.ValidToDate >= startDate &&
             approval.ValidToDate <= cutoffDate;
     }
+
+    internal static IQueryable<ProductApproval> WhereExpiringWithin(this IQueryable<ProductApproval> approvals, DateTime asOf, DateTime cutoff) =>
+        approvals.Where(ExpiringWithin<ProductApproval>(asOf, cutoff));
 
     internal static Expression<Func<Approval, bool>> RenewalPending(DateTime cutoff) =>
         approval =>

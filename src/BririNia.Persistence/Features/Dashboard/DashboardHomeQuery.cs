@@ -1,18 +1,26 @@
+using BririNia.Application.Authentication;
 using BririNia.Application.Features.Dashboard;
-using BririNia.Domain.Approval;
-using BririNia.Domain.Checklist;
+using BririNia.Application.Features.ProductApprovals;
 using BririNia.Domain.Utility;
+using BririNia.Persistence.DataAccess.Common;
+using BririNia.Persistence.Features.ProductApprovals;
+using BririNia.Persistence.Model;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Options;
 
 namespace BririNia.Persistence.Features.Dashboard;
 
-public sealed partial class DashboardHomeQuery : IDashboardHomeQuery
+public sealed partial class DashboardHomeQuery(
+    CertContext dbContext,
+    IOptions<DashboardHomeOptions> options) : IDashboardHomeQuery
 {
+    private readonly CertContext _dbContext = dbContext;
+    private readonly DashboardHomeOptions _options = options.Value;
+
     public async Task<ProjectLeaderRevisionListPageData> GetProjectLeaderRevisionListPageDataAsync(
-        ProjectLeaderRevisionListQueryParameters parameters,
+        ProjectLeaderRevisionListPageParams parameters,
         DateTime now,
-        CurrentUserContext userContext,
+        CurrentEmployeeContext userContext,
         CancellationToken cancellationToken)
     {
         int employeeId = userContext.EmployeeId;
@@ -73,7 +81,7 @@ public sealed partial class DashboardHomeQuery : IDashboardHomeQuery
         if (pageRows.Count == 0)
         {
             return new ProjectLeaderRevisionListPageData(
-                new List<ProjectLeaderRevisionRow>(),
+                new List<RevisionRow>(),
                 totalCount,
                 approvalTypeCounts.Where(count => !string.IsNullOrEmpty(count.ApprovalTypeCode)).ToList());
         }
@@ -101,28 +109,28 @@ public sealed partial class DashboardHomeQuery : IDashboardHomeQuery
             .OfType<int>()
             .ToList();
 
-        List<ProjectLeaderRevisionChecklistSectionRow> sectionSummaries = checklistIds.Count == 0
-            ? new List<ProjectLeaderRevisionChecklistSectionRow>()
+        List<RevisionChecklistSectionRow> sectionSummaries = checklistIds.Count == 0
+            ? new List<RevisionChecklistSectionRow>()
             : await GetChecklistSectionSummariesAsync(now, checklistIds, cancellationToken);
 
-        List<ProjectLeaderRevisionChecklistTaskRow> checklistTaskRows = checklistIds.Count == 0
-            ? new List<ProjectLeaderRevisionChecklistTaskRow>()
+        List<RevisionChecklistTaskRow> checklistTaskRows = checklistIds.Count == 0
+            ? new List<RevisionChecklistTaskRow>()
             : await GetChecklistTaskRowsAsync(checklistIds, cancellationToken);
 
-        Dictionary<int, List<ProjectLeaderRevisionChecklistSectionRow>> sectionSummariesByChecklistId = sectionSummaries
+        Dictionary<int, List<RevisionChecklistSectionRow>> sectionSummariesByChecklistId = sectionSummaries
             .GroupBy(section => section.RevisionChecklistId)
             .ToDictionary(
                 group => group.Key,
                 group => group.OrderBy(section => section.SectionNumber).ToList());
 
-        Dictionary<int, List<ProjectLeaderRevisionChecklistTaskRow>> taskRowsByChecklistId = checklistTaskRows
+        Dictionary<int, List<RevisionChecklistTaskRow>> taskRowsByChecklistId = checklistTaskRows
             .GroupBy(task => task.RevisionChecklistId)
             .ToDictionary(
                 group => group.Key,
                 group => group.OrderBy(task => task.SectionNumber).ThenBy(task => task.Order).ToList());
 
         var rows = pageRows
-            .Select(row => new ProjectLeaderRevisionApprovalRow
+            .Select(row => new RevisionApprovalRow
             {
                 Id = row.Id,
                 ApprovalTypeCode = row.ApprovalTypeCode,
@@ -151,4 +159,81 @@ public sealed partial class DashboardHomeQuery : IDashboardHomeQuery
             totalCount,
             approvalTypeCounts.Where(count => !string.IsNullOrEmpty(count.ApprovalTypeCode)).ToList());
     }
+
+    // The approvals of the employee's revision portfolio with their latest active or completed checklist, as flat rows.
+    private IQueryable<ProjectLeaderRevisionListProjection> BuildProjectLeaderRevisionListQuery(
+        DateTime now,
+        CurrentEmployeeContext userContext)
+    {
+        var activeChecklists = _dbContext.RevisionChecklists.AsNoTracking()
+            .Where(checklist => checklist.IsActive || checklist.CompletedAt != null);
+        var relevantChecklistTasks = RevisionChecklistTaskQueryRules.WhereRelevant(_dbContext.RevisionChecklistTasks.AsNoTracking())
+            .Where(task => task.Section!.RevisionChecklist != null && (task.Section.RevisionChecklist.IsActive || task.Section.RevisionChecklist.CompletedAt != null));
+        var openChecklistTasks = RevisionChecklistTaskQueryRules.WhereOpen(relevantChecklistTasks);
+        var overdueChecklistTasks = RevisionChecklistTaskQueryRules.WhereOverdue(relevantChecklistTasks, now);
+
+        return _dbContext.ProductApprovals
+            .AsNoTracking()
+            .ApplyActiveRevisionPortfolioRouting()
+            .ApplyRevisionPortfolioAccessScope(_dbContext.Projects.AsNoTracking(), RevisionPortfolioAccess.For(userContext))
+            .Select(approval => new ProjectLeaderRevisionListProjection
+            {
+                Id = approval.Id,
+                ApprovalTypeCode = approval.ApprovalType != null ? approval.ApprovalType.Code! : null!,
+                Number = approval.Number,
+                Name = approval.Name,
+                HolderName = approval.Holder != null ? approval.Holder.Name : null!,
+                ValidToDate = approval.ValidToDate,
+                RenewalIntent = approval.RenewalIntent,
+                UnderRevision = approval.UnderRevision,
+                RevisionOfficerId = approval.RevisionOfficerId,
+                RevisionOfficerName = approval.RevisionOfficer != null
+                    ? approval.RevisionOfficer.FirstName + " " + approval.RevisionOfficer.LastName
+                    : null!,
+                QualityAssurerId = approval.QualityAssurerId,
+                QualityAssurerName = approval.QualityAssurer != null
+                    ? approval.QualityAssurer.FirstName + " " + approval.QualityAssurer.LastName
+                    : null!,
+                ControlProjectManagerId = approval.ControlProject != null ? approval.ControlProject.ProjectManagerId : null,
+                ControlProjectManagerName = approval.ControlProject != null && approval.ControlProject.ProjectManager != null
+                    ? approval.ControlProject.ProjectManager.FirstName + " " + approval.ControlProject.ProjectManager.LastName
+                    : null!,
+                RevisionChecklistId = activeChecklists
+                    .Where(checklist => checklist.ApprovalId == approval.Id)
+                    .OrderByDescending(checklist => checklist.Id)
+                    .Select(checklist => (int?)checklist.Id)
+                    .FirstOrDefault(),
+                ChecklistCompletedAt = activeChecklists
+                    .Where(checklist => checklist.ApprovalId == approval.Id)
+                    .OrderByDescending(checklist => checklist.Id)
+                    .Select(checklist => checklist.CompletedAt)
+                    .FirstOrDefault(),
+                HasIncompleteChecklistTasks = openChecklistTasks.Any(task => task.Section!.RevisionChecklist!.ApprovalId == approval.Id),
+                HasOverdueChecklistTasks = overdueChecklistTasks.Any(task => task.Section!.RevisionChecklist!.ApprovalId == approval.Id)
+            });
+    }
+
+    private Task<List<RevisionChecklistSectionRow>> GetChecklistSectionSummariesAsync(
+        DateTime now,
+        IReadOnlyCollection<int> checklistIds,
+        CancellationToken cancellationToken) =>
+        RevisionRowQuery.GetChecklistSectionSummariesAsync(_dbContext, now, checklistIds, cancellationToken);
+
+    private async Task<List<RevisionChecklistTaskRow>> GetChecklistTaskRowsAsync(
+        IReadOnlyCollection<int> checklistIds,
+        CancellationToken cancellationToken) =>
+        (await RevisionRowQuery.GetChecklistTasksByChecklistIdAsync(_dbContext, checklistIds, cancellationToken))
+            .Values
+            .SelectMany(tasks => tasks)
+            .ToList();
+
+    private static List<RevisionRow> CreateProjectLeaderRevisionRows(
+        DateTime now,
+        List<RevisionApprovalRow> rows,
+        Dictionary<int, RevisionChecklistSummaryRow> checklistSummaries,
+        Dictionary<int, List<RevisionChecklistSectionRow>> sectionsByChecklistId,
+        Dictionary<int, List<RevisionChecklistTaskRow>> tasksByChecklistId) =>
+        RevisionRowQuery.CreateRevisionRows(now, rows, checklistSummaries, checklistId => checklistId is int id
+            ? new RevisionChecklistDetail(sectionsByChecklistId.GetValueOrDefault(id) ?? [], tasksByChecklistId.GetValueOrDefault(id) ?? [])
+            : new RevisionChecklistDetail([], []));
 }

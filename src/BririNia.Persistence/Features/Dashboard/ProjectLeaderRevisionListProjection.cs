@@ -1,3 +1,4 @@
+using BririNia.Application.Features.Dashboard;
 using BririNia.Domain.Utility;
 
 namespace BririNia.Persistence.Features.Dashboard;
@@ -39,4 +40,10 @@ internal sealed class ProjectLeaderRevisionListProjection
     public string Number { get; set; } = string.Empty;
 
     public string Name { get; set; } = string.Empty;
+
+    public RevisionApprovalRow Approval { get; set; }
+
+    public bool IsWaitingForReply { get; set; }
+
+    public bool HasAnyChecklist { get; set; }
 }

@@ -69,7 +69,7 @@ public sealed class ProjectLeaderRevisionListQuery(
         var checklistIds = checklistSummaryByApprovalId.Values.Select(summary => summary.RevisionChecklistId).OfType<int>().ToList();
         var sectionsByChecklistId = checklistIds.Count == 0
             ? []
-            : await GetChecklistSectionSummariesAsync(now, checklistIds, cancellationToken);
+            : await RevisionRowQuery.GetChecklistSectionSummariesAsync(dbContext, now, checklistIds, cancellationToken);
         var tasksByChecklistId = checklistIds.Count == 0
             ? []
             : await RevisionRowQuery.GetChecklistTasksByChecklistIdAsync(dbContext, checklistIds, cancellationToken);
@@ -147,26 +147,5 @@ public sealed class ProjectLeaderRevisionListQuery(
             });
 
         return projectLeaderQuery;
-    }
-
-    private async Task<List<RevisionChecklistSectionRow>> GetChecklistSectionSummariesAsync(
-        DateTime now,
-        IReadOnlyCollection<int> checklistIds,
-        CancellationToken cancellationToken) {
-        var relevantTasks = dbContext.RevisionChecklistTasks.AsNoTracking().Where(task => !task.IsNotRelevant);
-        var completedTasks = RevisionChecklistTaskQueryRules.WhereCompleted(relevantTasks);
-        var overdueTasks = RevisionChecklistTaskQueryRules.WhereOverdue(relevantTasks, now);
-
-        return await dbContext.RevisionChecklistSections.AsNoTracking()
-            .Where(section => !section.IsNotRelevant && checklistIds.Contains(section.RevisionChecklistId))
-            .Select(section => new RevisionChecklistSectionRow {
-                RevisionChecklistId = section.RevisionChecklistId,
-                SectionNumber = section.SectionNumber,
-                Title = section.Title,
-                TotalTasks = relevantTasks.Count(task => task.SectionId == section.Id),
-                CompletedTasks = completedTasks.Count(task => task.SectionId == section.Id),
-                OverdueTasks = overdueTasks.Count(task => task.SectionId == section.Id)
-            })
-            .ToListAsync(cancellationToken);
     }
 }

@@ -83,4 +83,27 @@ internal static class RevisionRowQuery
                     .ThenBy(task => task.Order)
                     .ToList());
     }
+
+    public static async Task<List<RevisionChecklistSectionRow>> GetChecklistSectionSummariesAsync(
+        CertContext dbContext,
+        DateTime now,
+        IReadOnlyCollection<int> checklistIds,
+        CancellationToken cancellationToken)
+    {
+        var relevantTasks = dbContext.RevisionChecklistTasks.AsNoTracking().Where(task => !task.IsNotRelevant);
+        var completedTasks = RevisionChecklistTaskQueryRules.WhereCompleted(relevantTasks);
+        var overdueTasks = RevisionChecklistTaskQueryRules.WhereOverdue(relevantTasks, now);
+
+        return await dbContext.RevisionChecklistSections.AsNoTracking()
+            .Where(section => !section.IsNotRelevant && checklistIds.Contains(section.RevisionChecklistId))
+            .Select(section => new RevisionChecklistSectionRow {
+                RevisionChecklistId = section.RevisionChecklistId,
+                SectionNumber = section.SectionNumber,
+                Title = section.Title,
+                TotalTasks = relevantTasks.Count(task => task.SectionId == section.Id),
+                CompletedTasks = completedTasks.Count(task => task.SectionId == section.Id),
+                OverdueTasks = overdueTasks.Count(task => task.SectionId == section.Id)
+            })
+            .ToListAsync(cancellationToken);
+    }
 }

@@ -57,7 +57,7 @@ public sealed class SicDashboardHomeQuery : ISicDashboardHomeQuery
           Id = a.Id,
           ApprovalTypeId = a.ApprovalTypeId,
           ApprovalTypeCode = dbContext.ApprovalTypes
-                    .Where(type => type.Id == (int)a.ApprovalTypeId)
+                    .Where(type => type.Id == a.ApprovalTypeId)
                     .Select(type => type.Code)
                     .FirstOrDefault(),
           ApplicantName = a.ApplicantName(),

@@ -129,6 +129,26 @@ public class ReportQueriesTests
         (response.StartingYear, response.EndingYear, response.SnapshotStartYear).ShouldBe(("2024", "2025", null));
     }
 
+    [Fact]
+    public async Task GetExpiringPersonApprovalsAsync_ListsValidUnrevokedPersonApprovalsExpiringInTheWindow_WithTheirDiscipline()
+    {
+        var today = DateTime.Today;
+        var welding = new ApprovalDiscipline { Name = "Sveising" };
+        Seed(
+            Person("2", approval => { approval.ValidToDate = today.AddDays(20); approval.Standard = new ApprovalStandard { Name = "NS-EN 9606", ApprovalDiscipline = welding }; }),
+            Person("1", approval => { approval.ValidToDate = today; approval.ApprovalDiscipline = new ApprovalDiscipline { Name = "Lodding" }; }),
+            Person("3", approval => approval.ValidToDate = today.AddDays(20)),
+            Person("4", approval => approval.ValidToDate = today.AddDays(31)),
+            Person("5", approval => approval.ValidToDate = today.AddDays(-1)),
+            Person("6", approval => { approval.ValidToDate = today.AddDays(5); approval.RevocedDate = today; }),
+            Person("7", approval => { approval.ValidToDate = today.AddDays(5); approval.ApprovalStatusId = 2; }));
+
+        var items = await Sut<IDashboardExpiringPersonApprovalQuery>().GetExpiringPersonApprovalsAsync(today, today.AddDays(30), TestContext.Current.CancellationToken);
+
+        items.Select(item => $"{item.Number}|{item.Discipline}|{item.ValidToDate:yyyy-MM-dd}").ShouldBe(
+            [$"1|Lodding|{today:yyyy-MM-dd}", $"2|Sveising|{today.AddDays(20):yyyy-MM-dd}", $"3||{today.AddDays(20):yyyy-MM-dd}"]);
+    }
+
     private T Sut<T>() where T : notnull => TestServiceProviderFactory.Create(_dbContext).GetRequiredService<T>();
 
     private static Action<ProductApproval> Issued(int year, ApprovalTypeId typeId) => approval =>

@@ -1,0 +1,9 @@
+namespace BririNia.Application.Features.Dashboard;
+
+public interface IHeadOfResearchDashboardHomeQuery
+{
+    Task<HeadOfResearchDashboardHomeData> GetHeadOfResearchDashboardDataAsync(
+        DateTime now,
+        int employeeId,
+        CancellationToken cancellationToken);
+}

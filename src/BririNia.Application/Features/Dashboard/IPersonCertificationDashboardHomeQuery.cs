@@ -1,0 +1,6 @@
+namespace BririNia.Application.Features.Dashboard;
+
+public interface IPersonCertificationDashboardHomeQuery
+{
+    Task<int> CountActivePersonCertificationsAsync(CancellationToken cancellationToken);
+}

@@ -1,0 +1,6 @@
+namespace BririNia.Application.Features.Dashboard;
+
+public interface ISicDashboardHomeQuery
+{
+    Task<SicDashboardHomeData> GetSicDashboardDataAsync(DateTime now, CancellationToken cancellationToken);
+}

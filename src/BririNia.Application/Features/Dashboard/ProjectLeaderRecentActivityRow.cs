@@ -1,0 +1,9 @@
+namespace BririNia.Application.Features.Dashboard;
+
+public sealed record ProjectLeaderRecentActivityRow(
+    int ApprovalId,
+    string? ApprovalTypeCode,
+    string ApprovalNumber,
+    string ApprovalName,
+    DateTime OccurredAtUtc,
+    ProjectLeaderRecentActivityContext Context);

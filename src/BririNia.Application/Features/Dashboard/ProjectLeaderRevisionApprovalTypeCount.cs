@@ -1,0 +1,3 @@
+namespace BririNia.Application.Features.Dashboard;
+
+public sealed record ProjectLeaderRevisionApprovalTypeCount(string ApprovalTypeCode, int Count);

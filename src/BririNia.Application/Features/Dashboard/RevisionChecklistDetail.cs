@@ -1,0 +1,5 @@
+namespace BririNia.Application.Features.Dashboard;
+
+public sealed record RevisionChecklistDetail(
+    IReadOnlyList<RevisionChecklistSectionRow> Sections,
+    IReadOnlyList<RevisionChecklistTaskRow> Tasks);
