@@ -182,7 +182,7 @@ public sealed partial class DashboardHomeQuery(
                 ApprovalTypeCode = approval.ApprovalType != null ? approval.ApprovalType.Code! : null!,
                 Number = approval.Number,
                 Name = approval.Name,
-                HolderName = approval.Holder != null ? approval.Holder.Name : null!,
+                HolderName = approval.Holder != null ? approval.Holder.Name! : null!,
                 ValidToDate = approval.ValidToDate,
                 RenewalIntent = approval.RenewalIntent,
                 UnderRevision = approval.UnderRevision,
