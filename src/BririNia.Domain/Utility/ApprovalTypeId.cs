@@ -14,10 +14,7 @@ public enum ApprovalTypeId
     ProductCertificate,
     Cpr,
     PersonCertification,
-    Testing_And_Calibration,
-    Product_Safety,
-    Construction_Product_Regulation,
-    Person,
+    Person = 15,
     PersonApproval,
     CeForSingleProducts,
     CeForGroupOfProducts,
@@ -39,5 +36,9 @@ public enum ApprovalTypeId
     PhaseIExtension,
     PhaseIIExtension,
     StartUpApproval,
-    Variation
+    Variation,
+    // Another version's names of three types above; declared last, so that the values keep their own names.
+    Testing_And_Calibration = TechnicalApproval,
+    Product_Safety = ProductCertificate,
+    Construction_Product_Regulation = Cpr
 }

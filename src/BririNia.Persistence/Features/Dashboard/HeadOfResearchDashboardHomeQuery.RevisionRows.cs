@@ -1,4 +1,5 @@
 using BririNia.Application.Features.Dashboard;
+using BririNia.Persistence.Features.ProductApprovals;
 using Microsoft.EntityFrameworkCore;
 
 namespace BririNia.Persistence.Features.Dashboard;
@@ -17,6 +18,7 @@ public sealed partial class HeadOfResearchDashboardHomeQuery
 
         var approvalRows = await _dbContext.ProductApprovals
             .AsNoTracking()
+            .ApplyRevisionPortfolioRouting()
             .Where(approval =>
                 approval.HeadOfResearchId == employeeId
                 && RevisionPortfolioApprovalTypeIds.Contains(approval.ApprovalTypeId)

@@ -32,6 +32,7 @@ public class RoleDashboardTests : IDisposable
         var expired = _seed.Approval(-10, Project);
         _seed.Approval(400, Project);
         _seed.Approval(30, approval => { Project(approval); approval.ApprovalStatusId = 2; });
+        _seed.Approval(30, approval => { Project(approval); approval.RevisionPortfolioRoutingMode = RevisionPortfolioRoutingMode.ExcludedFromPortfolio; });
         _seed.Approval(30, approval => approval.HeadOfResearch = head);
         var older = _seed.Application("Eldre", ApprovalTypeId.TechnicalApproval, 9, submission => submission.AssignedHeadOfResearch = head);
         var newer = _seed.Application("Nyere", ApprovalTypeId.TechnicalApproval, 2, submission => submission.AssignedHeadOfResearch = head);

@@ -95,12 +95,12 @@ public class ReportQueriesTests
     public async Task GetValidApprovalsCountPerYear_CountsTheValidApprovalsOfTheTypeIssuedEachYear(string approvalType, string expected)
     {
         Seed(
-            Product("1", Issued(2024, ApprovalTypeId.Testing_And_Calibration)),
-            Product("2", Issued(2024, ApprovalTypeId.Testing_And_Calibration)),
-            Product("3", Issued(2025, ApprovalTypeId.Testing_And_Calibration)),
-            Product("4", Issued(2022, ApprovalTypeId.Testing_And_Calibration)),
-            Product("5", approval => { Issued(2025, ApprovalTypeId.Testing_And_Calibration)(approval); approval.ApprovalStatusId = 2; }),
-            Product("6", Issued(2023, ApprovalTypeId.Product_Safety)),
+            Product("1", Issued(2024, ApprovalTypeId.TechnicalApproval)),
+            Product("2", Issued(2024, ApprovalTypeId.TechnicalApproval)),
+            Product("3", Issued(2025, ApprovalTypeId.TechnicalApproval)),
+            Product("4", Issued(2022, ApprovalTypeId.TechnicalApproval)),
+            Product("5", approval => { Issued(2025, ApprovalTypeId.TechnicalApproval)(approval); approval.ApprovalStatusId = 2; }),
+            Product("6", Issued(2023, ApprovalTypeId.ProductCertificate)),
             Person("7", approval => approval.IssuedDate = new DateTime(2025, 6, 1)));
 
         var response = await Sut<IApprovalYearReportQuery>().GetValidApprovalsCountPerYear(
@@ -192,8 +192,7 @@ public class ReportQueriesTests
             new ApprovalStatus { Id = 1, Name = "Gyldig" },
             new ApprovalStatus { Id = 2, Name = "Ugyldig" },
             new ApprovalType { Id = ApprovalTypeId.TechnicalApproval, Code = "TG", Name = "Teknisk godkjenning" },
-            new ApprovalType { Id = ApprovalTypeId.Testing_And_Calibration, Code = "TK", Name = "Testing" },
-            new ApprovalType { Id = ApprovalTypeId.Product_Safety, Code = "PS", Name = "Produktsikkerhet" },
+            new ApprovalType { Id = ApprovalTypeId.ProductCertificate, Code = "PS", Name = "Produktsertifikat" },
             new ApprovalType { Id = ApprovalTypeId.PersonCertification, Code = "PC", Name = "Person" });
         _dbContext.AddRange(approvals);
         _dbContext.SaveChanges();
