@@ -162,7 +162,9 @@ public sealed partial class CompanyQuery(
                 cancellationToken)
         };
 
-        var query = ApplyCompanyStatusTab(baseQuery, parameters.StatusTab);
+        var query = parameters.IncludeInactive && parameters.StatusTab == CompanyListStatusTab.Active
+            ? baseQuery
+            : ApplyCompanyStatusTab(baseQuery, parameters.StatusTab);
         query = ApplyCompanyQuickSearch(query, search);
         query = ApplyCompanyColumnFilters(query, filters);
 

@@ -85,7 +85,13 @@ public sealed partial class PersonRepository : IPersonRepository
         return true;
     }
 
-    public async Task<PersonCompanyMoveResult> MovePersonCompanyAsync(
+    public Task<PersonCompanyMoveResult> MovePersonCompanyAsync(
+        int id,
+        MovePersonCompanyDto moveDto,
+        CancellationToken cancellationToken) =>
+        _dbContext.Database.CreateExecutionStrategy().ExecuteAsync(() => MovePersonCompanyCoreAsync(id, moveDto, cancellationToken));
+
+    private async Task<PersonCompanyMoveResult> MovePersonCompanyCoreAsync(
         int id,
         MovePersonCompanyDto moveDto,
         CancellationToken cancellationToken)

@@ -2,6 +2,7 @@ using BririNia.Persistence.Model;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Diagnostics;
+using Microsoft.EntityFrameworkCore.Infrastructure;
 
 namespace BririNia.UnitTest.TestSupport;
 
@@ -19,13 +20,16 @@ public static class TestCertContextFactory
     }
 
     // A CertContext on SQLite in memory, for jobs that need a relational engine; the connection stays open with the context.
-    public static CertContext CreateSqlite(params IInterceptor[] interceptors)
+    public static CertContext CreateSqlite(params IInterceptor[] interceptors) => CreateSqlite(null, interceptors);
+
+    // The same, with the SQLite options given (an execution strategy, say).
+    public static CertContext CreateSqlite(Action<SqliteDbContextOptionsBuilder>? sqliteOptions, params IInterceptor[] interceptors)
     {
         var connection = new SqliteConnection("DataSource=:memory:");
         connection.Open();
 
         var options = new DbContextOptionsBuilder<CertContext>()
-            .UseSqlite(connection)
+            .UseSqlite(connection, sqliteOptions)
             .AddInterceptors(interceptors)
             .Options;
 

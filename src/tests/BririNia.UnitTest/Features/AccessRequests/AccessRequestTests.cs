@@ -86,6 +86,22 @@ public class AccessRequestTests
     }
 
     [Fact]
+    public async Task ApproveAsync_SecondGrantForANewEmail_FindsThePersonTheFirstCreated()
+    {
+        var cancellationToken = TestContext.Current.CancellationToken;
+        var first = Request(AccessRequestKind.Grant);
+        var second = Request(AccessRequestKind.Grant, "Ny.Bruker@takverk.example", day: 2);
+        await using var dbContext = await SeedAsync(first, second);
+        var repository = TestServiceProviderFactory.Create(dbContext).GetRequiredService<IAccessRequestRepository>();
+
+        var created = await repository.ApproveAsync(first.Id, 7, DecidedAt, null, cancellationToken);
+        var reused = await repository.ApproveAsync(second.Id, 7, DecidedAt, null, cancellationToken);
+
+        (reused!.Request.TargetPersonId, reused.ProvisioningEmail).ShouldBe((created!.Request.TargetPersonId, (string?)null));
+        (await dbContext.People.CountAsync(cancellationToken)).ShouldBe(2);
+    }
+
+    [Fact]
     public async Task ApproveAsync_GrantToAPersonWithLogin_LinksTheExistingPersonAndSendsNoLogin()
     {
         var cancellationToken = TestContext.Current.CancellationToken;

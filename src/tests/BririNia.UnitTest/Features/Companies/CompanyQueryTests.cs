@@ -57,6 +57,15 @@ public class CompanyQueryTests
             .Select(row => row.Id).ShouldBe([Fjordbygg, Takgruppen]);
     }
 
+    [Fact]
+    public async Task GetCompaniesForListPageAsync_IncludeInactive_ListsTheInactiveCompaniesToo()
+    {
+        var sut = await SeedQueryAsync();
+
+        (await sut.GetCompaniesForListPageAsync(includeInactive: true, cancellationToken: Ct))
+            .Select(row => row.Id).Order().ShouldBe([Fjordbygg, Takgruppen, GamleBygg]);
+    }
+
     [Theory]
     [InlineData(CompanyListStatusTab.Active, null, new[] { Fjordbygg, Takgruppen })]
     [InlineData(CompanyListStatusTab.Deleted, null, new[] { GamleBygg })]

@@ -89,7 +89,8 @@ public class PersonRepositoryTests
     [Fact]
     public async Task MovePersonCompanyAsync_ReplacesTheLinkAndReturnsTheDetails()
     {
-        var dbContext = TestCertContextFactory.CreateSqlite();
+        // Under a strategy that retries, as SQL Server's does, which refuses a transaction begun outside it.
+        var dbContext = TestCertContextFactory.CreateSqlite(sqlite => sqlite.ExecutionStrategy(dependencies => new SqlServerRetryingExecutionStrategy(dependencies)));
         var from = new Company { Name = "Fjordbygg AS" };
         var to = new Company { Name = "Takgruppen AS" };
         var person = new Person { FirstName = "Kari", LastName = "Nordmann", Email = "kari@fjordbygg.no" };
