@@ -35,6 +35,7 @@ public sealed class ControlFeeQuery(CertContext dbContext) : IControlFeeQuery
             Projects = projects.Count,
             ProjectManagers = projects
                 .Select(project => project.ProjectManagerId)
+                .Where(projectManagerId => projectManagerId != null)
                 .Distinct()
                 .Count()
         };

@@ -21,6 +21,7 @@ public sealed class ProductGroupQuery(CertContext dbContext) : IProductGroupQuer
                 Id = child.Id,
                 Name = child.Name,
                 ParentId = child.ParentId,
+                EnName = child.EnName,
                 Children = []
             }).ToList()
         }).ToList();

@@ -2,6 +2,7 @@ using BririNia.Application.Features.RevisionChecklists;
 using BririNia.Domain.Model;
 using BririNia.Domain.Utility;
 using BririNia.Persistence.Model;
+using BririNia.Persistence.Model.Entities;
 using Microsoft.EntityFrameworkCore;
 
 namespace BririNia.Persistence.Features.RevisionChecklists;
@@ -558,11 +559,24 @@ public class RevisionChecklistRepository : IRevisionChecklistQuery, IRevisionChe
 				.Select(message => message.StorageKey!)
 				.ToListAsync(cancellationToken);
 
+		// Tracked for the staged delete: the messages (with their sections) and their notifications, which the database does
+		// not cascade to, so that EF deletes the notifications before the messages.
+		await _context.RevisionChecklistTaskMessages
+			.Include(message => message.Section)
+			.Where(message => sectionIds.Contains(message.RevisionChecklistSectionId))
+			.LoadAsync(cancellationToken);
+		await _context.UserNotifications.OfType<RevisionChecklistMessageNotification>()
+			.Where(notification => sectionIds.Contains(notification.RevisionChecklistTaskMessage!.RevisionChecklistSectionId))
+			.LoadAsync(cancellationToken);
+
 		return (checklist, hasMessages, hasProgressTasks, hasNotRelevantSections, sectionStorageKeys);
 	}
 
 	public void StageDeleteRevisionChecklist(RevisionChecklist checklist)
 	{
+		_context.UserNotifications.RemoveRange(_context.UserNotifications.Local.OfType<RevisionChecklistMessageNotification>()
+			.Where(notification => notification.RevisionChecklistTaskMessage?.Section?.RevisionChecklistId == checklist.Id)
+			.ToList());
 		_context.RevisionChecklists.Remove(checklist);
 	}
 

@@ -34,6 +34,7 @@ public class ControlFeeTests
         projects[1].HistoricalControlFees!.Select(h => h.ControlFee).ShouldBe([250]);
     }
 
+    // The fourth project has no manager, which counts as none.
     [Theory]
     [InlineData(new[] { 100, 200, 400 }, 233d, 200, 2)]
     [InlineData(new[] { 100, 201, 202, 400 }, 226d, 202, 2)]
@@ -43,7 +44,7 @@ public class ControlFeeTests
         await using var dbContext = TestCertContextFactory.Create();
         var managerA = new Employee { FirstName = "A", LastName = "A", UserName = "a" };
         var managerB = new Employee { FirstName = "B", LastName = "B", UserName = "b" };
-        dbContext.Projects.AddRange(controlFees.Select((fee, i) => new Project { Number = $"P-{i}", ControlFee = fee, ProjectManager = i == 0 ? managerA : managerB }));
+        dbContext.Projects.AddRange(controlFees.Select((fee, i) => new Project { Number = $"P-{i}", ControlFee = fee, ProjectManager = i == 0 ? managerA : i == 3 ? null : managerB }));
         dbContext.Projects.Add(new Project { Number = "P-x", ProjectManager = managerA });
         await dbContext.SaveChangesAsync(TestContext.Current.CancellationToken);
         var query = TestServiceProviderFactory.Create(dbContext).GetRequiredService<IControlFeeQuery>();

@@ -23,7 +23,7 @@ public class ProductGroupTests
         dbContext.ApprovalStatus.Add(new ApprovalStatus { Id = 1, Name = "Gyldig" });
         dbContext.ProductGroups.AddRange(
             new ProductGroup { Id = 1, Name = "Bygg", EnName = "Building" },
-            new ProductGroup { Id = 2, Name = "Vinduer", ParentId = 1 },
+            new ProductGroup { Id = 2, Name = "Vinduer", ParentId = 1, EnName = "Windows" },
             new ProductGroup { Id = 3, Name = "El" },
             new ProductGroup { Id = 4, Name = "Ubrukt" });
         (int Id, ApprovalTypeId Type, string Number, int GroupId)[] approvals =
@@ -49,7 +49,7 @@ public class ProductGroupTests
 
         groups.Select(group => group.Name).ShouldBe(["Bygg", "El", "Ubrukt"]);
         groups[0].EnName.ShouldBe("Building");
-        groups[0].Children!.Select(child => (child.Id, child.Name, child.ParentId)).ShouldBe([(2, "Vinduer", (int?)1)]);
+        groups[0].Children!.Select(child => (child.Id, child.Name, child.ParentId, child.EnName)).ShouldBe([(2, "Vinduer", (int?)1, "Windows")]);
         groups[1].Children.ShouldBeEmpty();
     }
 

@@ -123,6 +123,15 @@ public class ProjectTests
         (await repository.GetProjectForDeleteAsync(99, Token)).ShouldBeNull();
     }
 
+    [Fact]
+    public async Task CreateProject_WithANumberInUse_IsRefusedByTheDatabase()
+    {
+        await using var dbContext = await ProjectTestData.SeedAsync(sqlite: true);
+
+        await Should.ThrowAsync<DbUpdateException>(
+            () => Resolve<IProjectRepository>(dbContext).CreateProjectAsync(new ProjectCreateDto { Number = "P-40" }, Token));
+    }
+
     [Theory]
     [InlineData(1000, 1200, 1200, 1)]
     [InlineData(1000, 1000, 1000, 0)]

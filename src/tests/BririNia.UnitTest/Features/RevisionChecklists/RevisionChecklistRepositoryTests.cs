@@ -2,6 +2,7 @@ using BririNia.Application.Features.RevisionChecklists;
 using BririNia.Domain.Model;
 using BririNia.Domain.Utility;
 using BririNia.Persistence.Model;
+using BririNia.Persistence.Model.Entities;
 using BririNia.UnitTest.TestSupport;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
@@ -204,9 +205,16 @@ public class RevisionChecklistRepositoryTests
             context => context.HasMessages.ShouldBeFalse(),
             context => context.HasProgressTasks.ShouldBeFalse(),
             context => context.HasNotRelevantSections.ShouldBeFalse());
+        var notified = new RevisionChecklistTaskMessage { RevisionChecklistSectionId = checklist.Sections[0].Id, AuthorEmail = "rolf@org.example", ExternalComment = "Vedlegg", CreatedAt = Now, StorageKey = "checklists/1/a.pdf" };
         dbContext.RevisionChecklistTaskMessages.AddRange(
-            new RevisionChecklistTaskMessage { RevisionChecklistSectionId = checklist.Sections[0].Id, AuthorEmail = "rolf@org.example", ExternalComment = "Vedlegg", CreatedAt = Now, StorageKey = "checklists/1/a.pdf" },
+            notified,
+            new RevisionChecklistTaskMessage { RevisionChecklistSectionId = checklist.Sections[0].Id, AuthorEmail = "kunde@fjordbygg.example", ExternalComment = "Svar", CreatedAt = Now, ReplyToMessage = notified },
             new RevisionChecklistTaskMessage { RevisionChecklistSectionId = checklist.Sections[1].Id, AuthorEmail = "rolf@org.example", ExternalComment = "Tekst", CreatedAt = Now });
+        dbContext.UserNotifications.Add(new RevisionChecklistMessageNotification
+        {
+            RevisionChecklistTaskMessage = notified, RecipientEmployeeId = seeded.HeadOfResearch.Id, ProductApprovalId = seeded.Approval.Id,
+            ApprovalLabel = "TG 2301", ApprovalName = "Godkjenning", ActorDisplayName = "Rolf Revisor", NoteSnippet = "Vedlegg"
+        });
         (await dbContext.RevisionChecklistTasks.FirstAsync(CancellationToken)).IsNotRelevant = true;
         (await dbContext.RevisionChecklistSections.FirstAsync(CancellationToken)).IsNotRelevant = true;
         await dbContext.SaveChangesAsync(CancellationToken);
@@ -225,6 +233,7 @@ public class RevisionChecklistRepositoryTests
         (await dbContext.RevisionChecklistSections.CountAsync(CancellationToken)).ShouldBe(0);
         (await dbContext.RevisionChecklistTasks.CountAsync(CancellationToken)).ShouldBe(0);
         (await dbContext.RevisionChecklistTaskMessages.CountAsync(CancellationToken)).ShouldBe(0);
+        (await dbContext.UserNotifications.CountAsync(CancellationToken)).ShouldBe(0);
         (await deletion.GetRevisionChecklistDeletionContextAsync(checklist.Id, CancellationToken)).ShouldBeNull();
     }
 }
