@@ -289,7 +289,7 @@ public sealed partial class ApplicationWorkQueueQuery : IApplicationWorkflowQuer
             application.Id,
             application.SubmissionNumber,
             internalWorkflow?.ReviewedCompanyName ?? application.Company?.Name,
-            internalWorkflow?.Stage ?? ApplicationInternalWorkflowStage.AssignmentReview,
+            internalWorkflow?.Stage ?? ApplicationInternalWorkflowStage.None,
             nextTask,
             tasks,
             requiredAssessments,

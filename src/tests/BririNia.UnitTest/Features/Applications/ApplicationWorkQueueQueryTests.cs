@@ -90,7 +90,7 @@ public class ApplicationWorkQueueQueryTests
         (started.NextTask.Type, started.NextTask.DueAt).ShouldBe((ApplicationWorkflowTaskType.AssignmentReview, (DateTime?)DateTime.Today.AddDays(-1)));
         started.Tasks.Select(task => task.Type).ShouldBe([ApplicationWorkflowTaskType.FinalDecisionPreparation, ApplicationWorkflowTaskType.AssignmentReview]);
         var notStarted = result.Items[0];
-        (notStarted.CompanyName, notStarted.WorkflowInitialized, notStarted.NextTask, notStarted.Tasks.Count).ShouldBe(("Takverk AS", false, null, 0));
+        (notStarted.CompanyName, notStarted.Stage, notStarted.WorkflowInitialized, notStarted.NextTask, notStarted.Tasks.Count).ShouldBe(("Takverk AS", ApplicationInternalWorkflowStage.None, false, null, 0));
     }
 
     [Theory]
