@@ -59,7 +59,8 @@ namespace BririNia.Persistence.Features.ApprovalDisciplines
                     .Where(personApproval => personApproval.StandardId == approvalStandardId)
                     .CountAsync(cancellationToken),
                 AssociatedScopesCount = await _dbContext.Scopes
-                    .Where(scope => scope.ApprovalDisciplineId == approvalStandardId)
+                    .Where(scope => _dbContext.ApprovalStandards.Any(approvalStandard =>
+                        approvalStandard.Id == approvalStandardId && approvalStandard.ApprovalDisciplineId == scope.ApprovalDisciplineId))
                     .CountAsync(cancellationToken)
             };
 

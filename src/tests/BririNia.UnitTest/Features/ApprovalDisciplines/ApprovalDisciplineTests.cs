@@ -89,13 +89,14 @@ public class ApprovalDisciplineTests
     }
 
     [Theory]
-    [InlineData(1, 2)]
-    [InlineData(3, 0)]
-    public async Task GetApprovalStandardAssociations_CountsPersonApprovalsOnTheStandard(int standardId, int approvals)
+    [InlineData(1, 2, 1)]
+    [InlineData(2, 0, 1)]
+    [InlineData(3, 0, 0)]
+    public async Task GetApprovalStandardAssociations_CountsPersonApprovalsOnTheStandardAndScopesOfItsDiscipline(int standardId, int approvals, int scopes)
     {
         var associations = await Resolve<IApprovalDisciplineRepository>(await SeedAsync()).GetApprovalStandardAssociationsAsync(standardId, Token);
 
-        associations.AssociatedApprovalsCount.ShouldBe(approvals);
+        (associations.AssociatedApprovalsCount, associations.AssociatedScopesCount).ShouldBe((approvals, scopes));
         associations.AssociatedStandardsCount.ShouldBe(0);
     }
 }
