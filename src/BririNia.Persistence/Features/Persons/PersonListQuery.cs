@@ -129,8 +129,16 @@ namespace BririNia.Persistence.Features.Persons
 
         public async Task<byte[]> ExportPersonsCsvAsync(PersonListPageParams parameters, CancellationToken cancellationToken = default)
         {
-            List<PersonListPageDto> rows = await GetPersonsForListPage(parameters.Search, includeEmployees: false, cancellationToken);
-            return ListPageCsvExporter.BuildCsv(rows, CsvColumns);
+            PersonListPageResultDto result = await GetPersonsListPageAsync(new PersonListPageParams
+            {
+                Search = parameters.Search,
+                SortField = parameters.SortField,
+                SortDirection = parameters.SortDirection,
+                Filters = parameters.Filters,
+                PageIndex = 0,
+                PageSize = int.MaxValue
+            }, cancellationToken);
+            return ListPageCsvExporter.BuildCsv(result.Rows, CsvColumns);
         }
 
         private IQueryable<PersonListPageDto> BuildPersonListPageQuery()

@@ -145,16 +145,24 @@ public class PersonListQueryTests
     }
 
     [Fact]
-    public async Task ExportPersonsCsvAsync_WritesHeaderAndOneLinePerPersonWithoutEmployees()
+    public async Task ExportPersonsCsvAsync_WritesHeaderAndEveryRowOfTheListPageWithItsSearchFiltersAndSort()
     {
         var sut = await SeedAsync(TestCertContextFactory.CreateSqlite());
 
-        var csv = await sut.ExportPersonsCsvAsync(new PersonListPageParams { Search = "*" }, Ct);
+        var csv = await sut.ExportPersonsCsvAsync(new PersonListPageParams
+        {
+            Search = "*",
+            Filters = [new PersonListFilter { Field = PersonListFilterField.CompanyName, Operator = ListPageFilterOperator.IsEmpty }],
+            SortField = PersonListSortField.FirstName,
+            SortDirection = ListPageSortDirection.Desc,
+            PageIndex = 1,
+            PageSize = 1
+        }, Ct);
 
         csv.Take(3).ShouldBe(Encoding.UTF8.GetPreamble());
         Encoding.UTF8.GetString(csv, 3, csv.Length - 3).ShouldBe(
             "Fornavn;Etternavn;E-post arbeid;E-post privat;Firma;Sertifikater\r\n"
-            + "Ola;Hansen;\"ola@a.no;ola@b.no\";;;0\r\n"
-            + "Kari;Nordmann;kari@fjordbygg.no;kari@privat.no;Fjordbygg AS;2\r\n");
+            + "Per;Berg;per@sintef.no;;;0\r\n"
+            + "Ola;Hansen;\"ola@a.no;ola@b.no\";;;0\r\n");
     }
 }
