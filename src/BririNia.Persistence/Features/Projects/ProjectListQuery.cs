@@ -24,7 +24,7 @@ public sealed class ProjectListQuery(CertContext dbContext) : IProjectListQuery
 
     public async Task<List<ProjectListDto>> GetProjectsAsync(string? search, int projectType, CancellationToken cancellationToken)
     {
-        if (string.Equals(search, "*", StringComparison.Ordinal))
+        if (search is null || string.Equals(search, "*", StringComparison.Ordinal))
         {
             search = "";
         }

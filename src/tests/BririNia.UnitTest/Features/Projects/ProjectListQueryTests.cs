@@ -94,10 +94,11 @@ public class ProjectListQueryTests
 
     [Theory]
     [InlineData("*", 0, "P-40,P-41,P-42")]
+    [InlineData(null, 0, "P-40,P-41,P-42")]
     [InlineData("*", 1, "P-40")]
     [InlineData("*", 2, "P-40,P-41")]
     [InlineData("Per", 0, "P-41")]
-    public async Task GetProjects_FiltersByProjectTypeAndSearch(string search, int projectType, string expected)
+    public async Task GetProjects_FiltersByProjectTypeAndSearch(string? search, int projectType, string expected)
     {
         await using var dbContext = await ProjectTestData.SeedAsync(sqlite: true);
 
