@@ -54,7 +54,7 @@ public sealed partial class ProjectRepository : IProjectRepository
 
     public async Task<ProjectDto> UpdateProjectAsync(Project project, ProjectUpdateDto projectDto, CancellationToken cancellationToken)
     {
-        if (projectDto.ControlFee.HasValue && projectDto.ControlFee != project.ControlFee)
+        if (projectDto.ControlFee != project.ControlFee)
         {
             if (project.ControlFee != null)
             {

@@ -136,8 +136,8 @@ public class ProjectTests
     [InlineData(1000, 1200, 1200, 1)]
     [InlineData(1000, 1000, 1000, 0)]
     [InlineData(null, 500, 500, 0)]
-    [InlineData(1000, null, null, 0)]
-    public async Task UpdateProject_KeepsTheOldControlFeeOnlyWhenAnotherFeeReplacesIt(int? oldFee, int? newFee, int? savedFee, int keptFees)
+    [InlineData(1000, null, null, 1)]
+    public async Task UpdateProject_KeepsTheOldControlFeeWhenAnotherFeeOrNoneReplacesIt(int? oldFee, int? newFee, int? savedFee, int keptFees)
     {
         var dbContext = await ProjectTestData.SeedAsync();
         var repository = Resolve<IProjectRepository>(dbContext);
