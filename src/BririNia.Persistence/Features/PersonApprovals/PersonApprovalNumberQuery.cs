@@ -32,8 +32,9 @@ public sealed class PersonApprovalNumberQuery(CertContext dbContext)
         var usedNumbers = await _dbContext.PersonApprovals
             .AsNoTracking()
             .Where(approval =>
-                approval.Standard != null &&
-                approval.Standard.ApprovalDisciplineId == approvalDisciplineId &&
+                (approval.ApprovalDisciplineId == approvalDisciplineId ||
+                 approval.Standard != null &&
+                 approval.Standard.ApprovalDisciplineId == approvalDisciplineId) &&
                 approval.Number != null &&
                 approval.Number != string.Empty)
             .Select(approval => approval.Number)

@@ -10,16 +10,20 @@ namespace BririNia.UnitTest.Features.PersonApprovals;
 public class PersonApprovalNumberTests
 {
     [Fact]
-    public async Task GetNextNumberCandidateAsync_GivesTheNumberAfterTheDisciplinesLast()
+    public async Task GetNextNumberCandidateAsync_GivesTheNumberAfterTheDisciplinesLast_WithOrWithoutStandard()
     {
         await using var dbContext = TestCertContextFactory.Create();
         var discipline = await PersonApprovalSeed.DisciplineAsync(dbContext, 100, 199, "00105", "00102", "ABC");
         await PersonApprovalSeed.DisciplineAsync(dbContext, 500, null, "00500");
+        var withoutStandard = PersonApprovalSeed.Approval("00107");
+        withoutStandard.ApprovalDiscipline = discipline;
+        dbContext.PersonApprovals.Add(withoutStandard);
+        await dbContext.SaveChangesAsync(TestContext.Current.CancellationToken);
         var sut = TestServiceProviderFactory.Create(dbContext).GetRequiredService<IPersonApprovalNumberQuery>();
 
         var candidate = await sut.GetNextNumberCandidateAsync(discipline.Id, TestContext.Current.CancellationToken);
 
-        candidate.ShouldBe(new PersonApprovalNumberCandidate(PersonApprovalNumberCandidateStatus.Available, "00106"));
+        candidate.ShouldBe(new PersonApprovalNumberCandidate(PersonApprovalNumberCandidateStatus.Available, "00108"));
     }
 
     [Theory]
