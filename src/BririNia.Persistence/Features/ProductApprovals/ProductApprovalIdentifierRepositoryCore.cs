@@ -67,6 +67,16 @@ internal sealed partial class ProductApprovalIdentifierRepositoryCore<TEntity, T
                         _dbContext.Entry(stagedEntity).State = EntityState.Detached;
                     }
                 }
+                catch
+                {
+                    // Detach them as well before the execution strategy re-runs the delegate on a transient failure.
+                    foreach (var stagedEntity in stagedEntities)
+                    {
+                        _dbContext.Entry(stagedEntity).State = EntityState.Detached;
+                    }
+
+                    throw;
+                }
             }
         }, cancellationToken);
     }

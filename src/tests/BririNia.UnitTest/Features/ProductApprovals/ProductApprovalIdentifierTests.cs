@@ -71,6 +71,21 @@ public class ProductApprovalIdentifierTests
     }
 
     [Fact]
+    public async Task AddGtins_TransientFailureOnSave_TheExecutionStrategysRetryStagesTheNumberOnce()
+    {
+        var transientFailure = new TransientSaveFailure();
+        await using var dbContext = TestCertContextFactory.CreateSqlite(
+            sqlite => sqlite.ExecutionStrategy(dependencies => new SqlServerRetryingExecutionStrategy(dependencies)), transientFailure);
+        var (approval, _) = await SeedAsync(dbContext);
+        transientFailure.Armed = true;
+
+        var added = await For("gtin", dbContext).Add(approval.Id, ["7090000000001"]);
+
+        added.Select(link => link.Number).ShouldBe(["7090000000001"]);
+        (await dbContext.Gtins.CountAsync(TestContext.Current.CancellationToken)).ShouldBe(1);
+    }
+
+    [Fact]
     public async Task AddGtins_UnknownApproval_ExistsIsFalseAndTheForeignKeyViolationIsNotRetried()
     {
         await using var dbContext = TestCertContextFactory.CreateSqlite();
@@ -151,6 +166,26 @@ public class ProductApprovalIdentifierTests
                     (id, nrfIds) => repository.RemoveNrfsAsync(id, nrfIds, token),
                     id => repository.ProductApprovalExistsAsync(id, token));
             }
+        }
+    }
+
+    // The first save once armed fails with a timeout, which the SQL Server execution strategy retries.
+    private sealed class TransientSaveFailure : SaveChangesInterceptor
+    {
+        public bool Armed { get; set; }
+
+        public override ValueTask<InterceptionResult<int>> SavingChangesAsync(
+            DbContextEventData eventData,
+            InterceptionResult<int> result,
+            CancellationToken cancellationToken = default)
+        {
+            if (Armed)
+            {
+                Armed = false;
+                throw new TimeoutException();
+            }
+
+            return ValueTask.FromResult(result);
         }
     }
 
