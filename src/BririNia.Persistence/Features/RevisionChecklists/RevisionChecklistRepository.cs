@@ -467,7 +467,8 @@ public class RevisionChecklistRepository : IRevisionChecklistQuery, IRevisionChe
 			existingTasks.Remove(task);
 		}
 
-		foreach (var section in existingSections.Where(section => section.Id > 0 && !resolvedSectionIds.Contains(section.Id) && !section.IsLocked).ToList())
+		foreach (var section in existingSections.Where(section => section.Id > 0 && !resolvedSectionIds.Contains(section.Id) && !section.IsLocked
+			&& !existingTasks.Any(task => task.SectionId == section.Id && !taskIdsToKeep.Contains(task.Id))).ToList())
 		{
 			_context.RevisionChecklistSections.Remove(section);
 		}

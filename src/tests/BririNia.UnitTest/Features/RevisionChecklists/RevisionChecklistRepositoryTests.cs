@@ -130,11 +130,13 @@ public class RevisionChecklistRepositoryTests
         (await mutation.GetRevisionChecklistUpdateContextAsync(checklist.Id + 1, CancellationToken)).ShouldBeNull();
     }
 
-    // A locked (five-year) section keeps its title and stays when an update leaves it out; an own section follows the update.
+    // A locked (five-year) section keeps its title and stays when an update leaves it out; an own section follows the update,
+    // and stays while it holds a locked task.
     [Theory]
-    [InlineData(true, "Oppstart", 2)]
-    [InlineData(false, "Endret", 1)]
-    public async Task StageUpdateRevisionChecklist_LockedSectionsKeepTitleAndStay(bool locked, string expectedTitle, int expectedSections)
+    [InlineData(true, true, "Oppstart", 2)]
+    [InlineData(false, false, "Endret", 1)]
+    [InlineData(false, true, "Endret", 2)]
+    public async Task StageUpdateRevisionChecklist_LockedSectionsKeepTitleAndStay(bool locked, bool taskLocked, string expectedTitle, int expectedSections)
     {
         await using var dbContext = TestCertContextFactory.CreateSqlite();
         var services = TestServiceProviderFactory.Create(dbContext);
@@ -146,7 +148,7 @@ public class RevisionChecklistRepositoryTests
             ApprovalId = seeded.Approval.Id,
             Sections =
             [
-                new() { SectionNumber = 1, Title = "Oppstart", IsLocked = locked, IsFromTemplate = locked, Tasks = [new() { Description = "Skjema", IsLocked = locked, Order = 1 }] },
+                new() { SectionNumber = 1, Title = "Oppstart", IsLocked = locked, IsFromTemplate = locked, Tasks = [new() { Description = "Skjema", IsLocked = taskLocked, Order = 1 }] },
                 new() { SectionNumber = 2, Title = "Arkivering" }
             ]
         }, Now, isActive: true, "rolf");
@@ -167,7 +169,7 @@ public class RevisionChecklistRepositoryTests
         var result = await UpdateAsync(update => update.Sections.RemoveAt(0));
 
         result.Sections.Count.ShouldBe(expectedSections);
-        result.Sections[0].Tasks.Select(task => task.Description).ShouldBe(locked ? ["Skjema"] : []);
+        result.Sections[0].Tasks.Select(task => task.Description).ShouldBe(taskLocked ? ["Skjema"] : []);
     }
 
     // The holder's first pending task is the one active task; completing it moves the mark to the holder's next.
