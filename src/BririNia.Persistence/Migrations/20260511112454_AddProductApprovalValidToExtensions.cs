@@ -24,7 +24,7 @@ namespace BririNia.Persistence.Migrations
                     ProductApprovalId = table.Column<int>(type: "int", nullable: false),
                     ValidToBefore = table.Column<DateTime>(type: "datetime2", nullable: false),
                     ValidToAfter = table.Column<DateTime>(type: "datetime2", nullable: false),
-                    ExtensionComment = table.Column<DateTime>(type: "datetime2", nullable: false),
+                    ExtensionComment = table.Column<string>(type: "nvarchar(max)", nullable: true),
                     ExtendedAt = table.Column<DateTime>(type: "datetime2", nullable: false),
                     ExtendedByEmployeeId = table.Column<int>(type: "int", nullable: true)
                 },

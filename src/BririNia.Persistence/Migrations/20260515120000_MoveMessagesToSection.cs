@@ -111,7 +111,7 @@ JOIN RevisionChecklistTasks t ON t.Id = m.RevisionChecklistTaskId");
 
             // Restore the Cascade leaf FK.
             migrationBuilder.AddForeignKey(
-                name: "FK_RevisionChecklistTaskMessages_RevisionChecklistTasks_RevisionChecklistTaskId",
+                name: "FK_RevisionChecklistTaskEntries_RevisionChecklistTasks_RevisionChecklistTaskId",
                 table: "RevisionChecklistTaskMessages",
                 column: "RevisionChecklistTaskId",
                 principalTable: "RevisionChecklistTasks",

@@ -40,6 +40,7 @@ public class MigrationsTests
         string[] statements =
         [
             "CREATE TABLE [ProductApprovalValidToExtensions]",
+            "[ExtensionComment] nvarchar(max) NULL,",
             "INSERT INTO [RevisionChecklistTemplateSections] ([Id], [ExternalDescription]",
             "UPDATE [RevisionChecklistTemplateTasks] SET [IsInternal] = CAST(1 AS bit)\nWHERE [Id] = 214;",
             "ALTER TABLE [RevisionChecklistSections] ADD [IsNotRelevant] bit NOT NULL",
@@ -57,5 +58,16 @@ public class MigrationsTests
             normalized.Split(statement).Length.ShouldBe(2, statement);
         }
         positions.ShouldBe(positions.Order().ToList());
+    }
+
+    [Fact]
+    public void GenerateScript_RollingBackMoveMessagesToSection_RestoresTheForeignKeyUnderTheNameThatItsUpDrops()
+    {
+        using var dbContext = CreateDesignTimeContext();
+
+        var rollback = dbContext.GetService<IMigrator>().GenerateScript(
+            "20260515120000_MoveMessagesToSection", "20260511112454_AddProductApprovalValidToExtensions");
+
+        rollback.ShouldContain("ADD CONSTRAINT [FK_RevisionChecklistTaskEntries_RevisionChecklistTasks_RevisionChecklistTaskId]");
     }
 }
