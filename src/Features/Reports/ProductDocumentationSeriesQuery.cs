@@ -112,7 +112,7 @@ public sealed class ProductDocumentationSeriesQuery(
                 _ => ProductDocumentationSnapshotSource.ApprovalSnapshot);
 
         foreach (DateTime month in compactMonths) {
-            result[month] = ProductDocumentationSnapshotSource.Live;
+            result[month] = ProductDocumentationSnapshotSource.ApprovalSnapshot;
         }
 
         return result;
