@@ -28,7 +28,8 @@ public sealed class ControlFeeQuery(CertContext dbContext) : IControlFeeQuery
         return new ControlFeeAggregateDto
         {
             ControlFeeAverage = Math.Round(
-                projects.Average(project => project.ControlFee) ?? 0),
+                projects.Average(project => project.ControlFee) ?? 0,
+                MidpointRounding.AwayFromZero),
             ControlFeeMedian = Math.Round(
                 Median(projects.Select(project => project.ControlFee ?? 0)),
                 MidpointRounding.AwayFromZero),

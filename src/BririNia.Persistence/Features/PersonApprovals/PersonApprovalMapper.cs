@@ -464,7 +464,7 @@ public static class PersonApprovalMapper
         $"{(string.IsNullOrWhiteSpace(firstName) ? string.Empty : firstName)} {(string.IsNullOrWhiteSpace(lastName) ? string.Empty : lastName)}".Trim();
 
     private static DateTime? ParseBirthDateForCreate(string? birthDate) =>
-        !string.IsNullOrEmpty(birthDate) ? DateTime.Parse(birthDate) : null;
+        !string.IsNullOrWhiteSpace(birthDate) ? DateTime.Parse(birthDate) : null;
 
     private static DateTime? ParseBirthDateForUpdate(string? birthDate) =>
         !string.IsNullOrWhiteSpace(birthDate) && DateTime.TryParse(birthDate, out var parsed) ? parsed : null;
