@@ -56,26 +56,23 @@ internal sealed partial class ProductApprovalIdentifierRepositoryCore<TEntity, T
                     await transaction.CommitAsync(operationCancellationToken);
                     return result;
                 }
-                catch (DbUpdateException ex) when (retry < normalizedNumbers.Count
-                    && PersistenceErrorClassifier.IsExpectedUniqueConstraintViolation(
-                        ex,
-                        [_mapping.NumberUniqueIndex, _mapping.SqliteUniqueTarget]))
+                catch (Exception exception)
                 {
-                    // Detach the entities staged by the failed attempt so the next attempt re-reads them.
-                    foreach (var stagedEntity in stagedEntities)
-                    {
-                        _dbContext.Entry(stagedEntity).State = EntityState.Detached;
-                    }
-                }
-                catch
-                {
-                    // Detach them as well before the execution strategy re-runs the delegate on a transient failure.
+                    // Detach the entities staged by the failed attempt so the next attempt, or the execution
+                    // strategy's re-run after a transient failure, re-reads them.
                     foreach (var stagedEntity in stagedEntities)
                     {
                         _dbContext.Entry(stagedEntity).State = EntityState.Detached;
                     }
 
-                    throw;
+                    if (retry >= normalizedNumbers.Count
+                        || exception is not DbUpdateException ex
+                        || !PersistenceErrorClassifier.IsExpectedUniqueConstraintViolation(
+                            ex,
+                            [_mapping.NumberUniqueIndex, _mapping.SqliteUniqueTarget]))
+                    {
+                        throw;
+                    }
                 }
             }
         }, cancellationToken);
