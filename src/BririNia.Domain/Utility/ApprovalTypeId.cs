@@ -36,9 +36,5 @@ public enum ApprovalTypeId
     PhaseIExtension,
     PhaseIIExtension,
     StartUpApproval,
-    Variation,
-    // Another version's names of three types above; declared last, so that the values keep their own names.
-    Testing_And_Calibration = TechnicalApproval,
-    Product_Safety = ProductCertificate,
-    Construction_Product_Regulation = Cpr
+    Variation
 }

@@ -42,9 +42,9 @@ public sealed class ApprovalYearReportQuery : IApprovalYearReportQuery
         
         ApprovalTypeId approvalTypeId = approvalType switch
         {
-            "TG" => ApprovalTypeId.Testing_And_Calibration,
-            "PS" => ApprovalTypeId.Product_Safety,
-            "CPR" => ApprovalTypeId.Construction_Product_Regulation,
+            "TG" => ApprovalTypeId.TechnicalApproval,
+            "PS" => ApprovalTypeId.ProductCertificate,
+            "CPR" => ApprovalTypeId.Cpr,
             "Person" => ApprovalTypeId.Person,
             _ => ApprovalTypeId.None
         };

@@ -46,7 +46,7 @@ namespace BririNia.Persistence.Model.Configurations
                 .HasForeignKey(x => x.NobbId);
         }
     }
-    public class ProductApprovaNrfConfiguration : IEntityTypeConfiguration<ProductApprovalNrf>
+    public class ProductApprovalNrfConfiguration : IEntityTypeConfiguration<ProductApprovalNrf>
     {
         public void Configure(EntityTypeBuilder<ProductApprovalNrf> builder)
         {

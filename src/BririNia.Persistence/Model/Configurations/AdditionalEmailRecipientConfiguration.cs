@@ -4,7 +4,7 @@ using Microsoft.EntityFrameworkCore.Metadata.Builders;
 
 namespace BririNia.Persistence.Model.Configurations;
 
-public class NotificationRecipientConfiguration : IEntityTypeConfiguration<AdditionalEmailRecipient>
+public class AdditionalEmailRecipientConfiguration : IEntityTypeConfiguration<AdditionalEmailRecipient>
 {
     public void Configure(EntityTypeBuilder<AdditionalEmailRecipient> builder)
     {
