@@ -6,11 +6,11 @@ using Microsoft.EntityFrameworkCore.Migrations;
 namespace BririNia.Persistence.Migrations
 {
     /// <summary>
-    /// Reaportēts revīzijas notikuma apraksts:
+    /// Renames the revision portfolio notes and checklist task entries to messages:
     /// • ProductApprovalRevisionPortfolioNote -> ProductApprovalRevisionPortfolioMessage
     /// • RevisionChecklistTaskEntry           -> RevisionChecklistTaskMessage
-    /// Atbilstošie FK/indeksi tiek pārsaukti, lai saglabātu EF atbilstību
-    /// un nepārsāktu visu shēmu.
+    /// The matching FKs/indexes are renamed so EF stays in step
+    /// without recreating the whole schema.
     /// </summary>
     [DbContext(typeof(BririNia.Persistence.Model.CertContext))]
     [Migration("20260511100000_RenameNoteToMessage")]

@@ -8,11 +8,11 @@ using BririNia.Persistence.Model;
 namespace BririNia.Persistence.Migrations
 {
     /// <summary>
-    /// Dodaje ApplicationSubmissions.CompanyId jako nullable FK do Companies.Id.
+    /// Adds ApplicationSubmissions.CompanyId as a nullable FK to Companies.Id.
     /// <para>
-    /// Klucz obcy bez akcji przy usuwaniu (NO ACTION) — Company nie może być
-    /// skasowana, dopóki ma przypisane submissiony (chyba że submission
-    /// dostanie CompanyId = null).
+    /// Foreign key with no delete action (NO ACTION): a Company cannot be
+    /// deleted while it still has submissions assigned (unless the submission
+    /// gets CompanyId = null).
     /// </para>
     /// </summary>
     [DbContext(typeof(CertContext))]

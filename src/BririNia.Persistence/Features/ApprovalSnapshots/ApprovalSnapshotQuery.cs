@@ -7,25 +7,25 @@ using Microsoft.EntityFrameworkCore;
 namespace BririNia.Persistence.Features.ApprovalSnapshots;
 
 /// <summary>
-/// Implementerer spørringer, der bruger snapshot-data for godkendelser.
+/// Implements the queries that use the approvals' snapshot data.
 /// </summary>
 public sealed class ApprovalSnapshotQuery : IApprovalSnapshotQuery
 {
-    /// <summary>Status-id'et for et godkendt bevis i snapshottet.</summary>
+    /// <summary>The status id of a valid approval in the snapshot.</summary>
     private const int ValidApprovalStatusId = 1;
 
-    /// <summary>Navnet på gruppen for bevisposter, der mangler produktgruppe.</summary>
+    /// <summary>The name of the group of approvals without a product group.</summary>
     private const string MissingProductGroupName = "Uten produktgruppe";
 
-    /// <summary>Navnet på gruppen for bevisposter, der mangler CPR-gruppe.</summary>
+    /// <summary>The name of the group of approvals without a CPR group.</summary>
     private const string MissingCprGroupName = "Uten CPR-gruppe";
 
     private CertContext certContext;
 
     /// <summary>
-    /// Opretter en ny spørge-klient.
+    /// Creates the query.
     /// </summary>
-    /// <param name="context">Den Entity Framework kontekst, der bruges til opslagene.</param>
+    /// <param name="context">The Entity Framework context that the lookups use.</param>
     public ApprovalSnapshotQuery(CertContext context)
     {
         certContext = context;
@@ -161,9 +161,9 @@ public sealed class ApprovalSnapshotQuery : IApprovalSnapshotQuery
             return snapshotCounts;
         }
 
-        // Konvertér månedsparene til dato-værdier i hukommelsen først.
-        // Med ValueTuple kan EF Core risikere fejlen
-        // "Tuple parameters can only be used with Contains methods" i server-evalueringen.
+        // Convert the month pairs to date values in memory first.
+        // With a ValueTuple, EF Core may fail with
+        // "Tuple parameters can only be used with Contains methods" in server evaluation.
         List<DateTime> snapshotDates = monthDates
             .Select(monthDate =>
                 new DateTime(monthDate.Year, monthDate.Month, 1))

@@ -5,7 +5,7 @@ using Microsoft.EntityFrameworkCore;
 namespace BririNia.Persistence.Features.Companies;
 
 /// <summary>
-/// Đọc danh sách/chi tiết công ty (read-only, không theo dõi thay đổi).
+/// Reads the company list/details (read-only, no change tracking).
 /// </summary>
 public sealed partial class CompanyQuery : ICompanyReadModel
 {

@@ -9,7 +9,7 @@ namespace BririNia.Persistence.Features.Dashboard;
 public sealed class PersonCertificationDashboardHomeQuery : IPersonCertificationDashboardHomeQuery
 {
     /// <summary>
-    /// Reglas: <c>ApprovalStatusId == 1</c> y <c>RevocedDate == null</c>.
+    /// Rule: <c>ApprovalStatusId == 1</c> and <c>RevocedDate == null</c>.
     /// </summary>
     private const int ValidApprovalStatusId = 1;
 

@@ -8,16 +8,16 @@ using Microsoft.EntityFrameworkCore;
 namespace BririNia.Persistence.Features.Reports;
 
 /// <summary>
-/// Dohvat liste uskoro isteklih potvrda osoba (ističe danas ili u okviru perioda).
+/// Fetches the list of soon-expiring person approvals (expiring today or within the period).
 /// </summary>
 public sealed class DashboardExpiringPersonApprovalQuery : IDashboardExpiringPersonApprovalQuery
 {
     private readonly CertContext _context;
 
     /// <summary>
-    /// Inicijalizira novu instancu <see cref="DashboardExpiringPersonApprovalQuery"/> klase.
+    /// Initializes a new instance of the <see cref="DashboardExpiringPersonApprovalQuery"/> class.
     /// </summary>
-    /// <param name="context">DbContext aplikacije.</param>
+    /// <param name="context">The application DbContext.</param>
     public DashboardExpiringPersonApprovalQuery(CertContext context)
     {
         _context = context;

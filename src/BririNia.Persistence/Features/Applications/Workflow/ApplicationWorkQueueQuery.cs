@@ -148,8 +148,8 @@ public sealed partial class ApplicationWorkQueueQuery : IApplicationWorkflowQuer
     }
 
     /// <summary>
-    /// Отбирает заявки для выбранного представления очереди:
-    /// обработанные, ожидающие или текущие.
+    /// Selects the applications for the chosen queue view:
+    /// handled, waiting or current.
     /// </summary>
     internal static IQueryable<ApplicationSubmission> ApplyView(
         IQueryable<ApplicationSubmission> applications,
@@ -179,7 +179,7 @@ public sealed partial class ApplicationWorkQueueQuery : IApplicationWorkflowQuer
     }
 
     /// <summary>
-    /// Задачи помощника, которые сотрудник может взять в работу.
+    /// The workflow tasks that the employee can take on.
     /// </summary>
     internal static IQueryable<ApplicationWorkflowTask> ApplyTaskActionability(
         IQueryable<ApplicationWorkflowTask> tasks,
@@ -248,9 +248,9 @@ public sealed partial class ApplicationWorkQueueQuery : IApplicationWorkflowQuer
     }
 
     /// <summary>
-    /// Задачи, которые помощник должен показывать в колонке «Текущее задание»:
-    /// и те, что можно взять в работу прямо сейчас, и те, что уже взяты.
-    /// Завершённые, отменённые и ожидающие зависимостей не являются текущим заданием.
+    /// The tasks that the queue shows in the "Current task" column:
+    /// both those that can be taken on right now and those already taken.
+    /// Completed, cancelled and dependency-waiting tasks are not the current task.
     /// </summary>
     internal static IQueryable<ApplicationWorkflowTask> ApplyDisplayTasks(
         IQueryable<ApplicationWorkflowTask> tasks)

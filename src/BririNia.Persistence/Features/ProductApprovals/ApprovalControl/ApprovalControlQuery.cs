@@ -7,18 +7,18 @@ using Microsoft.EntityFrameworkCore;
 namespace BririNia.Persistence.Features.ProductApprovals.ApprovalControl;
 
 /// <summary>
-/// Query-Implementierung für die auf aktive Zulassungen fokussierte Zulassungssteuerung.
+/// Query implementation for approval control focused on active approvals.
 /// </summary>
-/// <param name="dbContext">Der EF-Core-Datenbankkontext.</param>
+/// <param name="dbContext">The EF Core database context.</param>
 public sealed class ApprovalControlQuery(
     CertContext dbContext)
     : IApprovalControlQuery
 {
     /// <summary>
-    /// Liefert die KPI-Zusammenfassung über alle gültigen Zulassungen.
+    /// Returns the KPI summary across all valid approvals.
     /// </summary>
-    /// <param name="cancellationToken">Abbruchtoken.</param>
-    /// <returns>KPI-Werte der Zulassungssteuerung.</returns>
+    /// <param name="cancellationToken">Cancellation token.</param>
+    /// <returns>KPI values for approval control.</returns>
     public async Task<ApprovalControlSummaryDto> GetSummaryAsync(
         CancellationToken cancellationToken = default)
     {
@@ -28,11 +28,11 @@ public sealed class ApprovalControlQuery(
     }
 
     /// <summary>
-    /// Liefert eine Seite der Zulassungssteuerungsliste.
+    /// Returns one page of the approval control list.
     /// </summary>
-    /// <param name="parameters">Filter-, Sortier- und Paginierungsparameter.</param>
-    /// <param name="cancellationToken">Abbruchtoken.</param>
-    /// <returns>Paginierte Zeilen der Zulassungssteuerungsliste.</returns>
+    /// <param name="parameters">Filter, sort and paging parameters.</param>
+    /// <param name="cancellationToken">Cancellation token.</param>
+    /// <returns>Paged rows of the approval control list.</returns>
     public async Task<ApprovalControlListPageDto> GetPageAsync(
         ApprovalControlListPageParams parameters,
         CancellationToken cancellationToken = default)
@@ -40,7 +40,7 @@ public sealed class ApprovalControlQuery(
         parameters ??= new ApprovalControlListPageParams();
         parameters.Filter ??= new ApprovalControlFilter();
 
-        // KPI-Filter ist bewusst nicht auf denselben View reduziert wie die Liste.
+        // The KPI filter is deliberately not narrowed to the same view as the list.
         var filteredQuery = ApprovalControlQueryFilters.ApplyApprovalControlCommonFilters(
             ApprovalControlQueryFilters.ActiveProductApprovals(dbContext),
             parameters.Filter);
@@ -124,11 +124,11 @@ public sealed class ApprovalControlQuery(
     }
 
     /// <summary>
-    /// Baut die KPI-Zusammenfassung aus einem bereits query-seitig vorbereiteten Basis-Query.
+    /// Builds the KPI summary from a base query already prepared on the query side.
     /// </summary>
-    /// <param name="query">Basis-Query über <c>ProductApproval</c> mit optionalem Common-Filter.</param>
-    /// <param name="cancellationToken">Abbruchtoken.</param>
-    /// <returns>KPI-Werte der Zulassungssteuerung.</returns>
+    /// <param name="query">Base query over <c>ProductApproval</c> with optional common filter.</param>
+    /// <param name="cancellationToken">Cancellation token.</param>
+    /// <returns>KPI values for approval control.</returns>
     private static async Task<ApprovalControlSummaryDto> BuildSummaryAsync(
         IQueryable<global::BririNia.Domain.Model.ProductApproval> query,
         CancellationToken cancellationToken)
@@ -172,12 +172,12 @@ public sealed class ApprovalControlQuery(
     }
 
     /// <summary>
-    /// Wendet die konfigurierte Sortierung auf den Query an, inklusive stabilem Tie-Breaker.
+    /// Applies the configured sort to the query, including a stable tie-breaker.
     /// </summary>
-    /// <param name="query">Query mit aktiven Filtern.</param>
-    /// <param name="field">Sortierfeld aus der OneGrid-Anfrage.</param>
-    /// <param name="direction">Sortierrichtung aus der OneGrid-Anfrage.</param>
-    /// <returns>Sortierter Query vor Paginierung.</returns>
+    /// <param name="query">Query with active filters.</param>
+    /// <param name="field">Sort field from the grid request.</param>
+    /// <param name="direction">Sort direction from the grid request.</param>
+    /// <returns>Sorted query before paging.</returns>
     private static IOrderedQueryable<global::BririNia.Domain.Model.ProductApproval> ApplySort(
         IQueryable<global::BririNia.Domain.Model.ProductApproval> query,
         ApprovalControlSortField field,
