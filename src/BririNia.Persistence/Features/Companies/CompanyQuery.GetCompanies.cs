@@ -3,8 +3,6 @@ using Microsoft.EntityFrameworkCore;
 
 namespace BririNia.Persistence.Features.Companies;
 
-// Another version's company list (representatives, registrations, current valid approvals): this model has none of them,
-// so it stays out of the build; CompanyQuery.GetAllAsync lists the companies of this model.
 public sealed partial class CompanyQuery : ICompanyReadModel
 {
     public async Task<List<CompanyListDto>> GetCompaniesAsync(

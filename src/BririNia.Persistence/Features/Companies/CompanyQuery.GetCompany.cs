@@ -3,7 +3,6 @@ using Microsoft.EntityFrameworkCore;
 
 namespace BririNia.Persistence.Features.Companies;
 
-// Another version's company details (CompanyAdresses, audit columns): this model has neither, so it stays out of the build.
 public sealed partial class CompanyQuery : ICompanyReadModel
 {
     public async Task<CompanyDto> GetCompanyAsync(int id, CancellationToken cancellationToken = default)

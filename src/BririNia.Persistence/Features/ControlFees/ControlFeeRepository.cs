@@ -4,7 +4,7 @@ using BririNia.Persistence.Model;
 
 namespace BririNia.Persistence.Features.ControlFees;
 
-// Creates and updates approval fees through ControlFeeMapper's entity mappings, as the sibling repositories do.
+// Creates and updates approval fees through ControlFeeMapper's entity mappings.
 public sealed class ControlFeeRepository(CertContext dbContext) : IControlFeeRepository
 {
     public async Task<ApprovalFee?> GetApprovalFeeAsync(int approvalFeeId, CancellationToken cancellationToken)

@@ -5,7 +5,7 @@ using Microsoft.Extensions.Logging;
 
 namespace BririNia.Persistence.Features.Employees;
 
-// Written after PersonRepository: EmployeeMapper's ToEmployee and UpdateEmployee fill the entity, EmployeeDetailsLoader reads it back.
+// EmployeeMapper's ToEmployee and UpdateEmployee fill the entity, EmployeeDetailsLoader reads it back.
 public sealed partial class EmployeeRepository : IEmployeeRepository
 {
     private readonly CertContext _dbContext;

@@ -5,7 +5,7 @@ using Microsoft.EntityFrameworkCore;
 namespace BririNia.Persistence.Features.ProductApprovals;
 
 // One product approval with what ProductApprovalMapper.ToProductApprovalDto maps: its references, products and their
-// manufacturers, product groups, standards and CPR groups (as PersonDetailsQuery loads a person for PersonMapper).
+// manufacturers, product groups, standards and CPR groups.
 public sealed class ProductApprovalDetailsQuery(CertContext dbContext) : IProductApprovalDetailsQuery
 {
     public async Task<ProductApprovalDto?> GetProductApprovalAsync(int id, CancellationToken cancellationToken)

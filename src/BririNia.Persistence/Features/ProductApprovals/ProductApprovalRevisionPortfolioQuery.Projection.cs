@@ -6,7 +6,7 @@ namespace BririNia.Persistence.Features.ProductApprovals;
 
 public sealed partial class ProductApprovalRevisionPortfolioQuery
 {
-    // A portfolio row per approval, named as the approval control rows; waiting for response as the dashboards read it.
+    // A portfolio row per approval; waiting for response as the dashboards read it.
     private IQueryable<ProductApprovalRevisionPortfolioListDto> ProjectRevisionPortfolioQuery(
         IQueryable<ProductApproval> query,
         DateTime referenceDateUtc)

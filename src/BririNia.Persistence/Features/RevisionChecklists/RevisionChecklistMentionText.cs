@@ -2,7 +2,7 @@ namespace BririNia.Persistence.Features.RevisionChecklists;
 
 internal static class RevisionChecklistMentionText
 {
-    // No file here shows a mention markup to unfold, so the text stays as written.
+    // The text as written; none for no text.
     public static string ToReadable(string? text)
     {
         return text ?? string.Empty;

@@ -37,7 +37,7 @@ public sealed record ApplicationWorkflowTaskDto(
     Guid? FollowUpId,
     DateTime? DueAt);
 
-// What an actor may do on an application beyond its tasks; no file names a capability yet.
+// What an actor may do on an application beyond its tasks.
 public enum ApplicationWorkflowCapability
 {
 }
