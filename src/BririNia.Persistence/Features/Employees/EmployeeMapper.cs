@@ -82,7 +82,7 @@ public static class EmployeeMapper
 
     private static EmployeeDetailsDto ToEmployeeDetailsDto(Employee employee, bool includeHeadOfResearch, IEnumerable<EmployeeRole>? employeeRoles = null)
     {
-        var company = employee.Group is null ? null : ToGroupDto(employee.Group);
+        var group = employee.Group is null ? null : ToGroupDto(employee.Group);
         return new EmployeeDetailsDto
         {
             Id = employee.Id,
@@ -90,7 +90,7 @@ public static class EmployeeMapper
             FirstName = employee.FirstName,
             LastName = employee.LastName,
             GroupId = employee.GroupId,
-            Group = company,
+            Group = group,
             HeadOfResearchId = employee.HeadOfResearchId,
             HeadOfResearch = includeHeadOfResearch && employee.HeadOfResearch is not null
                 ? ToEmployeeDetailsDto(employee.HeadOfResearch, includeHeadOfResearch: false)

@@ -104,13 +104,13 @@ public class RevisionChecklistEntryRepository(
             return null;
         }
 
-        var approval = section.RevisionChecklist;
-        if (approval == null)
+        var checklist = section.RevisionChecklist;
+        if (checklist == null)
         {
             return null;
         }
 
-        var approvalId = approval.ApprovalId;
+        var approvalId = checklist.ApprovalId;
 
         string truncatedEmail = TruncateAuthorEmail(authorEmail, author);
         var externalComment = text.Length > 2000 ? text.Substring(0, 2000) : text;

@@ -364,7 +364,7 @@ public class RevisionChecklistRepository : IRevisionChecklistQuery, IRevisionChe
 		checklist.InternalNote = checklistDto.InternalNote;
 
 		var existingTasksById = existingTasks.ToDictionary(task => task.Id);
-		var existingSectionsById = checklistDto.Sections
+		var claimedSectionIds = checklistDto.Sections
 			.Where(section => section.Id > 0)
 			.Select(section => section.Id)
 			.ToHashSet();
@@ -373,7 +373,7 @@ public class RevisionChecklistRepository : IRevisionChecklistQuery, IRevisionChe
 
 		foreach (var sectionDto in checklistDto.Sections)
 		{
-			var section = ResolveUpdatedSection(existingSections, existingSectionsById, sectionDto, checklist.Id);
+			var section = ResolveUpdatedSection(existingSections, claimedSectionIds, sectionDto, checklist.Id);
 			resolvedSectionIds.Add(section.Id);
 
 			foreach (var taskDto in sectionDto.Tasks)

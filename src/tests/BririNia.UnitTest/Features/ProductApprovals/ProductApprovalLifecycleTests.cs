@@ -67,7 +67,7 @@ public class ProductApprovalLifecycleTests
     {
         var token = TestContext.Current.CancellationToken;
         var (dbContext, approvals, _) = await SeedAsync();
-        await using var __ = dbContext;
+        await using var _ = dbContext;
         var writer = TestServiceProviderFactory.Create(dbContext).GetRequiredService<IProductApprovalNotificationStateWriter>();
         int eligible = approvals["eligible"].Id, nextDay = approvals["nextDay"].Id;
         var sentAt = new DateTime(2026, 6, 30, 7, 0, 0);

@@ -69,10 +69,10 @@ public sealed class ApplicationApprovalHandoffGate : IApplicationApprovalHandoff
         {
             if (!string.Equals(receipt.RequestFingerprint, fingerprint, StringComparison.Ordinal))
                 throw Conflict("The operation ID was already used with a different request.");
-            if (!int.TryParse(receipt.ResultIdentity, out var projectedId))
+            if (!int.TryParse(receipt.ResultIdentity, out var approvalId))
                 throw Conflict("The committed handoff receipt has an invalid result.");
             return new ApplicationApprovalHandoffResult(command.ApplicationSubmissionId,
-                projectedId, receipt.ResultIdentity, false);
+                approvalId, receipt.ResultIdentity, false);
         }
         if (submission.WorkflowVersion != command.ExpectedWorkflowVersion)
             throw Conflict("The application workflow changed. Refresh and review the application again.");
@@ -143,9 +143,9 @@ public sealed class ApplicationApprovalHandoffGate : IApplicationApprovalHandoff
 
     private static string Fingerprint(CreateApprovalFromApplicationCommand command)
     {
-        var bytes = JsonSerializer.Serialize(new { command.ApplicationSubmissionId, command.ProductApproval, command.ExpectedWorkflowVersion,
+        var json = JsonSerializer.Serialize(new { command.ApplicationSubmissionId, command.ProductApproval, command.ExpectedWorkflowVersion,
             command.ExpectedRecommendationId, command.ExpectedEvidenceVersion, command.ConditionsAcknowledged, command.TransferredApprovalNote });
-        return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(bytes)));
+        return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(json)));
     }
     private static HandoffFailureException Validation(string detail) => new(ResultFailure.ValidationFailed(detail));
     private static HandoffFailureException Conflict(string detail) => new(ResultFailure.Conflict(detail));
