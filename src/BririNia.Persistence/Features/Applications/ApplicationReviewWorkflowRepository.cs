@@ -1,5 +1,4 @@
 using BririNia.Application.Features.Applications;
-using BririNia.Persistence.Features.Applications;
 using BririNia.Persistence.Model;
 using Microsoft.EntityFrameworkCore;
 

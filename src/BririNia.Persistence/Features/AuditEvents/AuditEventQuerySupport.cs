@@ -43,8 +43,7 @@ internal sealed class AuditEventQuerySupport
         var (normalizedPage, normalizedPageSize) = NormalizePagination(page, pageSize);
 
         var query = _dbContext.AuditEvents
-            .AsNoTracking()
-            .AsQueryable();
+            .AsNoTracking();
 
         if (!string.IsNullOrWhiteSpace(tableName))
             query = query.Where(a => a.TableName == tableName);

@@ -40,7 +40,7 @@ public sealed partial class HeadOfResearchDashboardHomeQuery : IHeadOfResearchDa
             .WhereVerified()
             .AsNoTracking()
             .WhereExpanded(submission =>
-                (int)submission.ApprovalTypeId != (int)ApprovalTypeId.StartUpApproval
+                submission.ApprovalTypeId != ApprovalTypeId.StartUpApproval
                 && submission.AssignedHeadOfResearchId == employeeId
                 && submission.IsActive()
                 && !submission.ProjectLeaderAssignments.Any())
@@ -49,7 +49,7 @@ public sealed partial class HeadOfResearchDashboardHomeQuery : IHeadOfResearchDa
             {
                 Id = submission.Id,
                 ApprovalTypeId = submission.ApprovalTypeId,
-                ApprovalTypeCode = _dbContext.ApprovalTypes.Where(type => (int)type.Id == (int)submission.ApprovalTypeId).Select(type => type.Code).FirstOrDefault(),
+                ApprovalTypeCode = _dbContext.ApprovalTypes.Where(type => type.Id == submission.ApprovalTypeId).Select(type => type.Code).FirstOrDefault(),
                 ApplicantName = submission.ApplicantName().Trim(),
                 SubmittedAt = submission.SubmittedAt,
                 ProjectLeaderAssignmentCount = submission.ProjectLeaderAssignments.Count

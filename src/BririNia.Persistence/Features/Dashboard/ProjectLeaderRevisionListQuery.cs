@@ -106,10 +106,10 @@ public sealed class ProjectLeaderRevisionListQuery(
         CurrentEmployeeContext userContext,
         ProjectLeaderRevisionAssignmentRole assignmentRole) {
         var revisionPortfolio = RevisionPortfolioAccess.For(userContext);
-        var portfolioQuery = ((IQueryable<Domain.Model.ProductApproval>)dbContext.ProductApprovals)
+        var portfolioQuery = dbContext.ProductApprovals
             .AsNoTracking()
             .ApplyActiveRevisionPortfolioRouting()
-            .ApplyRevisionPortfolioAccessScope(((IQueryable<Domain.Model.Project>)dbContext.Projects).AsNoTracking(), revisionPortfolio);
+            .ApplyRevisionPortfolioAccessScope(dbContext.Projects.AsNoTracking(), revisionPortfolio);
         var assignmentQuery = assignmentRole switch {
             ProjectLeaderRevisionAssignmentRole.RL => portfolioQuery.Where(approval => approval.RevisionOfficerId == userContext.EmployeeId),
             ProjectLeaderRevisionAssignmentRole.QA => portfolioQuery.Where(approval => approval.QualityAssurerId == userContext.EmployeeId),

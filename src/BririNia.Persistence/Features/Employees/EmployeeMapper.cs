@@ -1,4 +1,3 @@
-using BririNia.Application.Features.Companies;
 using BririNia.Application.Features.Employees;
 using BririNia.Application.Features.ProductGroups;
 using BririNia.Domain.Model;
@@ -96,7 +95,7 @@ public static class EmployeeMapper
                 ? ToEmployeeDetailsDto(employee.HeadOfResearch, includeHeadOfResearch: false)
                 : null,
             CompanyId = null,
-            Company = (CompanyDto?)null,
+            Company = null,
             EmployeeNumber = employee.EmployeeNumber,
             EmployeeRoles = employeeRoles?.Select(ToEmployeeRoleDto).ToList() ?? new List<EmployeeRoleDto>(),
             FormerEmployee = employee.FormerEmployee,

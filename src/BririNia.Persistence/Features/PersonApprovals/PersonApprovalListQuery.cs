@@ -19,7 +19,7 @@ public sealed partial class PersonApprovalListQuery : IPersonApprovalListQuery
 
     public async Task<IEnumerable<PersonApprovalListDto>> GetPersonApprovalsAsync(string search, int status, int? disciplineId, CancellationToken cancellationToken)
     {
-        IQueryable<PersonApproval> query = _dbContext.PersonApprovals.AsNoTracking().AsQueryable();
+        IQueryable<PersonApproval> query = _dbContext.PersonApprovals.AsNoTracking();
 
         query = ApplyStatusFilter(query, status);
         query = ApplySearchFilter(query, search);
@@ -31,7 +31,7 @@ public sealed partial class PersonApprovalListQuery : IPersonApprovalListQuery
     public async Task<PersonApprovalListPageDto> GetPersonApprovalsPageAsync(PersonApprovalListPageParams parameters, CancellationToken cancellationToken = default)
     {
         PersonApprovalListPageFilters filters = NormalizeListPageFilters(parameters);
-        IQueryable<PersonApproval> query = _dbContext.PersonApprovals.AsNoTracking().AsQueryable();
+        IQueryable<PersonApproval> query = _dbContext.PersonApprovals.AsNoTracking();
 
         query = ApplyStatusFilter(query, filters.Status);
         query = ApplyDisciplineFilter(query, filters.DisciplineId);

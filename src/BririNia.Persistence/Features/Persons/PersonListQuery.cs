@@ -27,7 +27,7 @@ namespace BririNia.Persistence.Features.Persons
 
         public async Task<List<PersonListDto>> GetPersons(string? search, bool includeEmployees = false, CancellationToken cancellationToken = default)
         {
-            IQueryable<Domain.Model.Person> persons = _dbContext.People.AsNoTracking().AsQueryable();
+            IQueryable<Domain.Model.Person> persons = _dbContext.People.AsNoTracking();
 
             if (search != null && search != "*")
             {
@@ -59,13 +59,13 @@ namespace BririNia.Persistence.Features.Persons
                 ProductApprovalCount = x.Discriminator == "Employee" ? _dbContext.ProductApprovals.Count(approval => approval.ControlProject != null && approval.ControlProject.ProjectManagerId == x.Id) : 0,
                 ProductCount = x.Discriminator == "Employee" ? _dbContext.Products.Count(product => product.ProductApproval.ControlProject != null && product.ProductApproval.ControlProject.ProjectManagerId == x.Id) : 0,
                 ContactCount = _dbContext.ProductApprovals.Count(approval => approval.HolderContactId == x.Id),
-                Employee = x.Discriminator == "Employee" ? true : false
+                Employee = x.Discriminator == "Employee"
             }).ToListAsync(cancellationToken);
         }
 
         public async Task<List<PersonListPageDto>> GetPersonsForListPage(string? search, bool includeEmployees = false, CancellationToken cancellationToken = default)
         {
-            IQueryable<Domain.Model.Person> persons = _dbContext.People.AsNoTracking().AsQueryable();
+            IQueryable<Domain.Model.Person> persons = _dbContext.People.AsNoTracking();
 
             if (search != null && search != "*")
             {

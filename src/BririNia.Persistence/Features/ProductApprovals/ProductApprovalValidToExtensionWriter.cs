@@ -2,7 +2,6 @@ using BririNia.Domain.Model;
 using BririNia.Persistence.Model;
 using BririNia.Persistence.Model.Entities;
 using Microsoft.EntityFrameworkCore;
-using ProductApprovalValidToExtensionHistory = BririNia.Domain.Model.ProductApprovalValidToExtensionHistory;
 
 namespace BririNia.Persistence.Features.ProductApprovals;
 

@@ -31,7 +31,7 @@ public sealed class UpdateProductApprovalRevisionPortfolioRepository(
                     approval.RevisionOfficerId,
                     approval.QualityAssurerId,
                     approval.ControlProjectId,
-                    (int)approval.ApprovalStatusId,
+                    approval.ApprovalStatusId,
                     approval.RevocedDate,
                     approval.UnderRevision,
                     approval.RenewalIntent))

@@ -46,16 +46,16 @@ public sealed class ProductGroupCategorySummaryQuery : IProductGroupCategorySumm
                     ParentId = pg.ParentId!.Value,
                 })
                 .ToListAsync(cancellationToken))
-                .Select(pg => new ValueTuple<int, int>(pg.Id, pg.ParentId))
+                .Select(pg => (pg.Id, pg.ParentId))
                 .ToList();
         }
 
-        var childIdsByParentId = childGroups.GroupBy(cg => cg.Item2).ToDictionary(g => g.Key, g => g.Select(cg => cg.Item1).ToList());
+        var childIdsByParentId = childGroups.GroupBy(cg => cg.ParentId).ToDictionary(g => g.Key, g => g.Select(cg => cg.Id).ToList());
 
         // All product group ids relevant (requested + children of parents).
         var allRelevantGroupIds = allGroups
             .Select(pg => pg.Id)
-            .Concat(childGroups.Select(cg => cg.Item1))
+            .Concat(childGroups.Select(cg => cg.Id))
             .Distinct()
             .ToList();
 

@@ -73,7 +73,7 @@ public sealed class ProjectApprovalRelationshipQuery(CertContext dbContext) : IP
         int pageSize,
         CancellationToken cancellationToken)
     {
-        var query = dbContext.ProductApprovals.AsNoTracking().Where(approval => approval.InitialProjectId == id).AsQueryable();
+        var query = dbContext.ProductApprovals.AsNoTracking().Where(approval => approval.InitialProjectId == id);
         var totalCount = await query.CountAsync(cancellationToken);
         var items = await query
             .OrderBy(approval => approval.ApprovalType.Code)

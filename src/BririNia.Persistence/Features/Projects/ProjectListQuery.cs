@@ -85,7 +85,7 @@ public sealed class ProjectListQuery(CertContext dbContext) : IProjectListQuery
 
     private IQueryable<ProjectListDto> BuildProjectListPageQuery(ProjectListType projectType, bool inactiveProjectManagerOnly)
     {
-        var query = dbContext.Projects.AsNoTracking().AsQueryable();
+        var query = dbContext.Projects.AsNoTracking();
 
         query = projectType switch
         {

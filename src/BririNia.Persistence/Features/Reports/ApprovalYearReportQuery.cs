@@ -74,7 +74,7 @@ public sealed class ApprovalYearReportQuery : IApprovalYearReportQuery
             var validApprovalsByYear = await _context.ProductApprovals
                 .TagWith(nameof(ApprovalYearReportQuery) + "." + nameof(GetValidApprovalsCountPerYear) + ".Product")
                 .AsNoTracking()
-                .Where(x => (int)x.ApprovalTypeId == (int)approvalTypeId
+                .Where(x => x.ApprovalTypeId == approvalTypeId
                          && x.ApprovalStatusId == ValidApprovalStatusId
                          && x.IssuedDate != null)
                 .GroupBy(x => x.IssuedDate!.Value.Year)

@@ -729,7 +729,7 @@ WHERE a.[Discriminator] = @discriminator
             .AsNoTracking()
             .Select(type => new
             {
-                Id = (ApprovalTypeId)type.Id,
+                Id = type.Id,
                 type.Code,
                 type.Name
             })

@@ -21,12 +21,12 @@ public static class RevisionChecklistMapper
         var sectionList = sections?.ToList() ?? new List<RevisionChecklistSection>();
         var tasksBySectionId = tasks?
             .GroupBy(task => task.SectionId)
-            .ToDictionary(group => group.Key, group => (IEnumerable<RevisionChecklistTask>)group.AsEnumerable())
+            .ToDictionary(group => group.Key, group => group.AsEnumerable())
             ?? new Dictionary<int, IEnumerable<RevisionChecklistTask>>();
 
         var messagesBySectionId = messages?
             .GroupBy(message => message.RevisionChecklistSectionId)
-            .ToDictionary(group => group.Key, group => (IEnumerable<RevisionChecklistTaskMessage>)group.AsEnumerable())
+            .ToDictionary(group => group.Key, group => group.AsEnumerable())
             ?? new Dictionary<int, IEnumerable<RevisionChecklistTaskMessage>>();
 
         return new RevisionChecklistDto

@@ -44,7 +44,7 @@ internal static class RevisionChecklistNotificationRecipients
             projectManagerId = await context.Projects
                 .AsNoTracking()
                 .Where(p => p.Id == projectId)
-                .Select(p => (int?)p.ProjectManagerId)
+                .Select(p => p.ProjectManagerId)
                 .FirstOrDefaultAsync(cancellationToken);
         }
 

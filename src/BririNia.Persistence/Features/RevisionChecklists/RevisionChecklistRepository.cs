@@ -151,7 +151,7 @@ public class RevisionChecklistRepository : IRevisionChecklistQuery, IRevisionChe
 		RevisionChecklistFilterDto? filter = null,
 		CancellationToken cancellationToken = default)
 	{
-		var query = GetRevisionChecklistQuery().AsQueryable();
+		var query = GetRevisionChecklistQuery();
 
 		if (filter != null)
 		{
