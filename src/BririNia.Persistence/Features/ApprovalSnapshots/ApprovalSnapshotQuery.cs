@@ -76,23 +76,19 @@ public sealed class ApprovalSnapshotQuery : IApprovalSnapshotQuery
     /// <inheritdoc />
     public async Task<DateTime?> GetLatestSnapshotDateAsync(CancellationToken cancellationToken = default)
     {
-        DateTime? latestSnapshotDate = await certContext.ApprovalSnapshots
+        return await certContext.ApprovalSnapshots
             .OrderByDescending(snapshot => snapshot.SnapshotDate)
             .Select(snapshot => (DateTime?)snapshot.SnapshotDate)
             .FirstOrDefaultAsync(cancellationToken);
-
-        return latestSnapshotDate;
     }
 
     /// <inheritdoc />
     public async Task<DateTime?> GetEarliestSnapshotDateAsync(CancellationToken cancellationToken = default)
     {
-        DateTime? earliestSnapshotDate = await certContext.ApprovalSnapshots
+        return await certContext.ApprovalSnapshots
             .OrderBy(snapshot => snapshot.SnapshotDate)
             .Select(snapshot => (DateTime?)snapshot.SnapshotDate)
             .FirstOrDefaultAsync(cancellationToken);
-
-        return earliestSnapshotDate;
     }
 
     /// <inheritdoc />
@@ -127,25 +123,21 @@ public sealed class ApprovalSnapshotQuery : IApprovalSnapshotQuery
     /// <inheritdoc />
     public async Task<List<int>> GetAvailableYearsAsync(CancellationToken cancellationToken = default)
     {
-        List<int> years = await certContext.ApprovalSnapshots
+        return await certContext.ApprovalSnapshots
             .Select(snapshot => snapshot.SnapshotDate.Year)
             .Distinct()
             .OrderBy(year => year)
             .ToListAsync(cancellationToken);
-
-        return years;
     }
 
     /// <inheritdoc />
     public async Task<List<int>> GetCompactAvailableYearsAsync(CancellationToken cancellationToken = default)
     {
-        List<int> years = await certContext.ApprovalSnapshotCounts.AsNoTracking()
+        return await certContext.ApprovalSnapshotCounts.AsNoTracking()
             .Select(snapshot => snapshot.SnapshotDate.Year)
             .Distinct()
             .OrderBy(year => year)
             .ToListAsync(cancellationToken);
-
-        return years;
     }
 
     /// <inheritdoc />

@@ -72,9 +72,7 @@ internal sealed class AuditEventQuerySupport
             ? 0
             : fetchAll ? 1 : (int)Math.Ceiling(totalCount / (double)normalizedPageSize);
 
-        var pagedQuery = query.OrderByDescending(a => a.CreatedDate);
-
-        IQueryable<AuditEvent> materializedQuery = pagedQuery;
+        IQueryable<AuditEvent> materializedQuery = query.OrderByDescending(a => a.CreatedDate);
         if (!fetchAll)
         {
             materializedQuery = materializedQuery

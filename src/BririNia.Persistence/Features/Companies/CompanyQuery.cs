@@ -239,7 +239,7 @@ public sealed partial class CompanyQuery(
             .AsSplitQuery()
             .Where(c => c.Id == id);
 
-        var dto = await q.Select(c => new CompanyDto
+        return await q.Select(c => new CompanyDto
         {
             Id = c.Id,
             Name = c.Name,
@@ -313,9 +313,6 @@ public sealed partial class CompanyQuery(
                           .ToList(),
 
         }).FirstOrDefaultAsync(cancellationToken);
-
-
-        return dto;
     }
 
     private IQueryable<CompanyListPageDto> BuildCompanyListPageQuery(DateTime now) =>

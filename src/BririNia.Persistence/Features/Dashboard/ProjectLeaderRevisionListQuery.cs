@@ -126,7 +126,7 @@ public sealed class ProjectLeaderRevisionListQuery(
             .Where(RevisionPortfolioWaitingForResponseQuery.Predicate)
             .Select(approval => approval.Id);
 
-        var projectLeaderQuery = assignmentQuery
+        return assignmentQuery
             .Select(RevisionApprovalRowProjection.WithControlProjectManager)
             .Select(approval => new ProjectLeaderRevisionListProjection {
                 Approval = approval,
@@ -145,7 +145,5 @@ public sealed class ProjectLeaderRevisionListQuery(
                 HasIncompleteChecklistTasks = openChecklistTasks.Any(task => task.Section.RevisionChecklist.ApprovalId == approval.Id),
                 HasOverdueChecklistTasks = overdueChecklistTasks.Any(task => task.Section.RevisionChecklist.ApprovalId == approval.Id)
             });
-
-        return projectLeaderQuery;
     }
 }

@@ -107,11 +107,9 @@ public sealed partial class ProductApprovalRevisionPortfolioQuery : IProductAppr
 
     private IQueryable<ProductApproval> BuildRevisionPortfolioBaseQuery()
     {
-        var query = _dbContext.ProductApprovals
+        return _dbContext.ProductApprovals
             .AsNoTracking()
             .ApplyActiveRevisionPortfolioRouting();
-
-        return query;
     }
 
     private IQueryable<ProductApproval> BuildRevisionPortfolioApprovalQuery(

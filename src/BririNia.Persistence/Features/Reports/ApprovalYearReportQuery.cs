@@ -96,14 +96,12 @@ public sealed class ApprovalYearReportQuery : IApprovalYearReportQuery
             dataByYear[year.ToString(CultureInfo.InvariantCulture)] = countsByYear.TryGetValue(year, out var count) ? count : 0;
         }
 
-        var response = new ValidApprovalsPerYearResponse()
+        return new ValidApprovalsPerYearResponse()
         {
             Data = dataByYear,
             StartingYear = formattedStartingYear,
             EndingYear = formattedEndingYear,
         };
-
-        return response;
     }
 
     public async Task<AllValidApprovalsPerYearResponse> GetAllValidApprovalsCountPerYear(
@@ -170,15 +168,12 @@ public sealed class ApprovalYearReportQuery : IApprovalYearReportQuery
             });
         }
 
-        var response = new AllValidApprovalsPerYearResponse()
+        return new AllValidApprovalsPerYearResponse()
         {
             Data = approvalTypeData,
             Labels = labels.ToArray(),
             StartingYear = startYear.ToString(CultureInfo.InvariantCulture),
             EndingYear = endYearNum.ToString(CultureInfo.InvariantCulture),
         };
-        response.SnapshotStartYear = null;
-
-        return response;
     }
 }

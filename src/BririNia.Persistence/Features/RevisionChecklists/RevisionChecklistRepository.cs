@@ -214,9 +214,7 @@ public class RevisionChecklistRepository : IRevisionChecklistQuery, IRevisionChe
 
 		var checklists = await query.ToListAsync(cancellationToken);
 
-		var result = await MapRevisionChecklistDtosAsync(checklists, cancellationToken);
-
-		return result;
+		return await MapRevisionChecklistDtosAsync(checklists, cancellationToken);
 	}
 
 	public Task<bool> ProductApprovalExistsAsync(int approvalId, CancellationToken cancellationToken = default)
