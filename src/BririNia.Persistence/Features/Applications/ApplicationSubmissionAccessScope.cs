@@ -25,7 +25,7 @@ internal static class ApplicationSubmissionAccessScope
                     !(
                         submission.Status == ApplicationStatus.Approved &&
                         submission.ProcessedApproval != null &&
-                        submission.ProcessedApproval.ApprovalStatusId == 1
+                        submission.ProcessedApproval.ApprovalStatusId == (int)ApprovalStatusId.Valid
                     )
                 ) ||
                 (

@@ -1,5 +1,6 @@
 using BririNia.Application.Features.PersonApprovals;
 using BririNia.Domain.Model;
+using BririNia.Domain.Utility;
 using BririNia.Persistence.Model;
 using Microsoft.EntityFrameworkCore;
 
@@ -61,7 +62,7 @@ public sealed class PersonApprovalNotificationQuery(
     {
         return dbContext.PersonApprovals
             .AsNoTracking()
-            .Where(approval => approval.ApprovalStatusId == 1)
+            .Where(approval => approval.ApprovalStatusId == (int)ApprovalStatusId.Valid)
             .Include(approval => approval.CertifiedPerson)
             .Include(approval => approval.ApprovalStatus)
             .Include(approval => approval.ApprovalDiscipline);

@@ -126,7 +126,7 @@ public sealed class ProductApprovalLifecycleRepository : IProductApprovalNotific
         return _dbContext.ProductApprovals
                         .AsNoTracking()
                         .Where(a => a.Discriminator == nameof(ProductApproval))
-                        .Where(a => a.ApprovalStatusId == 1)
+                        .Where(a => a.ApprovalStatusId == (int)ApprovalStatusId.Valid)
                         .Where(i => !i.UnderRevision)
                         .Where(a => a.ApprovalOfficer != null)
                         .Where(a => a.Holder != null && !string.IsNullOrEmpty(a.Holder.Name));
@@ -137,7 +137,7 @@ public sealed class ProductApprovalLifecycleRepository : IProductApprovalNotific
         return _dbContext.ProductApprovals
                         .AsNoTracking()
                         .Where(a => a.Discriminator == nameof(ProductApproval))
-                        .Where(a => a.ApprovalStatusId == 1)
+                        .Where(a => a.ApprovalStatusId == (int)ApprovalStatusId.Valid)
                         .Where(i => i.UnderRevision)
                         .Where(a => a.ApprovalOfficer != null)
                         .Where(a => a.Holder != null && !string.IsNullOrEmpty(a.Holder.Name))

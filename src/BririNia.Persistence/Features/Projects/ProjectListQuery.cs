@@ -30,8 +30,8 @@ public sealed class ProjectListQuery(CertContext dbContext) : IProjectListQuery
         }
 
         return await dbContext.Projects
-            .Where(p => projectType != 1 || dbContext.Approvals.Any(a => a.InitialProjectId == p.Id))
-            .Where(p => projectType != 2 || dbContext.ProductApprovals.Any(a => a.ControlProjectId == p.Id))
+            .Where(p => projectType != (int)ProjectListType.InitialProjectsOnly || dbContext.Approvals.Any(a => a.InitialProjectId == p.Id))
+            .Where(p => projectType != (int)ProjectListType.ControlProjectsOnly || dbContext.ProductApprovals.Any(a => a.ControlProjectId == p.Id))
             .Select(p => new ProjectListDto
             {
                 Id = p.Id,

@@ -11,7 +11,7 @@ public class PersonApprovalNumberClaimConfiguration : IEntityTypeConfiguration<P
         builder.HasKey(x => x.Number);
 
         builder.Property(x => x.Number)
-            .HasMaxLength(25);
+            .HasMaxLength(PersonApprovalNumberClaim.MaxNumberLength);
 
         builder.Property(x => x.Origin)
             .IsRequired()
