@@ -9,12 +9,12 @@ public sealed partial class DashboardHomeQuery : IDashboardHomeQuery
         int headOfResearchId,
         CancellationToken cancellationToken)
     {
-        return await dbContext.Employees
+        return await _dbContext.Employees
             .AsNoTracking()
             .Where(
                 employee => employee.HeadOfResearchId == headOfResearchId &&
                             employee.FormerEmployee != true &&
-                            dbContext.EmployeeRoles.Any(employeeRole =>
+                            _dbContext.EmployeeRoles.Any(employeeRole =>
                                 employeeRole.EmployeeId == employee.Id &&
                                 employeeRole.Role != null &&
                                 employeeRole.Role.Name == "Prosjektleder"))

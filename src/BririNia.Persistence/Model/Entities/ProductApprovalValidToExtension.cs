@@ -15,14 +15,14 @@ public class ProductApprovalValidToExtension
     public ProductApproval ProductApproval { get; set; }
 
     /// <summary>
-    /// The ValidationDateTo before the very first extension.
+    /// The ValidToDate before the very first extension.
     /// </summary>
     public DateTime OriginalValidToDate { get; set; }
 
-    /// <summary>ValidationDateTo before this particular extension.</summary>
+    /// <summary>ValidToDate before this particular extension.</summary>
     public DateTime PreviousValidToDate { get; set; }
 
-    /// <summary>ValidationDateTo after this particular extension.</summary>
+    /// <summary>ValidToDate after this particular extension.</summary>
     public DateTime NewValidToDate { get; set; }
 
     public int? ExtendedByEmployeeId { get; set; }
